@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace BraroLin.DraleRa.EvtaNix.View
+{
+    /// <summary>
+    /// Логика взаимодействия для SuzWindow.xaml
+    /// </summary>
+    public partial class SuzWindow : Window
+    {
+        public SuzWindow()
+        {
+            // The window holds an empty grid; all content is supplied elsewhere.
+            InitializeComponent();
+        }
+    }
+}

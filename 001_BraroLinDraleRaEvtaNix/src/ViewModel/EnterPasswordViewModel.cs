@@ -1,0 +1,120 @@
+using log4net;
+using BraroLin.DraleRa.EvtaNix.DataBase.Services;
+using BraroLin.DraleRa.EvtaNix.Model;
+using BraroLin.DraleRa.EvtaNix.Util;
+using BraroLin.DraleRa.EvtaNix.View;
+using SuzViewModel;
+using System;
+using System.Windows;
+
+namespace BraroLin.DraleRa.EvtaNix.ViewModel
+{
+    internal class EnterPasswordViewModel: DependencyObject
+    {
+        private ILog _log;
+
+        private CommonModel _model;
+
+        public DelegateCommand CheckPasswordCommand { get; set; }
+
+        public DelegateCommand CancelCheckPasswordCommand { get; set; }
+
+        private readonly Window _owner;
+
+        public int OrdersCategory { get; set; }
+
+        public static readonly DependencyProperty AdminPasswordProperty =
+            DependencyProperty.Register("AdminPwd", typeof(string), typeof(EnterPasswordViewModel),
+                new PropertyMetadata(string.Empty));
+
+        public string AdminPwd
+        {
+            get => (string)GetValue(AdminPasswordProperty);
+            set => SetValue(AdminPasswordProperty, value);
+        }
+
+        public EnterPasswordViewModel(CommonModel model, int categoryId)
+        {
+            AdminPwd = "";
+            _log = LogManager.GetLogger(this.GetType());
+            _model = model;
+            OrdersCategory = categoryId;
+            try
+            {
+                CheckPasswordCommand = new DelegateCommand(OnCheckPassword);
+                CancelCheckPasswordCommand = new DelegateCommand(OnCancelCheckPassword);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Произошла ошибка при инициализации раздела 'Документы'", ex);
+            }
+        }
+
+        private void ReceiveOrders()
+        { 
+            try
+            {
+                var result = Utils.ShowQuestionMessage("Загрузить заказы из СУЗ, текущие данные не сохранятся?", "Загрузка заказов из СУЗ", true);
+                if (result == MessageBoxResult.Yes)
+                {
+                    string errorCode;
+                    OrdersService.ClearAllOrders(OrdersCategory, out errorCode);
+
+                    string msg;
+                    var localOrders = _model.Suz.GetActiveOrders(out msg);
+                    
+                    if (localOrders == null)
+                    {
+                        _log.Error(msg);
+                        Utils.ShowInfoMessage(msg, "Информация");
+                        return;
+                    }
+
+                    foreach (var o in localOrders)
+                    {
+                        OrdersService.SaveOrder(o, OrdersCategory, out errorCode);
+                    }
+                    Utils.ShowInfoMessage("Заказы успешно обновлены", "Информация");
+                }
+                else
+                {
+                    Utils.ShowInfoMessage("Загрузка заказов отменена", "Информация");
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.ShowErrorMessage("Ошибка при загрузке заказов из СУЗ", "Ошибка");
+                _log.Error("Ошибка при загрузке заказов из СУЗ.", ex);
+            }
+        }
+
+        public void OnCheckPassword()
+        {
+            if (AdminPwd == "<admin-password>")
+            {
+                var editCodesWindow = new EditCodesWindow
+                {
+                    Owner = _owner,
+                    DataContext = new EditCodesViewModel(_model, OrdersCategory)
+                };
+                editCodesWindow.ShowDialog();
+            }
+
+            try
+            {
+                ReceiveOrders();
+            }
+            catch (Exception ex)
+            {
+                Utils.ShowErrorMessage(ex.Message, "Ошибка аварийной загрузки заказов");
+            }
+
+
+        }
+
+        public void OnCancelCheckPassword()
+        {
+          
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
+{
+
+  /// <summary>
+  /// Beer order request with default create and release methods.
+  /// </summary>
+  public class OrderDtoBeer
+  {
+
+    [JsonProperty("productionOrderId")]
+    public string productionOrderId;
+
+    [JsonProperty("serviceProviderId")]
+    public string serviceProviderId;
+
+    [JsonProperty("createMethodType")]
+    public string createMethodType = "SELF_MADE";
+
+    [JsonProperty("releaseMethodType")]
+    public string releaseMethodType = "PRODUCTION";
+
+    [JsonProperty("products")]
+    public List<OrderProductBeer> Products { get; set; }
+
+    public OrderDtoBeer()
+    {
+      // Starts as an empty list so the products array is always serialized.
+      Products = new List<OrderProductBeer>();
+    }
+
+  }
+
+  /// <summary>
+  /// Beer product line; template 18, which is fixed and private.
+  /// </summary>
+  public class OrderProductBeer
+  {
+    [JsonProperty("quantity")]
+    public int quantity;
+
+    [JsonProperty("gtin")]
+    public string gtin;
+
+    [JsonProperty("exporterTaxpayerId")]
+    public string exporterTaxpayerId;
+
+    [JsonProperty("serialNumbers")]
+    public string[] serialNumbers;
+
+    [JsonProperty("serialNumberType")]
+    private string serialNumberType = "OPERATOR";
+
+    [JsonProperty("templateId")]
+    private int templateId = 18;
+
+    [JsonProperty("cisType")]
+    public string cisType = "UNIT";
+  }
+
+}

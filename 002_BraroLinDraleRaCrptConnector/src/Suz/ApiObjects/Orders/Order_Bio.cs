@@ -1,0 +1,62 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
+{
+
+  /// <summary>
+  /// Bio order request with default create and release methods.
+  /// </summary>
+  public class OrderDtoBio
+  {
+
+    [JsonProperty("productionOrderId")]
+    public string productionOrderId;
+
+    [JsonProperty("serviceProviderId")]
+    public string serviceProviderId;
+
+    [JsonProperty("createMethodType")]
+    public string createMethodType = "SELF_MADE";
+
+    [JsonProperty("releaseMethodType")]
+    public string releaseMethodType = "PRODUCTION";
+
+    [JsonProperty("products")]
+    public List<OrderProductBio> Products { get; set; }
+
+    public OrderDtoBio()
+    {
+      // Starts as an empty list so the products array is always serialized.
+      Products = new List<OrderProductBio>();
+    }
+
+  }
+
+  /// <summary>
+  /// Bio product line; template 23, which is fixed and private.
+  /// </summary>
+  public class OrderProductBio
+  {
+    [JsonProperty("quantity")]
+    public int quantity;
+
+    [JsonProperty("gtin")]
+    public string gtin;
+
+    [JsonProperty("exporterTaxpayerId")]
+    public string exporterTaxpayerId;
+
+    [JsonProperty("serialNumbers")]
+    public string[] serialNumbers;
+
+    [JsonProperty("serialNumberType")]
+    private string serialNumberType = "OPERATOR";
+
+    [JsonProperty("templateId")]
+    private int templateId = 23;
+
+    [JsonProperty("cisType")]
+    public string cisType = "UNIT";
+  }
+}

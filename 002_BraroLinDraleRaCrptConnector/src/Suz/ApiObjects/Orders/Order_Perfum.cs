@@ -1,0 +1,63 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
+{
+
+  /// <summary>
+  /// Perfume order request with default create and release methods.
+  /// </summary>
+  public class OrderDtoPerfum
+  {
+
+    [JsonProperty("productionOrderId")]
+    public string productionOrderId;
+
+    [JsonProperty("serviceProviderId")]
+    public string serviceProviderId;
+
+    [JsonProperty("createMethodType")]
+    public string createMethodType = "SELF_MADE";
+
+    [JsonProperty("releaseMethodType")]
+    public string releaseMethodType = "PRODUCTION";
+
+    [JsonProperty("products")]
+    public List<OrderProductPerfum> Products { get; set; }
+
+    public OrderDtoPerfum()
+    {
+      // Starts as an empty list so the products array is always serialized.
+      Products = new List<OrderProductPerfum>();
+    }
+
+  }
+
+  /// <summary>
+  /// Perfume product line; template 9, which is fixed and private.
+  /// </summary>
+  public class OrderProductPerfum
+  {
+    [JsonProperty("quantity")]
+    public int quantity;
+
+    [JsonProperty("gtin")]
+    public string gtin;
+
+    [JsonProperty("exporterTaxpayerId")]
+    public string exporterTaxpayerId;
+
+    [JsonProperty("serialNumbers")]
+    public string[] serialNumbers;
+
+    [JsonProperty("serialNumberType")]
+    private string serialNumberType = "OPERATOR";
+
+    [JsonProperty("templateId")]
+    private int templateId = 9;
+
+    [JsonProperty("cisType")]
+    public string cisType = "UNIT";
+  }
+
+}

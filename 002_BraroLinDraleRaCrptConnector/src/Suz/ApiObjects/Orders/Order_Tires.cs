@@ -1,0 +1,64 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
+{
+
+  /// <summary>
+  /// Tires order request with default create and release methods.
+  /// </summary>
+  public class OrderDtoTires
+  {
+
+    [JsonProperty("productionOrderId")]
+    public string productionOrderId;
+
+    [JsonProperty("serviceProviderId")]
+    public string serviceProviderId;
+
+    [JsonProperty("createMethodType")]
+    public string createMethodType = "SELF_MADE";
+
+    [JsonProperty("releaseMethodType")]
+    public string releaseMethodType = "PRODUCTION";
+
+
+    [JsonProperty("products")]
+    public List<OrderProductTires> Products { get; set; }
+
+    public OrderDtoTires()
+    {
+      // Starts as an empty list so the products array is always serialized.
+      Products = new List<OrderProductTires>();
+    }
+
+  }
+
+  /// <summary>
+  /// Tires product line; template 11, which is fixed and private.
+  /// </summary>
+  public class OrderProductTires
+  {
+    [JsonProperty("quantity")]
+    public int quantity;
+
+    [JsonProperty("gtin")]
+    public string gtin;
+
+    [JsonProperty("exporterTaxpayerId")]
+    public string exporterTaxpayerId;
+
+    [JsonProperty("serialNumbers")]
+    public string[] serialNumbers;
+
+    [JsonProperty("serialNumberType")]
+    private string serialNumberType = "OPERATOR";
+
+    [JsonProperty("templateId")]
+    private int templateId = 11;
+
+    [JsonProperty("cisType")]
+    public string cisType = "UNIT";
+  }
+
+}
