@@ -1,12 +1,9 @@
-using DevExpress.Xpf.Printing;
 using log4net;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.Util;
-using BraroLin.DraleRa.EvtaNix.View.Markings.Common;
-using BraroLin.DraleRa.EvtaNix.View.Nomenclature.Common;
 using BraroLin.DraleRa.CrptConnector.Cryptography;
 using BraroLin.DraleRa.CrptConnector.Ismp;
 using BraroLin.DraleRa.CrptConnector.Suz;
@@ -168,7 +165,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
                     Settings.Instance.SuzAuthServer,
                     Settings.Instance.SuzServerAddress,
                     Settings.Instance.SuzServerPort,
-                    Settings.Instance.SelectedProductCategory,
+                    (CrptConnector.CommonModel.CrptProductCategory)Settings.Instance.SelectedProductCategory,
                     Settings.Instance.SuzOmsId,
                     Settings.Instance.UseDynamicToken == false ? Settings.Instance.SuzStaticToken : Settings.Instance.SuzDynamicToken,
                     Settings.Instance.SuzClientConnectionId,

@@ -38,7 +38,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         [Util.Description("Коды маркировки ЦРПТ"), Util.Value(0)] MarkingCodes = 0,
         [Util.Description("Справочник номенклатуры"), Util.Value(1)] Nomenclature = 1,
         [Util.Description("SSCC коды"), Util.Value(2)] SSCCCodes = 2,
-        [Util.Description("Коды маркровки CTsoft"), Util.Value(3)] CTsoftCodes = 3,
+        [Util.Description("Коды маркровки CTsoft"), Util.Value(3)] AlneViaCodes = 3,
         [Util.Description("Коды маркровки для ЭДО"), Util.Value(4)] UpdCodes = 4,
         [Util.Description("Коды транспортной упаковки"), Util.Value(5)] TransportCodes = 5,
     }
@@ -78,5 +78,21 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         [Util.Description("Медицинские изделия")] Wheelchairs,
         [Util.Description("БАДы")] Bio,
         [Util.Description("Антисептики")] Antiseptic,
+    }
+
+    /// <summary>
+    /// Статусы кодов после отправки УПД (см. Code.StatusName).
+    /// </summary>
+    public enum MarkCodeStatusEnum
+    {
+        UpdCheckSuccess = 21,
+    }
+
+    /// <summary>
+    /// Типы документов (см. Document.DocumentTypeName).
+    /// </summary>
+    public enum DocumentTypeEnum
+    {
+        UPD = 5,
     }
 }

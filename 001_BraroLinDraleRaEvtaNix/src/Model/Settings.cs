@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using log4net;
-using BraroLin.DraleRa.EvtaNix.CommonModel;
+using static BraroLin.DraleRa.EvtaNix.Model.CommonModel;
 using BraroLin.DraleRa.EvtaNix.Util;
 
 namespace BraroLin.DraleRa.EvtaNix.Model

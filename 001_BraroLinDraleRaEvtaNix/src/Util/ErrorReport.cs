@@ -5,7 +5,7 @@ using System.Windows;
 using Ionic.Zip;
 using log4net;
 using Microsoft.Win32;
-using BraroLin.DraleRa.EvtaNix.Model.CommonModel;
+using static BraroLin.DraleRa.EvtaNix.Model.CommonModel;
 
 namespace BraroLin.DraleRa.EvtaNix.Util
 {

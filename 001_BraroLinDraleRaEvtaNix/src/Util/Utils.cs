@@ -253,7 +253,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
         /// </summary>
         /// <param name="ssccCode">Полный код SSCC без контрольной суммы.</param>
         /// <returns>Контрольная сумма в строковом формате.</returns>
-        public static string SignModulo(string ssccCode)
+        public static string SignModulo(this string ssccCode)
         {
             var index = true;
             var sum = 0;

@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using BraroLin.DraleRa.EvtaNix.Model;
 
 namespace BraroLin.DraleRa.EvtaNix.View
 {
@@ -10,9 +11,16 @@ namespace BraroLin.DraleRa.EvtaNix.View
     /// </summary>
     public partial class DemoMilkWindow : Window
     {
+        private readonly CommonModel _model;
+
         public DemoMilkWindow()
         {
             InitializeComponent();
+        }
+
+        public DemoMilkWindow(CommonModel model) : this()
+        {
+            _model = model;
         }
         /// <summary>
         /// Rejects any typed text holding a non-digit, so only digits reach the box; pasted text

@@ -18,6 +18,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
+using ShiftNumberWrapper = BraroLin.DraleRa.EvtaNix.Model.Documents.ShiftNumberWrapper;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {
@@ -66,13 +67,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         /// <summary>
         /// Expects a Collection&lt;object&gt; whose items are Code, such as a multi-select list's
-        /// selected items. A new RelayCommand is created on every read.
+        /// selected items. A new DelegateCommand<object> is created on every read.
         /// </summary>
         public ICommand AddCodesCommand
         {
             get
             {
-                return new RelayCommand(o =>
+                return new DelegateCommand<object>(o =>
                 {
                     AddCodes((Collection<object>)o);
                 });
@@ -83,7 +84,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             get
             {
-                return new RelayCommand(o =>
+                return new DelegateCommand<object>(o =>
                 {
                     RemoveCodes((Collection<object>)o);
                 });

@@ -21,6 +21,7 @@ using CommonModel = BraroLin.DraleRa.CrptConnector.CommonModel;
 using MessageBox = System.Windows.MessageBox;
 using static BraroLin.DraleRa.EvtaNix.DataBase.Services.OrdersService;
 using static BraroLin.DraleRa.EvtaNix.Model.Settings;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

@@ -1,13 +1,7 @@
-using DevExpress.Xpf.Printing;
 using Microsoft.Win32;
-using BraroLin.DraleRa.EvtaNix.HttpService;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.Model.Print;
-using BraroLin.DraleRa.EvtaNix.Model.Print.Content;
-using BraroLin.DraleRa.EvtaNix.Model.Quee;
-using BraroLin.DraleRa.EvtaNix.Repository;
-using BraroLin.DraleRa.EvtaNix.View.Windows.CrptCode;
 using BraroLin.DraleRa.CrptConnector;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using System;

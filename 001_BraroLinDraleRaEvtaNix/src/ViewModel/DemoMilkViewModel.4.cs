@@ -8,23 +8,8 @@ using log4net;
 using Newtonsoft.Json;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.Model.Entities;
-using BraroLin.DraleRa.EvtaNix.Model.LLTypes;
 using BraroLin.DraleRa.EvtaNix.Model.Print;
-using BraroLin.DraleRa.EvtaNix.Model.References;
-using BraroLin.DraleRa.EvtaNix.Model.Scanners;
-using BraroLin.DraleRa.EvtaNix.Model.Settings;
-using BraroLin.DraleRa.EvtaNix.Model.Statistics.Intermediate;
-using BraroLin.DraleRa.EvtaNix.Model.ThreadHelpers;
-using BraroLin.DraleRa.EvtaNix.ModelHelpers;
-using BraroLin.DraleRa.EvtaNix.Services;
-using BraroLin.DraleRa.EvtaNix.UI.Controls;
-using BraroLin.DraleRa.EvtaNix.UI.View;
-using BraroLin.DraleRa.EvtaNix.ViewModel.Commands;
-using BraroLin.DraleRa.EvtaNix.ViewModel.Wrapper;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
-using BraroLin.DraleRa.CrptConnector.Ismp.ResultResponses;
-using BraroLin.DraleRa.CrptConnector.Models;
-using CrptAuthResult = BraroLin.DraleRa.CrptConnector.Models.CrptAuthResult;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

@@ -1,29 +1,17 @@
 using CsvHelper.Configuration;
-using DevExpress.Printing.Native.LayoutControlPrinting;
-using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
-using ExcelMapper;
 using log4net;
 using Newtonsoft.Json;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
-using BraroLin.DraleRa.EvtaNix.DataBase.Model.ExportModels;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.Model.Print;
-using BraroLin.DraleRa.EvtaNix.Model.Print.Printers;
-using BraroLin.DraleRa.EvtaNix.Model.Print.Reports;
 using BraroLin.DraleRa.EvtaNix.Util;
-using BraroLin.DraleRa.EvtaNix.Util.Ini;
-using BraroLin.DraleRa.EvtaNix.Util.Notification;
-using BraroLin.DraleRa.EvtaNix.Util.Print;
 using BraroLin.DraleRa.EvtaNix.View;
-using BraroLin.DraleRa.CrptConnector.Ismp.ExcelMaps;
-using BraroLin.DraleRa.CrptConnector.Ismp.Http;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
-using BraroLin.DraleRa.CrptConnector.Json.Ismp.Models.Commands.Reports.Output;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -40,8 +28,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using System.Windows.Interactivity;
 using System.Windows.Threading;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
+using TemplateInfo = BraroLin.DraleRa.EvtaNix.Model.Settings.MarkingTemplate;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

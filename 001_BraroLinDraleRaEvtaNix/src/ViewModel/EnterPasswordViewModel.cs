@@ -3,7 +3,6 @@ using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.EvtaNix.View;
-using SuzViewModel;
 using System;
 using System.Windows;
 

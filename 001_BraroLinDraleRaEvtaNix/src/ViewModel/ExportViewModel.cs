@@ -11,6 +11,7 @@ using BraroLin.DraleRa.EvtaNix.DataBase.Model.Filters;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Util;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

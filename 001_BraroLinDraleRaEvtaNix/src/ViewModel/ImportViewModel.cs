@@ -14,6 +14,7 @@ using log4net;
 using Microsoft.Win32;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using CsvHelper;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

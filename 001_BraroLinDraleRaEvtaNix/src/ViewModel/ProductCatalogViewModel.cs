@@ -14,6 +14,7 @@ using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.CrptConnector.CommonModel;
 using BraroLin.DraleRa.CrptConnector.Ismp.ApiObjects;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
 {

@@ -17,11 +17,10 @@ using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using Newtonsoft.Json.Serialization;
 using BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Documents;
 using System.Windows;
-using BraroLin.DraleRa.CrptConnector.Models;
 using System.Threading;
 using System.Windows.Input;
 using BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Documents.Utilisation;
-using DevExpress.Xpf.Printing;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 
 namespace BraroLin.DraleRa.EvtaNix.ViewModel
@@ -1448,7 +1447,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
 
         /// <summary>
-        /// A new RelayCommand is built on every read. The parameter must be a
+        /// A new DelegateCommand<object> is built on every read. The parameter must be a
         /// Collection&lt;object&gt; holding Code items, for example a grid's selected items.
         /// Anything else throws inside the handler's try and is ignored without a message.
         /// </summary>
@@ -1456,7 +1455,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             get
             {
-                return new RelayCommand(o => AddCodes((System.Collections.ObjectModel.Collection<object>)o));
+                return new DelegateCommand<object>(o => AddCodes((System.Collections.ObjectModel.Collection<object>)o));
             }
         }
 
@@ -1464,14 +1463,14 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             get
             {
-                return new RelayCommand(o => RemoveCodes((System.Collections.ObjectModel.Collection<object>)o));
+                return new DelegateCommand<object>(o => RemoveCodes((System.Collections.ObjectModel.Collection<object>)o));
             }
         }
         public ICommand AddPackCodesCommand
         {
             get
             {
-                return new RelayCommand(o => AddPackCodes((System.Collections.ObjectModel.Collection<object>)o));
+                return new DelegateCommand<object>(o => AddPackCodes((System.Collections.ObjectModel.Collection<object>)o));
             }
         }
 
@@ -1479,7 +1478,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             get
             {
-                return new RelayCommand(o => RemovePackCodes((System.Collections.ObjectModel.Collection<object>)o));
+                return new DelegateCommand<object>(o => RemovePackCodes((System.Collections.ObjectModel.Collection<object>)o));
             }
         }
 

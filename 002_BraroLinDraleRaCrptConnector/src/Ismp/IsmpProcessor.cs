@@ -133,7 +133,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
             // Получение ключа аутентификации (строки, что необходимо закриптировать для доступа к API)
             string dataString;
-            string uuid;
+            Guid uuid;
 
             var responseKey = Networking.SendGetRequest(Networking.GetApiUrl(_authServer, authKey));
             var responseKeyResponse = JsonConvert.DeserializeObject<AuthRequestResponse>(responseKey.Body);

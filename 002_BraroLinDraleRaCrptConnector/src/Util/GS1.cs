@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using BraroLin.DraleRa.EvtaNix.Util;
 
 namespace BraroLin.DraleRa.CrptConnector.Util
 {

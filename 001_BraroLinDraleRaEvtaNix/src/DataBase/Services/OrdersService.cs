@@ -11,6 +11,7 @@ using BraroLin.DraleRa.CrptConnector.Suz.ApiObjects;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Filters;
+using ProductCategory = BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities.ProductCategory;
 
 namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 {

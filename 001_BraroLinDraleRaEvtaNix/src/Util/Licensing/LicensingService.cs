@@ -5,7 +5,7 @@ using System.Linq;
 using System.Management;
 using log4net;
 using BraroLin.DraleRa.EvtaNix.Model;
-using BraroLin.DraleRa.EvtaNix.Model.CommonModel;
+using static BraroLin.DraleRa.EvtaNix.Model.CommonModel;
 using BraroLin.DraleRa.EvtaNix.Util.Tsc;
 using BraroLin.Licensing;
 

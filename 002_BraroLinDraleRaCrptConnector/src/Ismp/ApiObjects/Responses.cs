@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using BraroLin.DraleRa.CrptConnector.Suz.ApiObjects;
 using BraroLin.DraleRa.CrptConnector.Util;
+using BraroLin.DraleRa.EvtaNix.Util;
 
 #endregion
 

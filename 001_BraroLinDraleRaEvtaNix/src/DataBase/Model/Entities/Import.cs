@@ -1,5 +1,4 @@
 using BraroLin.DraleRa.EvtaNix.Model;
-using SQLite.CodeFirst;
 using System.ComponentModel.DataAnnotations;
 using System.Data.Entity;
 using System.Windows;

@@ -10,6 +10,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
     /// </summary>
     public class OrderDtoMilk
     {
+        [JsonProperty("productionOrderId")]
+        public string productionOrderId;
+
         [JsonProperty("serviceProviderId")]
         public string serviceProviderId;
 

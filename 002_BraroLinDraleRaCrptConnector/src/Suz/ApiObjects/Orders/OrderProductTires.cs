@@ -1,11 +1,9 @@
 using Newtonsoft.Json;
-using BraroLin.DraleRa.CrptConnector.Suz.Enums;
 
 namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
 {
     /// <summary>
-    /// One line of a tyre order. It differs from the milk line by template 7 and by having no
-    /// cisType field.
+    /// One line of a tyre order. It differs from the milk line by template 7.
     /// </summary>
     public class OrderProductTires
     {
@@ -30,5 +28,8 @@ namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
 
         [JsonProperty("templateId")]
         private int templateId = 7;
+
+        [JsonProperty("cisType")]
+        public string cisType = "UNIT";
     }
 }

@@ -34,31 +34,4 @@ namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Orders
 
   }
 
-  /// <summary>
-  /// Tires product line; template 11, which is fixed and private.
-  /// </summary>
-  public class OrderProductTires
-  {
-    [JsonProperty("quantity")]
-    public int quantity;
-
-    [JsonProperty("gtin")]
-    public string gtin;
-
-    [JsonProperty("exporterTaxpayerId")]
-    public string exporterTaxpayerId;
-
-    [JsonProperty("serialNumbers")]
-    public string[] serialNumbers;
-
-    [JsonProperty("serialNumberType")]
-    private string serialNumberType = "OPERATOR";
-
-    [JsonProperty("templateId")]
-    private int templateId = 11;
-
-    [JsonProperty("cisType")]
-    public string cisType = "UNIT";
-  }
-
 }

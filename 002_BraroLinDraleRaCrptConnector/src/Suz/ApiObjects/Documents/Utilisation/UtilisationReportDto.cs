@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using BraroLin.DraleRa.CrptConnector.Competition;
-using BraroLin.DraleRa.CrptConnector.Suz.Enums;
 
 namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects.Documents.Utilisation
 {
