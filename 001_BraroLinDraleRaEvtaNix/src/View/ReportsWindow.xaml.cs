@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using BraroLin.DraleRa.EvtaNix.ViewModel;
 
 namespace BraroLin.DraleRa.EvtaNix.View
 {
@@ -11,6 +13,20 @@ namespace BraroLin.DraleRa.EvtaNix.View
         public ReportsWindow()
         {
             InitializeComponent();
+            Closing += (s, e) => (DataContext as ReportsViewModel)?.WindowClosingCommand?.Execute(null);
+        }
+
+        /// <summary>
+        /// Runs the command held in the sender's Tag when its selection changes. Changes made before
+        /// the window has loaded (the first binding of the view model) are skipped, because the
+        /// view model's constructor has already loaded its lists.
+        /// </summary>
+        private void Selector_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (IsLoaded && e.OriginalSource == sender)
+            {
+                (((FrameworkElement)sender).Tag as ICommand)?.Execute(null);
+            }
         }
 
         /// <summary>

@@ -44,11 +44,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
 
         public static readonly DependencyProperty IsGroupPackTypeProperty =
-            DependencyProperty.Register("IsGroupPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(null));
+            DependencyProperty.Register("IsGroupPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         // true - отображать поля для  транспортных отчетов
         public static readonly DependencyProperty IsIsTransportPackTypeProperty =
-            DependencyProperty.Register("IsTransportPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(null));
+            DependencyProperty.Register("IsTransportPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ProductionDateProperty =
             DependencyProperty.Register("ProductionDate", typeof(DateTime?), typeof(ReportsViewModel), new PropertyMetadata(null));
@@ -191,10 +191,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
            DependencyProperty.Register("DocumentNumber", typeof(string), typeof(ReportsViewModel), new PropertyMetadata(null));
 
         public static readonly DependencyProperty GtinQuantityProperty =
-          DependencyProperty.Register("GtinQuantity", typeof(int), typeof(ReportsViewModel), new PropertyMetadata(null));
+          DependencyProperty.Register("GtinQuantity", typeof(int), typeof(ReportsViewModel), new PropertyMetadata(0));
 
         public static readonly DependencyProperty ProductCostProperty =
-         DependencyProperty.Register("ProductCost", typeof(float), typeof(ReportsViewModel), new PropertyMetadata(null));
+         DependencyProperty.Register("ProductCost", typeof(float), typeof(ReportsViewModel), new PropertyMetadata(0f));
 
         public static readonly DependencyProperty DocumentNameProperty =
         DependencyProperty.Register("DocumentName", typeof(string), typeof(ReportsViewModel), new PropertyMetadata(null));
