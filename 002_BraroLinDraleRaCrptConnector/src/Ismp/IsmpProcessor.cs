@@ -67,7 +67,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
         /// </summary>
         private const string authKey = "/api/v3/true-api/auth/key";
         private const string auth = "/api/v3/true-api/auth/simpleSignIn";
-        private const string search = @" / api/v3/product/search";
+        private const string search = "/api/v3/product/search";
         private const string createDocument = "/api/v3/true-api/lk/documents/create";
         private const string getDocument = "/api/v4/true-api/doc/list";
 

@@ -314,12 +314,12 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 var signedJson = Cryptography.Cryptography.SignString(_cryptoProvider, _certificate, _certificatePin,
                     JsonConvert.SerializeObject(postOrderRequestData, _serializerSettings), true);
 
-                // The header dictionary is built once, before the delegate, and the same
-                // dictionary is used for every send the delegate makes.
+                // Each send puts the current token into the header dictionary, so a retry after
+                // renewal carries the new token.
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(postOrderRequestData, _serializerSettings), headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(postOrderRequestData, _serializerSettings), headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 // On success this carries the server's empty or absent error text. The result is
                 // parsed even when an error is set.
@@ -442,17 +442,17 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
-                // A failed call whose body has no omsId leaves result or its omsId null, and the
-                // Equals call then throws into the catch below.
+                // A failed call whose body has no omsId gives false, with the server error in
+                // errorMessage.
                 OMSIdentifier result = JsonConvert.DeserializeObject<OMSIdentifier>(response.Body);
 
                 _log.Debug(">>>Заказ закрыт");
 
                 // The close counts as confirmed only when the server echoes this instance's omsId.
-                if (result.omsId.Equals(_omsId))
+                if (result?.omsId != null && result.omsId.Equals(_omsId))
                 {
                     return true;
                 }
@@ -494,7 +494,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
                 OMSIdentifier result = JsonConvert.DeserializeObject<OMSIdentifier>(response.Body);
@@ -502,7 +502,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 _log.Debug(">>>Заказ закрыт");
 
                 // Returns true only when the echoed omsId equals this instance's omsId.
-                if (result.omsId.Equals(_omsId))
+                if (result?.omsId != null && result.omsId.Equals(_omsId))
                 {
                     return true;
                 }
@@ -544,7 +544,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(utilisationRequest, jsonRequest, headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(utilisationRequest, jsonRequest, headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
 
 
@@ -621,7 +621,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(aggregationRequest, jsonRequest, headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(aggregationRequest, jsonRequest, headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
                 SuzReportResponse result = JsonConvert.DeserializeObject<SuzReportResponse>(response.Body);
@@ -671,7 +671,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => Networking.SendPostRequest(dropoutRequest, jsonRequest, headers);
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(dropoutRequest, jsonRequest, headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
                 SuzReportResponse result = JsonConvert.DeserializeObject<SuzReportResponse>(response.Body);
