@@ -1948,10 +1948,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     PrintKmDocument.Sntins[markingCodesCounter % 1000] = code.MarkingCode;
                     ids[markingCodesCounter % 1000] = code.MarkingCodeId;
                     // A chunk is posted after every 1000th code, at counter 999, 1999 and so on.
-                    // For 2500 codes the posts happen at 999 and 1999. Then 2500 - 1999 = 501 is
-                    // below 1000, so the last array is 2500 % 1000 = 500 long and is posted after
-                    // the loop. For 2000 codes the refill after 1999 gives 2000 % 1000 = 0, an
-                    // empty array.
+                    // For 2500 codes the posts happen at 999 and 1999. Then 2500 - 1999 - 1 = 500
+                    // codes remain, below 1000, so the last array is 2500 % 1000 = 500 long and is
+                    // posted after the loop. For 2000 codes the refill after 1999 gives 2000 % 1000
+                    // = 0, an empty array.
                     if ((markingCodesCounter + 1) % 1000 == 0 & markingCodesCounter > 0)
                     {
                         string error;
@@ -1966,7 +1966,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                             OrdersService.SetMarkingCodeListStatusAndReportIdNew(ids, 3, documentId, 1, out error1);
                             string error2;
                             DocumentsService.CreateDocument(new DocumentDto { DocumentId = documentId, DocumentStatus = 1, CreatedTimestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm "), DocumentTypeId = 1, CategoryId = SelectedReportCategory.Id }, out error2);
-                            if ((SelectedReportMarkingCodes.Count - markingCodesCounter) >= 1000)
+                            if ((SelectedReportMarkingCodes.Count - markingCodesCounter - 1) >= 1000)
                             {
                                 PrintKmDocument.Sntins = new string[1000];
                                 ids = new string[1000];
