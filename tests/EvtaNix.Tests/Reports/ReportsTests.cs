@@ -133,10 +133,13 @@ namespace EvtaNix.Tests
 
             // OnPutToRecilculation: the document of the release method's type, codes without tails
             var cert = new[] { new CertificateInfo { CertificateDate = "2024-01-10", CertificateType = "CONFORMITY_CERTIFICATE", CertificateNumber = "РОСС RU.0001" } };
-            var items = codes.Select(c => new PutToRecilculationProductItem { ProductionDate = "2024-03-15", TnvedCode = "0401209900", Certificates = cert }).ToArray();
+            var items = codes.Select(c => new PutToRecilculationProductItem { VsdNumber = "", ProductionDate = "2024-03-15", TnvedCode = "0401209900", Certificates = cert }).ToArray();
             object document;
             if (docType == "LP_INTRODUCE_OST")
-                document = new PutToRecilculationStockDocument { TradeParticipantInn = Inn, ProductList = codes.Select(c => new PutToRecilculationStockProductItem { Ki = GS1.Parse2String(c.MarkingCode) }).ToArray() };
+                document = new PutToRecilculationStockDocument { TradeParticipantInn = Inn, ProductList = codes.Select(c => new PutToRecilculationStockProductItem
+                {
+                    CertificateType = cert[0].CertificateType, CertificateNumber = cert[0].CertificateNumber, CertificateDate = cert[0].CertificateDate, Ki = GS1.Parse2String(c.MarkingCode),
+                }).ToArray() };
             else if (docType == "LK_CONTRACT_COMMISSIONING")
             {
                 for (int i = 0; i < codes.Count; i++) items[i].Uit = GS1.Parse2String(codes[i].MarkingCode);
@@ -165,7 +168,7 @@ namespace EvtaNix.Tests
             var document = new RemoveDocument
             {
                 Inn = Inn, BuyerInn = "", DocumentDate = "2024-03-15", RemoveDate = "2024-03-15", RemoveReason = "DESTRUCTION",
-                DocumentName = "", DocumentNumber = "", WithdrawalTypeOther = "", DocumentType = "OTHER",
+                DocumentName = "", DocumentNumber = "", WithdrawalTypeOther = "", DocumentType = "DESTRUCTION_ACT",
                 Products = new[] { new RemoveFromRecilculationProductItem { Gtin = MilkGtin, GtinQuantity = 2, ProductCost = 150 } },
             };
             var number = _ismp.PutDocument(JsonConvert.SerializeObject(document, AppJson), Milk, "LK_GTIN_RECEIPT").Body;
