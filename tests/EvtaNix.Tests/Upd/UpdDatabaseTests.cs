@@ -33,7 +33,7 @@ namespace EvtaNix.Tests
         {
             string inn = DateTime.Now.Ticks.ToString().Substring(8);
             Region region = PartnersService.GetRegions().First(r => r.Id == 50);
-            // Адрес записывает экран контрагентов: SavePartner, затем UpdatePartner (JSON в FullAddress)
+            // Адрес контрагента хранится JSON-ом в FullAddress, его пишет UpdatePartner
             string id = Guid.NewGuid().ToString();
             Assert.True(PartnersService.SavePartner(new Partner { PartnerId = id, Inn = inn + "1", TypeId = 0 }, out string error), error);
             var dto = new PartnerDto { PartnerId = id, Inn = inn + "1", Kpp = "500101001", Name = "ООО Покупатель", EdoId = "2LT-1",
