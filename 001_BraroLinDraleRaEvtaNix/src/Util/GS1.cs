@@ -70,8 +70,8 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 // FNC1 separator; a literal '#' goes before AI 21. The batch and serial are
                 // left-padded to at least six characters. Example: batch "42", serial 7 gives
                 // "10000042#21000007". Longer values are not truncated.
-                return string.Format("01{0}11{1}17{2}10{3}#21{4}", tco.Gtin, tco.ProductionDate.ToString("ddMMyy"),
-                    tco.ExpireDate.ToString("ddMMyy"), tco.BatchNumber.PadLeft(6, '0'), serial.ToString().PadLeft(6, '0'));
+                return string.Format("01{0}11{1}17{2}10{3}#21{4}", tco.Gtin, tco.ProductionDate.ToString("yyMMdd"),
+                    tco.ExpireDate.ToString("yyMMdd"), tco.BatchNumber.PadLeft(6, '0'), serial.ToString().PadLeft(6, '0'));
             }
             catch (Exception)
             {

@@ -885,14 +885,14 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					});
 				}
 				csmDatabaseContext.SaveChanges();
-				// Imported codes with status below 3 replace their existing rows. Rows in the
-				// import whose local code already has status above 2 are dropped. As a result,
+				// Existing rows with status below 3 are replaced by their imported rows. Rows in
+				// the import whose local code already has status above 2 are dropped. As a result,
 				// codes that have moved past status 2 locally are never overwritten by the import.
-				csmDatabaseContext.Database.ExecuteSqlCommand(" delete from codes where codes.markingcodeid in (select MarkingCodeId from codestmp where  statusId<3)");
+				csmDatabaseContext.Database.ExecuteSqlCommand(" delete from codes where codes.markingcodeid in (select MarkingCodeId from codestmp) and codes.statusId<3");
 				csmDatabaseContext.Database.ExecuteSqlCommand(" delete from codestmp where codestmp.markingcodeid in (select MarkingCodeId from codes where statusId > 2 ) ");
 				// Only imported codes whose GTIN is in the products table get inserted. Codes for
 				// unknown products are silently left in codestmp.
-				csmDatabaseContext.Database.ExecuteSqlCommand("insert into codes ( MarkingCodeId , MarkingCode , OrderId , Gtin , PrintReportId , DropoutReportId , AggregationReportId , PutReportId , ParentMarkingCodeId , ShiftNumber , CodeNumberInShift , StatusId , TypeId , PrintedTimestamp)  select MarkingCodeId , MarkingCode , OrderId , Gtin , PrintReportId , DropoutReportId , AggregationReportId , PutReportId , ParentMarkingCodeId , ShiftNumber , CodeNumberInShift , StatusId , TypeId ,PrintedTimestamp from codestmp where gtin in (select gtin from products)");
+				csmDatabaseContext.Database.ExecuteSqlCommand("insert into codes ( MarkingCodeId , MarkingCode , OrderId , Gtin , PrintReportId , DropoutReportId , AggregationReportId , PutReportId , ParentMarkingCodeId , ShiftNumber , CodeNumberInShift , StatusId , TypeId , PrintedTimestamp , UpdId)  select MarkingCodeId , MarkingCode , OrderId , Gtin , PrintReportId , DropoutReportId , AggregationReportId , PutReportId , ParentMarkingCodeId , ShiftNumber , CodeNumberInShift , StatusId , TypeId ,PrintedTimestamp , UpdId from codestmp where gtin in (select gtin from products)");
 				errorMessage = "Импортируемые коды марикровки успешно загружены во временную таблицу , статусы обновлены";
 				return true;
 			}

@@ -885,7 +885,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
         }
 
         /// <summary>
-        /// Generic form: T must match the JSON stored for the category. Only ids 1 to 7 are read;
+        /// Generic form: T must match the JSON stored for the category. Ids 1 to 10 are read;
         /// any other id returns an empty list.
         /// </summary>
         public static IEnumerable<T> GetProductsByCategory<T>(int productCategoryId)
@@ -929,6 +929,21 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
                     case 7:
                         foreach (var productInfo in db.Products.Where(pp => pp.ProductCategoryId == 7).ToList())
+                            products.Add(JsonConvert.DeserializeObject<T>(productInfo.ProductInfo));
+                        break;
+
+                    case 8:
+                        foreach (var productInfo in db.Products.Where(pp => pp.ProductCategoryId == 8).ToList())
+                            products.Add(JsonConvert.DeserializeObject<T>(productInfo.ProductInfo));
+                        break;
+
+                    case 9:
+                        foreach (var productInfo in db.Products.Where(pp => pp.ProductCategoryId == 9).ToList())
+                            products.Add(JsonConvert.DeserializeObject<T>(productInfo.ProductInfo));
+                        break;
+
+                    case 10:
+                        foreach (var productInfo in db.Products.Where(pp => pp.ProductCategoryId == 10).ToList())
                             products.Add(JsonConvert.DeserializeObject<T>(productInfo.ProductInfo));
                         break;
 

@@ -55,6 +55,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
                     OrderId = code.OrderId,
                     PrintedTimestamp = code.PrintedTimestamp,
                     Weight = code.Weight,
+                    CodeNumberInShift = code.CodeNumberInShift,
                     ShiftNumber = !string.IsNullOrEmpty(code.ShiftNumber) ? code.ShiftNumber : ""
                 };
             }
