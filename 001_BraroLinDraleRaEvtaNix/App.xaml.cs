@@ -7,6 +7,7 @@ using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.EvtaNix.View;
+using BraroLin.DraleRa.EvtaNix.ViewModel;
 
 namespace BraroLin.DraleRa.EvtaNix
 {
@@ -46,7 +47,7 @@ namespace BraroLin.DraleRa.EvtaNix
 
             // Номер категории в базе на единицу больше номера категории в настройках
             var window = new DemoMilkWindow(model);
-            // DemoMilkViewModel(model, (int)settings.SelectedProductCategory + 1, 0) — входит в сборку с экраном маркировки
+            window.DataContext = new DemoMilkViewModel(model, (int)settings.SelectedProductCategory + 1, 0);
             MainWindow = window;
             window.Show();
         }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BraroLin.DraleRa.EvtaNix.Model;
+using BraroLin.DraleRa.EvtaNix.ViewModel;
 
 namespace BraroLin.DraleRa.EvtaNix.View
 {
@@ -16,12 +17,28 @@ namespace BraroLin.DraleRa.EvtaNix.View
         public DemoMilkWindow()
         {
             InitializeComponent();
+            Closing += (s, e) => ((DemoMilkViewModel)DataContext).WindowClosingCommand.Execute(null);
         }
 
         public DemoMilkWindow(CommonModel model) : this()
         {
             _model = model;
         }
+        private void Categories_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((DemoMilkViewModel)DataContext).ChangeCategoryCommand.Execute(null);
+        }
+
+        private void PackTypes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((DemoMilkViewModel)DataContext).ChangePackTypeCommand.Execute(null);
+        }
+
+        private void Products_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((DemoMilkViewModel)DataContext).ChangeProductCommand.Execute(null);
+        }
+
         /// <summary>
         /// Rejects any typed text holding a non-digit, so only digits reach the box; pasted text
         /// does not raise this event.

@@ -23,7 +23,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             IEnumerable<MarkingStickerBase> ssccStickers = null;
             // Each scanned code is wrapped in MarkingCode so the join below can match on its Gtin
-            // and the stickers can take code, GTIN and serial from MarkingCodeItem.
+            // and the stickers can take code, GTIN and serial from it.
             var markingCodeList = new List<MarkingCode>();
             foreach (var code in codeList)
             {
@@ -55,10 +55,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerShoes
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
-                        Gtin = mk.MarkingCodeItem.Gtin,
-                        SerialNumber = mk.MarkingCodeItem.SerialNumber,
-                        Barcode = mk.MarkingCodeItem.Barcode,
+                        MarkingCode = mk.Code,
+                        Gtin = mk.Gtin,
+                        SerialNumber = mk.SerialNumber,
+                        Barcode = mk.Barcode,
                         Header = n?.Name,
                         Color = n?.Color,
                         ManufacturerCountry = n?.Country,
@@ -87,9 +87,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerClothes()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
-                        Gtin = mk.MarkingCodeItem.Gtin,
-                        SerialNumber = mk.MarkingCodeItem.SerialNumber,
+                        MarkingCode = mk.Code,
+                        Gtin = mk.Gtin,
+                        SerialNumber = mk.SerialNumber,
                         ProductName = n?.Name,
                         Header = n?.Name,
                         Size = n?.Size,
@@ -118,9 +118,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerTires()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
-                        Gtin = mk.MarkingCodeItem.Gtin,
-                        SerialNumber = mk.MarkingCodeItem.SerialNumber,
+                        MarkingCode = mk.Code,
+                        Gtin = mk.Gtin,
+                        SerialNumber = mk.SerialNumber,
                         ProductName = n?.Name,
                         Header = n?.FullName,
                         ManufacturerCountry = n?.Country,
@@ -156,7 +156,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerMilk()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
+                        MarkingCode = mk.Code,
                         Gtin = SelectedAviableProduct.Gtin,
                         PackageType = n?.PackageType,
                         ProductName = n?.Name,
@@ -210,7 +210,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerWater()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
+                        MarkingCode = mk.Code,
                         Gtin = SelectedAviableProduct.Gtin,
                         ProductName = SelectedAviableProduct.Name,
                         ManufacturerCountry = n?.Country,
@@ -242,7 +242,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerWater()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
+                        MarkingCode = mk.Code,
                         Gtin = SelectedAviableProduct.Gtin,
                         ProductName = n?.Name,
                         ManufacturerCountry = n?.Country,
@@ -268,9 +268,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerPerfum()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
-                        Gtin = mk.MarkingCodeItem.Gtin,
-                        SerialNumber = mk.MarkingCodeItem.SerialNumber,
+                        MarkingCode = mk.Code,
+                        Gtin = mk.Gtin,
+                        SerialNumber = mk.SerialNumber,
                         ProductName = n?.Name,
                         Header = n?.FullName,
                         ManufacturerCountry = n?.Country,
@@ -288,7 +288,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerBio()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
+                        MarkingCode = mk.Code,
                         Gtin = SelectedAviableProduct.Gtin,
                         ProductName = SelectedAviableProduct.Name,
                         ManufacturerCountry = n?.Country,
@@ -318,7 +318,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerAntiseptic()
                     {
-                        MarkingCode = mk.MarkingCodeItem.Code,
+                        MarkingCode = mk.Code,
                         Gtin = SelectedAviableProduct.Gtin,
                         ProductName = SelectedAviableProduct.Name,
                         ManufacturerCountry = n?.Country,

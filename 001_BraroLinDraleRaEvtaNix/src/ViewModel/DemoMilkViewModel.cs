@@ -18,6 +18,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -61,9 +62,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         private Task _streamScanerTask;
         private Task _tcpTask;
         private volatile bool _isAutoMarking;
-        private volatile bool _isTransportMarking;
         private volatile bool _isMultiprint;
-        private volatile bool _isVarQuantity;
         private volatile bool _isAutoMarkingMode;
         private volatile bool _isWeightProduct;
         private Util.Scale.CasScale _casScale;
@@ -211,8 +210,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
 
         /// <summary>
-        /// Derived only from MarkingMode, where 3 means transport marking. The setter stores and
-        /// notifies, but the getter never reads the stored value.
+        /// Derived only from MarkingMode, where 3 means transport marking. The setter only
+        /// notifies.
         /// </summary>
         public bool IsTransportMarking
         {
@@ -226,7 +225,6 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             set
             {
-                _isTransportMarking = value;
                 OnPropertyChanged("IsTransportMarking");
             }
         }
@@ -261,7 +259,6 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             set
             {
-                _isVarQuantity = value;
                 OnPropertyChanged("IsVarQuantity");
             }
         }
@@ -481,6 +478,49 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
         }
 
+        public static readonly DependencyProperty CloseProperty =
+            DependencyProperty.Register("Close", typeof(Action<bool>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty GroupParametersProperty =
+            DependencyProperty.Register("GroupParameters", typeof(GroupMarkingParameters), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty SSCCParametersProperty =
+            DependencyProperty.Register("SSCCParameters", typeof(SSCCMarkingParameters), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty MKParametersProperty =
+            DependencyProperty.Register("MKParameters", typeof(MKMarkingParameters), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsSSCCMarkingProperty =
+            DependencyProperty.Register("IsSSCCMarking", typeof(bool), typeof(DemoMilkViewModel), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsAviableAutoMarkingProperty =
+            DependencyProperty.Register("IsAviableAutoMarking", typeof(bool), typeof(DemoMilkViewModel), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsGroupMarkingProperty =
+            DependencyProperty.Register("IsGroupMarking", typeof(bool), typeof(DemoMilkViewModel), new PropertyMetadata(false));
+        public static readonly DependencyProperty MarkingModeProperty =
+            DependencyProperty.Register("MarkingMode", typeof(int), typeof(DemoMilkViewModel), new PropertyMetadata(0));
+        public static readonly DependencyProperty PackTypesProperty =
+            DependencyProperty.Register("PackTypes", typeof(ObservableCollection<MarkingParameterDto>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty PackTypeProperty =
+            DependencyProperty.Register("SelectedPackType", typeof(MarkingParameterDto), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty DemoStatusBarValueProperty =
+            DependencyProperty.Register("DemoStatusBarValue", typeof(string), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty SelectedProductPropertiesProperty =
+            DependencyProperty.Register("SelectedProductProperties", typeof(ObservableCollection<ProductPropertyDto>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty AviableProductProperty =
+            DependencyProperty.Register("SelectedAviableProduct", typeof(Product), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty AviableProductsProperty =
+            DependencyProperty.Register("AviableProducts", typeof(ObservableCollection<Product>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty CategoryProperty =
+            DependencyProperty.Register("SelectedCategory", typeof(ProductCategory), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty CategoriesProperty =
+            DependencyProperty.Register("Categories", typeof(ObservableCollection<ProductCategory>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty TemplatesProperty =
+            DependencyProperty.Register("Templates", typeof(ObservableCollection<TemplateInfo>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty SelectedTemplateProperty =
+            DependencyProperty.Register("SelectedTemplate", typeof(TemplateInfo), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty CodesProperty =
+            DependencyProperty.Register("MarkingCodes", typeof(ObservableCollection<Code>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty AggregatedMarkingCodesProperty =
+            DependencyProperty.Register("AggregatedMarkingCodes", typeof(ObservableCollection<Code>), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+        public static readonly DependencyProperty DemoStickersReportProperty =
+            DependencyProperty.Register("DemoStickersReport", typeof(XtraReport), typeof(DemoMilkViewModel), new PropertyMetadata(null));
+
         public Action<bool> Close
         {
             get { return (Action<bool>)GetValue(CloseProperty); }
@@ -606,6 +646,15 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             get { return (XtraReport)GetValue(DemoStickersReportProperty); }
             set { SetValue(DemoStickersReportProperty, value); }
         }
+
+        public DelegateCommand UpdateNomenclatureCommand { get; set; }
+        public DelegateCommand WindowClosingCommand { get; set; }
+        public DelegateCommand ResetMarkingCodesCommand { get; set; }
+        public DelegateCommand ChangePackTypeCommand { get; set; }
+        public DelegateCommand ChangeCategoryCommand { get; set; }
+        public DelegateCommand ChangeProductCommand { get; set; }
+        public DelegateCommand AutoMarkingCommand { get; set; }
+        public DelegateCommand StopAutoMarkingCommand { get; set; }
 
         /// <summary>
         /// Builds the session for one product category and marking mode. Mode 0 gives single labels
@@ -818,7 +867,226 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         private ActionWithPagesViewModel ActionWithPagesVm { get; set; }
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
  
+
+        #region Private Methods
+
+        /// <summary>
+        /// Печать этикеток выбранного товара: в режиме 0 на свободные коды товара (с весом, если
+        /// товар весовой), в режимах 1 и 2 на свободные коды SSCC или групповые коды, в режиме 3 на
+        /// новые транспортные коды. Напечатанные коды получают статус 1 и номера в смене, их список
+        /// сохраняется в каталоге распечатанных КМ.
+        /// </summary>
+        private void OnPrepareToPrint()
+        {
+            try
+            {
+                string errorMessage;
+                List<Code> codesToPrint;
+                if (MarkingMode == 3)
+                {
+                    codesToPrint = OrdersService.GetCodesByTransportCodesOrder(new TransportCodesOrder
+                    {
+                        Gtin = SelectedAviableProduct.Gtin,
+                        ProductionDate = ProductCreatedOn,
+                        ExpireDate = ProductExpireDate,
+                        BatchNumber = SSCCParameters.Lot,
+                        Count = SSCCParameters.Count,
+                        StartSerial = SSCCParameters.StartSerial
+                    });
+                    OrdersService.SaveTransportMarkingCodes(codesToPrint, out errorMessage);
+                }
+                else
+                {
+                    codesToPrint = MarkingCodes.Where(mk => mk.StatusId == 0).Take(CountToPrint).ToList();
+                }
+
+                // Вес с весов (в граммах) дописывается в код маркировки под AI 3103
+                if (IsWeightProduct && MarkingMode == 0)
+                {
+                    foreach (Code code in codesToPrint)
+                    {
+                        code.MarkingCode = code.MarkingCode + "\u001d3103" + ((int)ScaleWeight).ToString().PadLeft(6, '0');
+                        code.Weight = ScaleWeight;
+                        OrdersService.UpdateMarkingCode(code, out errorMessage);
+                    }
+                }
+
+                _crptNomenclatures = ProductsService.GetProductsByCategory(SelectedCategory.Id).ToList();
+                _stickers = (MarkingMode == 0 ? CreateStickersByCrpt(codesToPrint) : CreateSSCCStickersByCrpt(codesToPrint)).ToList();
+
+                string targetFilePath = Path.Combine(Path.GetTempPath(), SelectedAviableProduct.Gtin + ".csv");
+                File.WriteAllLines(targetFilePath, codesToPrint.Select(code => code.MarkingCode));
+                _model.SaveFileTemparary(targetFilePath);
+
+                DemoStickersReport = new XtraReport();
+                DemoStickersReport.LoadLayout(Path.Combine(CommonModel.LocalPaths.Instance.DxTemplatesDirectory, SelectedTemplate.FileName));
+                DemoStickersReport.DataSource = _stickers;
+                DemoStickersReport.CreateDocument();
+                DemoStickersReport.Print(Settings.Instance.SelectedPrinterName);
+
+                if (!OrdersService.UpdatePrintedMarkingCodes(codesToPrint, ShiftNumber, out errorMessage))
+                {
+                    _log.Error("Ошибка сохранения статуса напечатанных КМ: " + errorMessage);
+                }
+                _model.SaveFilePermanently(targetFilePath);
+                DemoMarkingLog = "Напечатано этикеток: " + codesToPrint.Count;
+                LoadMarkingCodesByProduct();
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Ошибка печати этикеток", ex);
+                Utils.ShowErrorMessage(ex.Message, "Ошибка печати");
+            }
+        }
+
+        /// <summary>
+        /// Счетчики свободных (0), нанесенных (1) и проверенных (2) кодов выбранного товара.
+        /// </summary>
+        private void UpdateMcCounters()
+        {
+            try
+            {
+                string errorMessage;
+                FreeCodesCount = OrdersService.GetMarkingCodesByGtinAndStatus(SelectedAviableProduct.Gtin, 0, out errorMessage).Count;
+                PrintedCodesCount = OrdersService.GetMarkingCodesByGtinAndStatus(SelectedAviableProduct.Gtin, 1, out errorMessage).Count;
+                VerifiedCodesCount = OrdersService.GetMarkingCodesByGtinAndStatus(SelectedAviableProduct.Gtin, 2, out errorMessage).Count;
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Ошибка обновления счетчиков КМ", ex);
+            }
+        }
+
+        /// <summary>
+        /// Товары выбранной категории, доступные для маркировки в текущем режиме и типе упаковки.
+        /// </summary>
+        private void LoadGtins()
+        {
+            try
+            {
+                AviableProducts.Clear();
+                string errorMessage;
+                foreach (Product product in ProductsService.GetAviableProductsByCategoryAndPackType(SelectedCategory.Id, MarkingMode, SelectedPackType, out errorMessage))
+                {
+                    AviableProducts.Add(product);
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Ошибка загрузки доступных GTIN", ex);
+            }
+        }
+
+        /// <summary>
+        /// Шаблоны этикеток (*.repx) из каталога шаблонов категории, выбранной в настройках.
+        /// </summary>
+        private void GetTemplatesFiles()
+        {
+            try
+            {
+                Templates.Clear();
+                foreach (string file in Utils.ScanDirectory(CommonModel.LocalPaths.Instance.DxTemplatesDirectory, "*.repx"))
+                {
+                    Templates.Add(new TemplateInfo(Settings.Instance.SelectedProductCategory, Path.GetFileNameWithoutExtension(file)));
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Ошибка загрузки шаблонов этикеток", ex);
+            }
+        }
+
+        /// <summary>
+        /// Сброс всех кодов в базе в статус 0.
+        /// </summary>
+        private void OnResetMarkingCodes()
+        {
+            string errorMessage;
+            if (!OrdersService.ClearKM(out errorMessage))
+            {
+                _log.Error("Ошибка сброса КМ: " + errorMessage);
+                Utils.ShowErrorMessage(errorMessage, "Ошибка сброса КМ");
+            }
+            LoadMarkingCodesByProduct();
+        }
+
+        /// <summary>
+        /// Смена категории или типа упаковки: список товаров загружается заново, выбирается первый.
+        /// </summary>
+        private void OnChangeCategory()
+        {
+            LoadGtins();
+            SelectedAviableProduct = AviableProducts.ElementAtOrDefault(0);
+            OnChangeProduct();
+        }
+
+        /// <summary>
+        /// Смена товара: множитель, свойства для этикетки и коды товара.
+        /// </summary>
+        private void OnChangeProduct()
+        {
+            SelectedProductProperties.Clear();
+            if (SelectedAviableProduct != null)
+            {
+                Multiplier = SelectedAviableProduct.Multiplier;
+                var properties = ProductPropertyDto.GetPropertyDtoListByProduct(SelectedAviableProduct);
+                if (properties != null)
+                {
+                    foreach (var property in properties)
+                    {
+                        SelectedProductProperties.Add(property);
+                    }
+                }
+            }
+            LoadMarkingCodesByProduct();
+        }
+
+        /// <summary>
+        /// Коды выбранного товара со статусом ниже 3 для текущего режима и типа упаковки.
+        /// </summary>
+        private void LoadMarkingCodesByProduct()
+        {
+            try
+            {
+                MarkingCodes.Clear();
+                if (SelectedAviableProduct == null)
+                {
+                    return;
+                }
+                string errorMessage;
+                foreach (Code code in OrdersService.GetMarkingCodesByProductAndMarkingTypeAndPackType(SelectedAviableProduct, MarkingMode, SelectedPackType, out errorMessage))
+                {
+                    MarkingCodes.Add(code);
+                }
+                UpdateMcCounters();
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Ошибка загрузки КМ товара", ex);
+            }
+        }
+
+        /// <summary>
+        /// Основной текст этикетки: отмеченные свойства товара, ГОСТ, страна, сведения о компании
+        /// и упаковщик, по одному в строке.
+        /// </summary>
+        private string GetMainStikerField()
+        {
+            var lines = SelectedProductProperties.Where(p => p.IsEnabled).Select(p => p.Value).ToList();
+            lines.Add(ProductGost);
+            lines.Add(ProductCountry);
+            lines.Add(ProductCompanyInfo);
+            lines.Add(PackerName);
+            return string.Join(Environment.NewLine, lines.Where(line => !string.IsNullOrEmpty(line)));
+        }
+
+        #endregion
 
         #region Вспомогательные функции
 
