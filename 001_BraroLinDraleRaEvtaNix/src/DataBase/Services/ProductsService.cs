@@ -1190,9 +1190,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 // culture and is not scaled. Substring throws when barcode is shorter than 13
                 // characters, which the catch turns into "".
                 var barcode13 = "2" + dept + barcode.Substring(8, 5) + weight.ToString().PadLeft(5, '0');
-                // Appends the result of SignModulo on the body as the last character, so the
-                // returned code is the body plus one more character.
-                return barcode13 + barcode13.SignModulo();
+                // Appends the EAN-13 check digit as the last character. SignModulo weighs the
+                // leftmost digit with 3, so a leading "0" gives the 12-digit body the EAN-13
+                // weights 1, 3, 1, 3...
+                return barcode13 + ("0" + barcode13).SignModulo();
             }
             catch
             {
