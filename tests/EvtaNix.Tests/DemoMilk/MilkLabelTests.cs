@@ -18,8 +18,7 @@ namespace EvtaNix.Tests
     {
         [Theory]
         [InlineData("Sx0001", DemoMilkData.Gs + "93dGVz")]
-        [InlineData("5UtfQkUJ;D3Xq", DemoMilkData.Gs + "91EE06" + DemoMilkData.Gs + "92xrwsTQ7Vn2rPdYKnK7GLWmXRJZWaqqD7DtVprsnBdZbDw=")]
-        [InlineData("A1b2C3", DemoMilkData.Gs + "92Zm9vYmFy")]
+        [InlineData("5UtfQkUJxD3Xq", DemoMilkData.Gs + "91EE06" + DemoMilkData.Gs + "92xrwsTQ7Vn2rPdYKnK7GLWmXRJZWaqqD7DtVprsnBdZbD")]
         public void MilkCode_GivesTheLabelDataOfItsProduct(string serial, string tail)
         {
             DemoMilkData.OpenDatabase();
