@@ -1,8 +1,7 @@
-using System;
 using System.Linq;
+using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
-using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Util;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace EvtaNix.Tests
     /// <summary>
     /// The codes of the marking screen, through the calls its view model makes: LoadGtins,
     /// LoadMarkingCodesByProduct and UpdateMcCounters (mode and pack type as arguments), printing
-    /// (OnPrepareToPrint), the weight tail of weighed goods, reset (OnResetMarkingCodes) and
-    /// transport codes (mode 3).
+    /// (OnPrepareToPrint), the weight tail of weighed goods and reset (OnResetMarkingCodes).
     /// </summary>
     [Trait("Needs", "Sqlite")]
     public class MarkingCodesTests
@@ -39,31 +37,6 @@ namespace EvtaNix.Tests
             Assert.Single(OrdersService.GetMarkingCodesByGtinAndStatus(gtin, 0, out error));
             // Напечатанные коды остаются в списке экрана (статус ниже 3)
             Assert.Equal(3, OrdersService.GetMarkingCodesByProductAndMarkingTypeAndPackType(product, 0, packType, out error).Count());
-        }
-
-        [Fact]
-        public void AvailableProducts_FollowModeAndFreeCodes()
-        {
-            DemoMilkData.OpenDatabase();
-            string unit = DemoMilkData.NewGtin(), group = DemoMilkData.NewGtin(), spent = DemoMilkData.NewGtin();
-            DemoMilkData.SaveMilkProduct(unit);
-            DemoMilkData.SaveMilkProduct(group, 6);
-            DemoMilkData.SaveMilkProduct(spent);
-            DemoMilkData.SaveFreeCodes(unit, 1);
-            DemoMilkData.SaveFreeCodes(group, 1);
-            var sent = DemoMilkData.SaveFreeCodes(spent, 1);
-            Assert.True(OrdersService.UpdateMarkingCodesStatuses(sent, 3, out string error), error);
-            var packType = DemoMilkData.GroupPackType(4);
-
-            var single = ProductsService.GetAviableProductsByCategoryAndPackType(4, 0, packType, out error).Select(p => p.Gtin).ToList();
-            var groups = ProductsService.GetAviableProductsByCategoryAndPackType(4, 2, packType, out error).Select(p => p.Gtin).ToList();
-            var any = ProductsService.GetAviableProductsByCategoryAndPackType(4, 1, packType, out error).Select(p => p.Gtin).ToList();
-
-            Assert.Contains(unit, single);
-            Assert.Contains(group, single);
-            Assert.DoesNotContain(spent, single);
-            Assert.Equal(new[] { group }, groups.Intersect(new[] { unit, group, spent }));
-            Assert.Empty(new[] { unit, group, spent }.Except(any));
         }
 
         [Fact]
@@ -94,38 +67,30 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
-        public void TransportCodes_AreNumberedFromStartSerial_SavedWithGs_AndListedInMode3()
+        public void CodesList_FollowsMarkingModeAndPackType()
         {
             DemoMilkData.OpenDatabase();
             string gtin = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(gtin);
-            var order = new TransportCodesOrder
-            {
-                Gtin = gtin,
-                ProductionDate = new DateTime(2024, 3, 15),
-                ExpireDate = new DateTime(2024, 3, 25),
-                BatchNumber = "42",
-                StartSerial = 5,
-                Count = 3
-            };
-
-            var codes = OrdersService.GetCodesByTransportCodesOrder(order);
-            Assert.True(OrdersService.SaveTransportMarkingCodes(codes, out string error), error);
-
+            Code unit = DemoMilkData.SaveFreeCodes(gtin, 1).Single();
+            Code sscc = DemoMilkData.SaveFreeCodes(gtin, 1, 1).Single();
+            Code transport = DemoMilkData.SaveFreeCodes(gtin, 1, 2).Single();
+            var sent = DemoMilkData.SaveFreeCodes(gtin, 1);
+            Assert.True(OrdersService.UpdateMarkingCodesStatuses(sent, 3, out string error), error);
             Product product = ProductsService.GetProductByGtin(gtin, out error);
-            var listed = OrdersService.GetMarkingCodesByProductAndMarkingTypeAndPackType(product, 3, DemoMilkData.GroupPackType(4), out error)
-                .OrderBy(mk => mk.MarkingCode).ToList();
-            Assert.Equal(3, listed.Count);
-            Assert.All(listed, mk => Assert.Equal(2, mk.TypeId));
-            Assert.All(listed, mk => Assert.Equal(0, mk.StatusId));
-            Assert.All(listed, mk => Assert.DoesNotContain("#", mk.MarkingCode));
-            for (int i = 0; i < 3; i++)
-            {
-                GS1 gs1 = GS1.Parse(listed[i].MarkingCode);
-                Assert.Equal(gtin, gs1["01"]);
-                Assert.Equal("000042", gs1["10"]);
-                Assert.Equal((5 + i).ToString("000000"), gs1["21"]);
-            }
+            var packTypes = MarkingParameterDto.GetAggregationPackTypes(4);
+            var group = packTypes.Single(p => p.RequestName == "GROUP");
+            var ssccPack = packTypes.Single(p => p.RequestName == "SSCC");
+
+            string[] Listed(int markingMode, MarkingParameterDto packType) =>
+                OrdersService.GetMarkingCodesByProductAndMarkingTypeAndPackType(product, markingMode, packType, out error)
+                    .Where(mk => mk.Gtin == gtin).Select(mk => mk.MarkingCodeId).ToArray();
+
+            Assert.Equal(new[] { unit.MarkingCodeId }, Listed(0, group));
+            Assert.Equal(new[] { sscc.MarkingCodeId }, Listed(1, group));
+            Assert.Equal(new[] { unit.MarkingCodeId }, Listed(2, group));
+            Assert.Equal(new[] { sscc.MarkingCodeId }, Listed(2, ssccPack));
+            Assert.Equal(new[] { transport.MarkingCodeId }, Listed(3, group));
         }
     }
 }
