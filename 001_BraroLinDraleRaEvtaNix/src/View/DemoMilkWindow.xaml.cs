@@ -1,8 +1,10 @@
+using System;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BraroLin.DraleRa.EvtaNix.Model;
+using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.EvtaNix.ViewModel;
 
 namespace BraroLin.DraleRa.EvtaNix.View
@@ -23,6 +25,38 @@ namespace BraroLin.DraleRa.EvtaNix.View
         public DemoMilkWindow(CommonModel model) : this()
         {
             _model = model;
+        }
+
+        /// <summary>
+        /// Номер выбранной категории в базе.
+        /// </summary>
+        private int CategoryId => ((DemoMilkViewModel)DataContext).SelectedCategory.Id;
+
+        /// <summary>
+        /// Открывает окно другого экрана с его моделью представления и общей моделью.
+        /// </summary>
+        private void Open(Func<Window> createWindow)
+        {
+            try
+            {
+                var window = createWindow();
+                window.Owner = this;
+                window.Show();
+            }
+            catch (Exception ex)
+            {
+                Utils.ShowErrorMessage($"Ошибка при открытии окна: {ex.Message}");
+            }
+        }
+
+        private void Reports_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new ReportsWindow { DataContext = new ReportsViewModel(_model, CategoryId) });
+        }
+
+        private void Upd_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new CreateUpdWindow { DataContext = new CreateUpdViewModel(_model, CategoryId) });
         }
         private void Categories_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
