@@ -1,4 +1,5 @@
 using System.Windows;
+using BraroLin.DraleRa.EvtaNix.Model;
 
 namespace BraroLin.DraleRa.EvtaNix.View
 {
@@ -11,6 +12,18 @@ namespace BraroLin.DraleRa.EvtaNix.View
         {
             // Checkbox state is set only from markup; nothing here reads or writes it.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// DataContext is Settings.Instance: the fields are edited on it directly, and Save writes
+        /// the file and rebuilds CommonModel's connections through SettingsChanged.
+        /// </summary>
+        private void Save_Click(object sender, RoutedEventArgs e)
+        {
+            if (((Settings)DataContext).Save())
+            {
+                Close();
+            }
         }
     }
 }

@@ -151,7 +151,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
 
         public static readonly DependencyProperty SelectedCodeStatusProperty =
-            DependencyProperty.Register("SelectedImportCodeStatus", typeof(ImportViewModel.CodeStatusWrapper), typeof(ExportViewModel), new PropertyMetadata(null));
+            DependencyProperty.Register("SelectedImportCodeStatus", typeof(ImportViewModel.CodeStatusWrapper), typeof(ImportViewModel), new PropertyMetadata(null));
 
         private readonly ILog _log;
         private readonly CommonModel _model;

@@ -67,6 +67,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             // NomenclatureProducts must exist before LoadProductsByCategoryId, which clears and
             // fills it.
             NomenclatureCategories = new ObservableCollection<ProductCategory>();
+            foreach (var category in OrdersService.GetProductCategories(out _))
+                NomenclatureCategories.Add(category);
             
             // Отображаемые данные номенклатуры - в виде Dto объекта для работы с выбранными данными.
             NomenclatureProducts = new ObservableCollection<ProductDto>();
@@ -168,10 +170,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
-                    case 2:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Shoes).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Shoes, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Shoes, out msg);
+                    case 5:
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Water).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Water, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Water, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
@@ -199,7 +201,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
-                    case 5:
+                    case 6:
                         _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Perfumery).ToList();
                         ProductsService.ClearProducts(CrptProductCategory.Perfumery, out msg);
                         ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Perfumery, out msg);
@@ -207,7 +209,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
-                    case 6:
+                    case 2:
                         _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Lp).ToList();
                         ProductsService.ClearProducts(CrptProductCategory.Lp, out msg);
                         ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Lp, out msg);
