@@ -290,6 +290,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                         Utils.ShowInfoMessage($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен");
+                        ErrorReport.LastNomenclaturesFile = FilePath;
                     }
                 }
             }
@@ -354,6 +355,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                 Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                 _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
+                ErrorReport.LastMarkingCodesFile = FilePath;
             }
             catch (Exception e)
             {
@@ -411,6 +413,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                         Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
+                        ErrorReport.LastMarkingCodesFile = FilePath;
                     }
                 }
             }

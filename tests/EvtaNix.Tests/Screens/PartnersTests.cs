@@ -36,7 +36,7 @@ namespace EvtaNix.Tests
                 Address = newPartner.Address.FullAddress
             }, out var error), error);
 
-            var added = Assert.Single(PartnersService.GetPartnersDto(out error), p => p.Inn == inn);
+            var added = Assert.Single(PartnersService.GetPartnersDto(out error), p => p?.Inn == inn);
             Assert.Equal(("Москва", region.Id, "2BM-" + inn), (added.Address.Town, added.Address.OrganizationRegion.Id, added.EdoId));
 
             // Update: the row edited in the grid
@@ -47,7 +47,7 @@ namespace EvtaNix.Tests
             var updated = PartnersService.GetPartnerByInn(inn, out error);
             Assert.Equal("ООО \"Лютик\"", updated.Name);
             Assert.Equal($"101000, {region.Name},  , Москва, Арбат,  1,  ", updated.Address);
-            Assert.Equal("Арбат", Assert.Single(PartnersService.GetPartnersDto(out error), p => p.Inn == inn).Address.Street);
+            Assert.Equal("Арбат", Assert.Single(PartnersService.GetPartnersDto(out error), p => p?.Inn == inn).Address.Street);
 
             // Remove: the selected row; a second remove finds nothing
             Assert.True(PartnersService.RemovePartner(added, out error), error);
