@@ -151,7 +151,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
 
         public static readonly DependencyProperty SelectedCodeStatusProperty =
-            DependencyProperty.Register("SelectedImportCodeStatus", typeof(ImportViewModel.CodeStatusWrapper), typeof(ExportViewModel), new PropertyMetadata(null));
+            DependencyProperty.Register("SelectedImportCodeStatus", typeof(ImportViewModel.CodeStatusWrapper), typeof(ImportViewModel), new PropertyMetadata(null));
 
         private readonly ILog _log;
         private readonly CommonModel _model;
@@ -290,6 +290,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                         Utils.ShowInfoMessage($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен");
+                        ErrorReport.LastNomenclaturesFile = FilePath;
                     }
                 }
             }
@@ -354,6 +355,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                 Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                 _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
+                ErrorReport.LastMarkingCodesFile = FilePath;
             }
             catch (Exception e)
             {
@@ -411,6 +413,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                         Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
+                        ErrorReport.LastMarkingCodesFile = FilePath;
                     }
                 }
             }
