@@ -9,7 +9,6 @@ namespace BraroLin.DraleRa.EvtaNix.View
     {
         public SuzWindow()
         {
-            // The window holds an empty grid; all content is supplied elsewhere.
             InitializeComponent();
         }
     }

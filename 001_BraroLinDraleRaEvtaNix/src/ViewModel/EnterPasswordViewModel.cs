@@ -32,8 +32,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             set => SetValue(AdminPasswordProperty, value);
         }
 
-        public EnterPasswordViewModel(CommonModel model, int categoryId)
+        public EnterPasswordViewModel(CommonModel model, int categoryId, Window owner)
         {
+            _owner = owner;
             AdminPwd = "";
             _log = LogManager.GetLogger(this.GetType());
             _model = model;
@@ -113,7 +114,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         public void OnCancelCheckPassword()
         {
-          
+            _owner.Close();
         }
     }
 }

@@ -92,6 +92,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 Owner = _owner,
                 DataContext = new MarkingCodesSummoryViewModel(validOrders)
             };
+            ((MarkingCodesSummoryViewModel)window.DataContext).Close = r => window.DialogResult = r;
             bool? result = window.ShowDialog();
             // A dialog closed without confirmation gives false or null, and both cancel the
             // download.
