@@ -163,11 +163,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         public static readonly DependencyProperty EdoDocumentsProperty =
             DependencyProperty.Register("EdoDocuments",
-                typeof(ObservableCollection<EdoCrptDocumentDto>), typeof(ReportsViewModel));
+                typeof(ObservableCollection<EdoCrptDocumentDto>), typeof(EdoDocumentsViewModel));
 
         public static readonly DependencyProperty EdoDocumentProperty =
             DependencyProperty.Register("SelectedEdoDocument",
-                typeof(EdoCrptDocumentDto), typeof(ReportsViewModel));
+                typeof(EdoCrptDocumentDto), typeof(EdoDocumentsViewModel));
 
         public DelegateCommand UpdateDocumentsCommand { get; set; }
 

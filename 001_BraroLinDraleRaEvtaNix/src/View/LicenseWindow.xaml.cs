@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace BraroLin.DraleRa.EvtaNix.View
+{
+    /// <summary>
+    /// Логика взаимодействия для LicenseWindow.xaml
+    /// </summary>
+    public partial class LicenseWindow : Window
+    {
+        public LicenseWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
