@@ -23,6 +23,8 @@ namespace EvtaNix.Tests
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("HOME", Root);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+            // GetFolderPath(ApplicationData) gives "" while ~/.config does not exist
+            Directory.CreateDirectory(Path.Combine(Root, ".config"));
             AppDomain.CurrentDomain.SetData("DataDirectory", Root);
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         }
