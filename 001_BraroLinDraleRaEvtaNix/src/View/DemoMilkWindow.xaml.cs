@@ -1,9 +1,13 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
+using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
+using BraroLin.DraleRa.EvtaNix.Model.Documents;
 using BraroLin.DraleRa.EvtaNix.Util;
 using BraroLin.DraleRa.EvtaNix.ViewModel;
 
@@ -57,6 +61,84 @@ namespace BraroLin.DraleRa.EvtaNix.View
         private void Upd_Click(object sender, RoutedEventArgs e)
         {
             Open(() => new CreateUpdWindow { DataContext = new CreateUpdViewModel(_model, CategoryId) });
+        }
+
+        private void Suz_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() =>
+            {
+                var window = new SuzWindow();
+                var viewModel = new SuzViewModel(_model, window);
+                viewModel.Close = result => window.Close();
+                window.DataContext = viewModel;
+                return window;
+            });
+        }
+
+        private void EnterPassword_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() =>
+            {
+                var window = new EnterPasswordWindow();
+                window.DataContext = new EnterPasswordViewModel(_model, CategoryId, window);
+                return window;
+            });
+        }
+
+        private void Edo_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new EdoDocumentsWindow { DataContext = new EdoDocumentsViewModel(_model) });
+        }
+
+        private void Export_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new ExportWindow { DataContext = new ExportViewModel(_model, CategoryId) });
+        }
+
+        private void Import_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new ImportWindow { DataContext = new ImportViewModel(_model, CategoryId) });
+        }
+
+        private void ProductCatalog_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new ProductCatalogWindow { DataContext = new ProductCatalogViewModel(_model, CategoryId) });
+        }
+
+        private void Partners_Click(object sender, RoutedEventArgs e)
+        {
+            // Строки таблицы контрагентов заполняет тот, кто открывает окно
+            Open(() => new PartnersWindow
+            {
+                DataContext = new PartnersModel
+                {
+                    Partners = new ObservableCollection<PartnerDto>(PartnersService.GetPartnersDto(out _)),
+                    Regions = PartnersService.GetRegions(),
+                    NewPartner = new PartnerDto { Address = new OrganizationAddressDto() }
+                }
+            });
+        }
+
+        private void Settings_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new SettingsWindow { DataContext = Settings.Instance });
+        }
+
+        private void License_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() =>
+            {
+                var window = new LicenseWindow();
+                var viewModel = new LicenseViewModel(_model);
+                viewModel.Close = result => window.Close();
+                window.DataContext = viewModel;
+                return window;
+            });
+        }
+
+        private void ErrorReport_Click(object sender, RoutedEventArgs e)
+        {
+            ErrorReport.CreateReport();
         }
         private void Categories_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
