@@ -130,8 +130,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 string filePathToSave = CommonModel.LocalPaths.Instance.EdoDocumentsDirectory + "\\ON_NSCHFDOPPRMARK_" + reciever + "_" + sender + "_" + xmlDate + "_" + docGuid + ".xml";
 
                 string xml = System.IO.File.ReadAllText(filePathToLoad, Encoding.GetEncoding("Windows-1251"));
-                xml = xml.Replace("$RecieverId", reciever)
-                    .Replace("$SenderId", sender)
+                xml = xml.Replace("$BuyerId", reciever)
+                    .Replace("$SellerId", sender)
                     .Replace("$OrderNumber", orderNum)
                     .Replace("$DocDateDot", xmlDateDot)
                     .Replace("$DocDate", xmlDate)
