@@ -9,24 +9,24 @@ using System.IO;
 namespace SQLite.CodeFirst
 {
     /// <summary>
-    /// Creates the database file and its tables when the file is missing (or empty), then calls
-    /// <see cref="Seed"/>. An existing database is left as it is; its schema is not compared.
+    /// What both initializers share: the model builder of the context, creating the tables and
+    /// <see cref="Seed"/>.
     /// </summary>
-    public class SqliteCreateDatabaseIfNotExists<TContext> : IDatabaseInitializer<TContext> where TContext : DbContext
+    public abstract class SqliteInitializerBase<TContext> : IDatabaseInitializer<TContext> where TContext : DbContext
     {
         private readonly DbModelBuilder _modelBuilder;
 
-        public SqliteCreateDatabaseIfNotExists(DbModelBuilder modelBuilder)
+        protected SqliteInitializerBase(DbModelBuilder modelBuilder)
         {
             if (modelBuilder == null) throw new ArgumentNullException("modelBuilder");
             _modelBuilder = modelBuilder;
         }
 
-        public virtual void InitializeDatabase(TContext context)
-        {
-            if (context == null) throw new ArgumentNullException("context");
-            if (SqliteDatabaseFile.Exists(context.Database.Connection)) return;
+        public abstract void InitializeDatabase(TContext context);
 
+        /// <summary>Creates the tables on the context's connection, then seeds and saves.</summary>
+        protected void CreateDatabase(TContext context)
+        {
             SqliteDatabaseFile.CreateTables(context, _modelBuilder);
             Seed(context);
             context.SaveChanges();
@@ -38,31 +38,38 @@ namespace SQLite.CodeFirst
     }
 
     /// <summary>
-    /// Deletes the database file and creates it and its tables anew on every initialization, then
-    /// calls <see cref="Seed"/>.
+    /// Creates the database file and its tables when the file is missing (or empty), then calls
+    /// Seed. An existing database is left as it is; its schema is not compared.
     /// </summary>
-    public class SqliteDropCreateDatabaseAlways<TContext> : IDatabaseInitializer<TContext> where TContext : DbContext
+    public class SqliteCreateDatabaseIfNotExists<TContext> : SqliteInitializerBase<TContext> where TContext : DbContext
     {
-        private readonly DbModelBuilder _modelBuilder;
-
-        public SqliteDropCreateDatabaseAlways(DbModelBuilder modelBuilder)
+        public SqliteCreateDatabaseIfNotExists(DbModelBuilder modelBuilder) : base(modelBuilder)
         {
-            if (modelBuilder == null) throw new ArgumentNullException("modelBuilder");
-            _modelBuilder = modelBuilder;
         }
 
-        public virtual void InitializeDatabase(TContext context)
+        public override void InitializeDatabase(TContext context)
+        {
+            if (context == null) throw new ArgumentNullException("context");
+            if (SqliteDatabaseFile.Exists(context.Database.Connection)) return;
+            CreateDatabase(context);
+        }
+    }
+
+    /// <summary>
+    /// Deletes the database file and creates it and its tables anew on every initialization, then
+    /// calls Seed.
+    /// </summary>
+    public class SqliteDropCreateDatabaseAlways<TContext> : SqliteInitializerBase<TContext> where TContext : DbContext
+    {
+        public SqliteDropCreateDatabaseAlways(DbModelBuilder modelBuilder) : base(modelBuilder)
+        {
+        }
+
+        public override void InitializeDatabase(TContext context)
         {
             if (context == null) throw new ArgumentNullException("context");
             SqliteDatabaseFile.Delete(context.Database.Connection);
-
-            SqliteDatabaseFile.CreateTables(context, _modelBuilder);
-            Seed(context);
-            context.SaveChanges();
-        }
-
-        protected virtual void Seed(TContext context)
-        {
+            CreateDatabase(context);
         }
     }
 
