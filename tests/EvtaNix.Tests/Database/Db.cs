@@ -19,8 +19,8 @@ namespace EvtaNix.Tests
 
         internal static void Start()
         {
-            SystemTablesService.CheckProductCategories(out _);
-            UpdateService.CheckUpdates(LogManager.GetLogger(typeof(Db)));
+            Assert(SystemTablesService.CheckProductCategories(out string error), error);
+            Assert(UpdateService.CheckUpdates(LogManager.GetLogger(typeof(Db))), null);
         }
 
         internal static string NewGtin() => "029" + (++_next).ToString("D11");

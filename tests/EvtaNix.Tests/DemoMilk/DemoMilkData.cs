@@ -5,7 +5,6 @@ using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
-using log4net;
 using Xunit;
 using CrptProductCategory = BraroLin.DraleRa.CrptConnector.CommonModel.CrptProductCategory;
 
@@ -20,13 +19,6 @@ namespace EvtaNix.Tests
         private static readonly Random Random = new Random();
 
         internal const string Gs = "\u001d";
-
-        /// <summary>As the start does; both calls are idempotent.</summary>
-        internal static void OpenDatabase()
-        {
-            Assert.True(SystemTablesService.CheckProductCategories(out string error), error);
-            Assert.True(UpdateService.CheckUpdates(LogManager.GetLogger(typeof(DemoMilkData))));
-        }
 
         /// <summary>A GTIN of its own; without "3103", which ClearKM cuts at.</summary>
         internal static string NewGtin()

@@ -18,7 +18,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void Print_MarksTheCodesPrintedWithTheirNumbersInTheShift()
         {
-            DemoMilkData.OpenDatabase();
+            Db.Start();
             string gtin = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(gtin);
             DemoMilkData.SaveFreeCodes(gtin, 3);
@@ -42,7 +42,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void WeighedCode_CarriesItsWeight_AndResetFreesIt()
         {
-            DemoMilkData.OpenDatabase();
+            Db.Start();
             string gtin = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(gtin);
             Code code = DemoMilkData.SaveFreeCodes(gtin, 1).Single();
@@ -69,7 +69,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void CodesList_FollowsMarkingModeAndPackType()
         {
-            DemoMilkData.OpenDatabase();
+            Db.Start();
             string gtin = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(gtin);
             Code unit = DemoMilkData.SaveFreeCodes(gtin, 1).Single();

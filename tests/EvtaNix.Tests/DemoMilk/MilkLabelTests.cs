@@ -21,7 +21,7 @@ namespace EvtaNix.Tests
         [InlineData("5UtfQkUJxD3Xq", DemoMilkData.Gs + "91EE06" + DemoMilkData.Gs + "92xrwsTQ7Vn2rPdYKnK7GLWmXRJZWaqqD7DtVprsnBdZbD")]
         public void MilkCode_GivesTheLabelDataOfItsProduct(string serial, string tail)
         {
-            DemoMilkData.OpenDatabase();
+            Db.Start();
             string gtin = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(gtin);
 

@@ -21,7 +21,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void UpdateNomenclature_ReplacesTheCategoryProductsWithTheCards()
         {
-            DemoMilkData.OpenDatabase();
+            Db.Start();
             string old = DemoMilkData.NewGtin();
             DemoMilkData.SaveMilkProduct(old);
 

@@ -14,7 +14,6 @@ using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Util;
 using EvtaNix.Tests.Connector;
-using log4net;
 using Newtonsoft.Json;
 using Xunit;
 using static EvtaNix.Tests.Connector.CrptServerFixture;
@@ -40,8 +39,7 @@ namespace EvtaNix.Tests
             _f = fixture;
             _suz = fixture.Suz(CrptProductCategory.Milk);
             _ismp = fixture.Ismp();
-            Assert.True(SystemTablesService.CheckProductCategories(out string error), error);
-            Assert.True(UpdateService.CheckUpdates(LogManager.GetLogger(typeof(ReportsTests))));
+            EvtaNix.Tests.Db.Start();
         }
 
         [Theory]

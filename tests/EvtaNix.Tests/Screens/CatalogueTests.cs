@@ -26,7 +26,7 @@ namespace EvtaNix.Tests
         /// <summary>OnUpdateNomenclature for one category id, then UpdateNomenclatureFromKmt.</summary>
         private List<string> UpdateNomenclature(int categoryId, CrptProductCategory category)
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var crptNomenclatures = _ismp.GetTrueCrptNomenclatures(category).ToList();
             if (categoryId == 4)
             {

@@ -43,7 +43,7 @@ namespace EvtaNix.Tests
         [InlineData(1, true, "1", "a")]
         public void FilterSelectsTheCodesOfTheChosenProduct(int statusId, bool checkDate, string shift, string expected)
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var gtin = ScreenData.NewGtin();
             var codes = new Dictionary<string, Code>
             {
@@ -76,7 +76,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void ShiftListAndAllProductsEntryFollowTheFilter()
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var gtin = ScreenData.NewGtin();
             var other = ScreenData.NewGtin();
             Assert.True(OrdersService.SaveMarkingCodes(new List<Code>

@@ -55,7 +55,7 @@ namespace EvtaNix.Tests
         [InlineData(ImportType.TransportCodes, 2)]
         public void CodesFileIsImportedAndAFileRepeatingAStoredCodeIsRefused(ImportType kind, int typeId)
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var gtin = ScreenData.NewGtin();
             var level = 0;
             Func<string> newLine =
@@ -92,7 +92,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void NomenclatureFileWrittenByTheExportIsImportedIntoItsCategory()
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             const int perfumCategory = 6;
             var exported = new List<CrptNomenclaturePerfum>
             {
@@ -134,7 +134,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void FullFormFileUpdatesEarlyCodesKeepsAdvancedOnesAndSkipsUnknownProducts()
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var gtin = ScreenData.NewGtin();
             var unknownGtin = ScreenData.NewGtin();
             ScreenData.SaveProduct(gtin);

@@ -18,7 +18,7 @@ namespace EvtaNix.Tests
         [Fact]
         public void PartnerIsAddedUpdatedAndRemoved()
         {
-            ScreenData.StartDatabase();
+            Db.Start();
             var region = PartnersService.GetRegions().First();
             var inn = ScreenData.NewGtin().Substring(4);
             var newPartner = new PartnerDto

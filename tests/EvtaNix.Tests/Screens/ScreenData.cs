@@ -7,7 +7,6 @@ using BraroLin.DraleRa.CrptConnector.Ismp.Model;
 using BraroLin.DraleRa.EvtaNix.DataBase;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
-using log4net;
 
 namespace EvtaNix.Tests
 {
@@ -17,12 +16,6 @@ namespace EvtaNix.Tests
     internal static class ScreenData
     {
         private static readonly Random Rnd = new Random();
-
-        internal static void StartDatabase()
-        {
-            SystemTablesService.CheckProductCategories(out _);
-            UpdateService.CheckUpdates(LogManager.GetLogger(typeof(ScreenData)));
-        }
 
         /// <summary>A GTIN-14 with its check digit (weights 3,1,... from the right), unique for the run.</summary>
         internal static string NewGtin()

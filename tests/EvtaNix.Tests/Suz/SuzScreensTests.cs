@@ -12,7 +12,6 @@ using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.Util;
 using EvtaNix.Tests.Connector;
-using log4net;
 using Xunit;
 using static EvtaNix.Tests.Connector.CrptServerFixture;
 
@@ -29,12 +28,6 @@ namespace EvtaNix.Tests
         private readonly CrptServerFixture _f;
 
         public SuzScreensTests(CrptServerFixture fixture) => _f = fixture;
-
-        private static void StartDatabase()
-        {
-            SystemTablesService.CheckProductCategories(out _);
-            UpdateService.CheckUpdates(LogManager.GetLogger(typeof(SuzScreensTests)));
-        }
 
         [Fact]
         public void SuzScreen_CodesOfTheOrdersGtinsReachTheReceivedCodesFile()
@@ -70,7 +63,7 @@ namespace EvtaNix.Tests
         [Trait("Needs", "Sqlite")]
         public void EmergencyReload_LeavesTheSuzOrdersAndTheirLinesInTheDatabase()
         {
-            StartDatabase();
+            Db.Start();
             var suz = _f.Suz();
             var orderId = PostOrder(suz, 4, ShoesGtin, ShoesGtin2);
 
@@ -102,7 +95,7 @@ namespace EvtaNix.Tests
         [Trait("Needs", "Sqlite")]
         public void EditCodes_ChangedStatusIsSaved()
         {
-            StartDatabase();
+            Db.Start();
             const int category = 9;
             var orderId = Guid.NewGuid().ToString();
             Assert.True(OrdersService.SaveOrder(new OrderSummaryInfo { OrderId = orderId, OrderStatus = "READY", Buffers = new BufferInfo[0] }, category, out string error), error);

@@ -9,7 +9,6 @@ using BraroLin.DraleRa.EvtaNix.DataBase.Model.Filters;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.ViewModel;
-using log4net;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -24,8 +23,7 @@ namespace EvtaNix.Tests
     {
         public UpdDatabaseTests()
         {
-            SystemTablesService.CheckProductCategories(out _);
-            UpdateService.CheckUpdates(LogManager.GetLogger(typeof(UpdDatabaseTests)));
+            Db.Start();
         }
 
         [Fact]
