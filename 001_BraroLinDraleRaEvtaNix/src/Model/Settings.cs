@@ -77,8 +77,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
 
             private void SetTemplateFileNameFormat()
             {
-                // Only Shoes, Clothes, Tires, Milk and Water have a format. For any other category
-                // the format stays unset and is looked up again on every read of FileName.
+                // Every category has its own format, looked up from Consts.MarkingTemplate.
                 if (ProductCategory == ProductCategory.Shoes)
                     _templateFileNameFormat = Consts.MarkingTemplate.ShoesTemplateFileNameFormat;
                 else if (ProductCategory == ProductCategory.Clothes)
@@ -89,6 +88,16 @@ namespace BraroLin.DraleRa.EvtaNix.Model
                     _templateFileNameFormat = Consts.MarkingTemplate.MilkTemplateFileNameFormat;
                 else if (ProductCategory == ProductCategory.Water)
                     _templateFileNameFormat = Consts.MarkingTemplate.WaterTemplateFileNameFormat;
+                else if (ProductCategory == ProductCategory.Perfum)
+                    _templateFileNameFormat = Consts.MarkingTemplate.PerfumTemplateFileNameFormat;
+                else if (ProductCategory == ProductCategory.Beer)
+                    _templateFileNameFormat = Consts.MarkingTemplate.BeerTemplateFileNameFormat;
+                else if (ProductCategory == ProductCategory.Wheelchairs)
+                    _templateFileNameFormat = Consts.MarkingTemplate.WheelchairsTemplateFileNameFormat;
+                else if (ProductCategory == ProductCategory.Bio)
+                    _templateFileNameFormat = Consts.MarkingTemplate.BioTemplateFileNameFormat;
+                else if (ProductCategory == ProductCategory.Antiseptic)
+                    _templateFileNameFormat = Consts.MarkingTemplate.AntisepticTemplateFileNameFormat;
             }
         }
 

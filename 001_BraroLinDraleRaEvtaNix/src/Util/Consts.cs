@@ -34,6 +34,11 @@ namespace BraroLin.DraleRa.EvtaNix.Util
             internal const string TiresTemplateFileNameFormat = "{0}.repx";
             internal const string MilkTemplateFileNameFormat = "{0}.repx";
             internal const string WaterTemplateFileNameFormat = "{0}.repx";
+            internal const string PerfumTemplateFileNameFormat = "{0}.repx";
+            internal const string BeerTemplateFileNameFormat = "{0}.repx";
+            internal const string WheelchairsTemplateFileNameFormat = "{0}.repx";
+            internal const string BioTemplateFileNameFormat = "{0}.repx";
+            internal const string AntisepticTemplateFileNameFormat = "{0}.repx";
         }
     }
 }

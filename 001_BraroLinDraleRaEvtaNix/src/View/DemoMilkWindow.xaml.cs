@@ -53,6 +53,18 @@ namespace BraroLin.DraleRa.EvtaNix.View
             }
         }
 
+        /// <summary>
+        /// Пересоздает модель представления окна в выбранном режиме маркировки (номер режима в Tag
+        /// пункта меню). Прежняя модель сначала останавливает сканеры и TCP-сервер.
+        /// </summary>
+        private void MarkingMode_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (DemoMilkViewModel)DataContext;
+            int categoryId = CategoryId;
+            viewModel.WindowClosingCommand.Execute(null);
+            DataContext = new DemoMilkViewModel(_model, categoryId, int.Parse((string)((MenuItem)sender).Tag));
+        }
+
         private void Reports_Click(object sender, RoutedEventArgs e)
         {
             Open(() => new ReportsWindow { DataContext = new ReportsViewModel(_model, CategoryId) });

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using BraroLin.DraleRa.EvtaNix.Model;
@@ -32,6 +33,28 @@ namespace EvtaNix.Tests
             if (type == typeof(ProductCategory)) return ProductCategory.Milk;
             if (type == typeof(Mode)) return Enum.GetValues(typeof(Mode)).Cast<Mode>().Last();
             return new Settings.MarkingTemplate(ProductCategory.Water, "Этикетка");
+        }
+
+        /// <summary>
+        /// The marking screen prints with the layout at DxTemplatesDirectory + SelectedTemplate.FileName,
+        /// both taken from the selected category; beer is one of the categories added to the five.
+        /// </summary>
+        [Fact]
+        public void BeerTemplate_NamesTheLayoutShippedInItsFolder()
+        {
+            var settings = Settings.Instance;
+            var category = settings.SelectedProductCategory;
+            settings.SelectedProductCategory = ProductCategory.Beer;
+            try
+            {
+                var template = new Settings.MarkingTemplate(ProductCategory.Beer, "Этикетка");
+                var folder = CommonModel.LocalPaths.Instance.DxTemplatesDirectory.Replace('\\', Path.DirectorySeparatorChar);
+                Assert.True(File.Exists(Path.Combine(folder, template.FileName)));
+            }
+            finally
+            {
+                settings.SelectedProductCategory = category;
+            }
         }
 
         [Fact]
