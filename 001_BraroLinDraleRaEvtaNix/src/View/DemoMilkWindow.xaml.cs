@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto;
+using BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities;
 using BraroLin.DraleRa.EvtaNix.DataBase.Services;
 using BraroLin.DraleRa.EvtaNix.Model;
 using BraroLin.DraleRa.EvtaNix.Model.Documents;
@@ -127,6 +128,17 @@ namespace BraroLin.DraleRa.EvtaNix.View
                     Partners = new ObservableCollection<PartnerDto>(PartnersService.GetPartnersDto(out _)),
                     Regions = PartnersService.GetRegions(),
                     NewPartner = new PartnerDto { Address = new OrganizationAddressDto() }
+                }
+            });
+        }
+
+        private void Places_Click(object sender, RoutedEventArgs e)
+        {
+            Open(() => new PlacesWindow
+            {
+                DataContext = new PlacesModel
+                {
+                    Places = new ObservableCollection<ActivityPlace>(PartnersService.GetActivityPlaces(out _))
                 }
             });
         }

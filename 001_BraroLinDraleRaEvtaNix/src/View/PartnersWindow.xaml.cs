@@ -19,7 +19,6 @@ namespace BraroLin.DraleRa.EvtaNix.View
         {
             // PartnersDG gets its rows from outside this class.
             InitializeComponent();
-            PlacesDG.ItemsSource = PartnersService.GetActivityPlaces(out _);
         }
 
         /// <summary>
