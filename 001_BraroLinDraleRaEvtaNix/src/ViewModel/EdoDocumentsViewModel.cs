@@ -95,7 +95,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         throw new InvalidDataException("Недопустимое имя файла документа: " + outputFileName);
                     }
 
-                    using (StreamWriter outputFile = new StreamWriter(outputFileName))
+                    using (StreamWriter outputFile = new StreamWriter(outputFileName, false, Encoding.GetEncoding("Windows-1251")))
                     {
                        outputFile.Write(body);
                     }

@@ -160,11 +160,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     case 1:
                         // Fetch first, clear, then save, so a failed fetch throws before the local
-                        // products are removed. The cigarette branch is the only one that does not
+                        // products are removed. The shoes branch is the only one that does not
                         // pull attributes from KMT afterwards.
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Cigarette).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Cigarette, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Cigarette, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Shoes).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Shoes, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Shoes, out msg);
                         // Reload before UpdateNomenclatureFromKmt, because that method walks
                         // NomenclatureProducts and needs the GTINs just saved.
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
@@ -179,9 +179,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 3:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.PneumaticTyres).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.PneumaticTyres, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.PneumaticTyres, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Tires).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Tires, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Tires, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
@@ -202,17 +202,17 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 6:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Perfumery).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Perfumery, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Perfumery, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Perfum).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Perfum, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Perfum, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 2:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Lp).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Lp, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Lp, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Clothes).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Clothes, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Clothes, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
@@ -226,25 +226,25 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 8:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.FurProducts).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.FurProducts, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.FurProducts, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Wheelchairs).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Wheelchairs, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Wheelchairs, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 9:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Marked).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Marked, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Marked, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Bio).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Bio, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Bio, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");
                         break;
                     case 10:
-                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Bicycle).ToList();
-                        ProductsService.ClearProducts(CrptProductCategory.Bicycle, out msg);
-                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Bicycle, out msg);
+                        _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(CrptProductCategory.Antiseptic).ToList();
+                        ProductsService.ClearProducts(CrptProductCategory.Antiseptic, out msg);
+                        ProductsService.SaveProducts(_crptNomenclatures, CrptProductCategory.Antiseptic, out msg);
                         LoadProductsByCategoryId(SelectedNomenclatureCategory.Id);
                         UpdateNomenclatureFromKmt();
                         Utils.ShowInfoMessage("Товарный справочник обновлен", "Информация");

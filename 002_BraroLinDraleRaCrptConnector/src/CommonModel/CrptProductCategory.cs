@@ -15,19 +15,6 @@ namespace BraroLin.DraleRa.CrptConnector.CommonModel
         Wheelchairs = 7,
         Bio = 8,
         Antiseptic = 9,
-        // Другие имена тех же товарных групп, под которыми их знает приложение
-        Light = Clothes,
-        Lp = Clothes,
-        Drape = Water,
-        PneumaticTyres = Tires,
-        Perfumery = Perfum,
-        medProductBio = Bio,
-        medProductAntiseptic = Antiseptic,
-        // Группы каталога, которые приложение ведет под номерами категорий 1, 8, 9, 10
-        Cigarette = Shoes,
-        FurProducts = Wheelchairs,
-        Marked = Bio,
-        Bicycle = Antiseptic,
         All = 100,
     }
 }

@@ -87,9 +87,9 @@ namespace EvtaNix.Tests
 
         /// <summary>Each case fetches and stores the group of the category id it switches on.</summary>
         [Theory]
-        [InlineData(2, CrptProductCategory.Lp, "04607033000203")]
+        [InlineData(2, CrptProductCategory.Clothes, "04607033000203")]
         [InlineData(5, CrptProductCategory.Water, "04607044000308")]
-        [InlineData(1, CrptProductCategory.Cigarette, CrptServerFixture.ShoesGtin)]
+        [InlineData(1, CrptProductCategory.Shoes, CrptServerFixture.ShoesGtin)]
         public void UpdateStoresTheGroupUnderItsCategory(int categoryId, CrptProductCategory category, string gtin)
         {
             Assert.Contains(gtin, UpdateNomenclature(categoryId, category));

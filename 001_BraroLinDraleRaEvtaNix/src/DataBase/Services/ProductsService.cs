@@ -267,7 +267,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                             db.Products.Add(product);
                         }
                         break;
-                    case CrptProductCategory.Light:
+                    case CrptProductCategory.Clothes:
                         var listClothes = nomenclature.Cast<List<CrptNomenclatureClothes>>();
                         productCategoryId = 2;
                         foreach (var item in nomenclature)
@@ -324,7 +324,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                             db.Products.Add(product);
                         }
                         break;
-                    case CrptProductCategory.Drape:
+                    case CrptProductCategory.Water:
                         var listWater = nomenclature.Cast<List<CrptNomenclatureWater>>();
                         productCategoryId = 5;
                         foreach (CrptNomenclatureWater product in nomenclature)
@@ -392,7 +392,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                             db.Products.Add(product);
                         }
                         break;
-                    case CrptProductCategory.medProductBio:
+                    case CrptProductCategory.Bio:
                         var listBio = nomenclature.Cast<List<CrptNomenclatureBio>>();
                         productCategoryId = 9;
                         foreach (CrptNomenclatureBio item in nomenclature)
@@ -409,7 +409,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                             db.Products.Add(product);
                         }
                         break;
-                    case CrptProductCategory.medProductAntiseptic:
+                    case CrptProductCategory.Antiseptic:
                         var listAntiseptic = nomenclature.Cast<List<CrptNomenclatureAntiseptic>>();
                         productCategoryId = 10;
                         foreach (CrptNomenclatureAntiseptic item in nomenclature)
@@ -722,7 +722,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 case CrptProductCategory.Shoes:
                     productCategoryId = 1;
                     break;
-                case CrptProductCategory.Light:
+                case CrptProductCategory.Clothes:
                     productCategoryId = 2;
                     break;
                 case CrptProductCategory.Tires:
@@ -731,7 +731,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 case CrptProductCategory.Milk:
                     productCategoryId = 4;
                     break;
-                case CrptProductCategory.Drape:
+                case CrptProductCategory.Water:
                     productCategoryId = 5;
                     break;
                 case CrptProductCategory.Perfum:
@@ -743,10 +743,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 case CrptProductCategory.Wheelchairs:
                     productCategoryId = 8;
                     break;
-                case CrptProductCategory.medProductBio:
+                case CrptProductCategory.Bio:
                     productCategoryId = 9;
                     break;
-                case CrptProductCategory.medProductAntiseptic:
+                case CrptProductCategory.Antiseptic:
                     productCategoryId = 10;
                     break;
 
