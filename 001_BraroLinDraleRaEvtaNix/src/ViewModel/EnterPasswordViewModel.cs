@@ -57,9 +57,6 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 var result = Utils.ShowQuestionMessage("Загрузить заказы из СУЗ, текущие данные не сохранятся?", "Загрузка заказов из СУЗ", true);
                 if (result == MessageBoxResult.Yes)
                 {
-                    string errorCode;
-                    OrdersService.ClearAllOrders(OrdersCategory, out errorCode);
-
                     string msg;
                     var localOrders = _model.Suz.GetActiveOrders(out msg);
                     
@@ -70,9 +67,28 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         return;
                     }
 
+                    // Заказы удаляются только после того, как СУЗ вернул список активных заказов
+                    string errorCode;
+                    if (!OrdersService.ClearAllOrders(OrdersCategory, out errorCode))
+                    {
+                        _log.Error(errorCode);
+                        Utils.ShowErrorMessage(errorCode, "Ошибка при загрузке заказов из СУЗ");
+                        return;
+                    }
+
+                    string saveError = null;
                     foreach (var o in localOrders)
                     {
-                        OrdersService.SaveOrder(o, OrdersCategory, out errorCode);
+                        if (!OrdersService.SaveOrder(o, OrdersCategory, out errorCode))
+                        {
+                            _log.Error(errorCode);
+                            saveError = errorCode;
+                        }
+                    }
+                    if (saveError != null)
+                    {
+                        Utils.ShowErrorMessage(saveError, "Ошибка при загрузке заказов из СУЗ");
+                        return;
                     }
                     Utils.ShowInfoMessage("Заказы успешно обновлены", "Информация");
                 }
@@ -98,6 +114,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     DataContext = new EditCodesViewModel(_model, OrdersCategory)
                 };
                 editCodesWindow.ShowDialog();
+            }
+            else
+            {
+                Utils.ShowErrorMessage("Неверный пароль", "Ошибка");
+                return;
             }
 
             try

@@ -71,9 +71,9 @@ namespace EvtaNix.Tests
             List<OrderSummaryInfo> active = null;
             for (int run = 0; run < 2; run++)
             {
-                OrdersService.ClearAllOrders(ShoesCategory, out string errorCode);
                 active = suz.GetActiveOrders(out string msg);
                 Assert.True(active != null, msg);
+                Assert.True(OrdersService.ClearAllOrders(ShoesCategory, out string errorCode), errorCode);
                 foreach (var o in active)
                 {
                     Assert.True(OrdersService.SaveOrder(o, ShoesCategory, out errorCode), errorCode);
