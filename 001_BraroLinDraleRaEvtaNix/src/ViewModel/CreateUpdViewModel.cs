@@ -160,6 +160,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
             RemoveUpdPositionCommand = new DelegateCommand(OnRemoveUpdPosition);
 
+            LoadPartners();
             UpdModel.Seller = UpdModel.Sellers.ElementAtOrDefault<PartnerDto>(0);
             UpdModel.Buyer = UpdModel.Buyers.ElementAtOrDefault<PartnerDto>(0);
             UpdModel.Recipient = UpdModel.Recipients.ElementAtOrDefault<PartnerDto>(0);
@@ -168,7 +169,6 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             UpdModel.SelectedScope = UpdModel.Scopes.ElementAtOrDefault(0);
             UpdModel.SelectedSignerStatus = UpdModel.SignerStatuses.ElementAtOrDefault(0);
 
-            LoadPartners();
             UpdModel.DocumentName = "Без документа-основания";
             
             UpdModel.DocumentNumber = "";
@@ -176,12 +176,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             // The signer is built from the certificate whose thumbprint matches
             // Settings.Instance.SelectedCertificate, with a comma appended to its FullName before
             // it goes to SignerDto.
-            UpdModel.Signer = new SignerDto(Cryptography.GetCertificates().Where(c => c.Thumbprint == Settings.Instance.SelectedCertificate).FirstOrDefault().FullName+",");
+            UpdModel.Signer = new SignerDto(Cryptography.GetCertificates().Where(c => c.Thumbprint == Settings.Instance.SelectedCertificate).FirstOrDefault()?.FullName+",");
             
             // The available-code filter follows the first product of the category, so codes and
             // shifts load for that GTIN.
             UpdModel.SelectedProduct = UpdModel.Products.FirstOrDefault<ProductDto>();
-            UpdModel.AviableCodesFilter.Gtin = UpdModel.SelectedProduct.Gtin;
+            UpdModel.AviableCodesFilter.Gtin = UpdModel.SelectedProduct?.Gtin;
             // Sellers is filled by LoadPartners above. The default seller is the partner whose Inn
             // equals Settings.Instance.Inn, or null if none matches.
             UpdModel.Seller = UpdModel.Sellers.Where(s => s.Inn == Settings.Instance.Inn).FirstOrDefault();
@@ -840,7 +840,6 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     File.WriteAllText(saveFileDialog.FileName, xml, Encoding.GetEncoding("Windows-1251"));
                     Utils.ShowInfoMessage("Упд "+UpdModel.DocumentNumber.ToString()+ " сформирована", "Формирование УПД");
-                    _model.Edo.SendXmlOutgoingDocument(fileName);
                     Console.WriteLine("ТЕСТ СОХРАНЕНИЯ УПД ОК!");
                 }
             }
@@ -888,14 +887,14 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     UpdModel.UpdMarkingCodes.Add(UpdModel.SelectedAviableUpdMarkingCode);
                     UpdModel.AviableUpdMarkingCodes.Remove(UpdModel.SelectedAviableUpdMarkingCode);
                 }
+                else
+                {
+                    Utils.ShowErrorMessage(Consts.DublicateMkMessage, "Ошибка");
+                }
 
                 if (UpdModel.AviableUpdMarkingCodes.Count > 0)
                 {
                     UpdModel.SelectedAviableUpdMarkingCode = UpdModel.AviableUpdMarkingCodes.FirstOrDefault<Code>();
-                }
-                else
-                {
-                    Utils.ShowErrorMessage(Consts.DublicateMkMessage, "Ошибка");
                 }
             }
             catch (Exception ex)
