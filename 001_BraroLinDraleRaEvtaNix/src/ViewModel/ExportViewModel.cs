@@ -433,7 +433,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                             CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, " Парфим ");
                         break;
                     case 7:
-                        _model.SaveNomenclatureToFile<CrptNomenclaturePerfum>(SelectedExportCategory.Id,
+                        _model.SaveNomenclatureToFile<CrptNomenclatureBeer>(SelectedExportCategory.Id,
                             CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, " Пиво ");
                         break;
                     case 8:
