@@ -299,11 +299,14 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 foreach (var product in NomenclatureProducts)
                 {
                     // i counts successful updates from 1, and a failed request does not advance
-                    // it. The 5-minute pause (300000 ms) therefore comes before the request that
-                    // follows the ninth success, and again before every later request until one
-                    // more succeeds.
-                    if (i % 10 == 0)
+                    // it. The 5-minute pause (300000 ms) comes before the request that follows the
+                    // ninth success; i then restarts from 0, so the next pause follows ten more
+                    // successes and failed requests do not repeat it.
+                    if (i == 10)
+                    {
                         System.Threading.Thread.Sleep(300000);
+                        i = 0;
+                    }
                     // A failing product is logged without the exception and the loop goes on with
                     // the next one.
                     try
