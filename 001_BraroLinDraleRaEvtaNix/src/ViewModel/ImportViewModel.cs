@@ -286,7 +286,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                             dataList.Add(record);
                         }
                         //Добавляем список в БД
-                        ProductsService.SaveProducts(dataList, SelectedImportCategory.Id, out loadErrorMessage);
+                        if (!ProductsService.SaveProducts(dataList, SelectedImportCategory.Id, out loadErrorMessage))
+                        {
+                            Utils.ShowErrorMessage($"Ошибка импорта справочника номенклатуры из файла {FilePath} \n {loadErrorMessage}", "Ошибка");
+                            return;
+                        }
 
                         Utils.ShowInfoMessage($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт справочника номенклатуры из файла {FilePath} успешно завершен");
@@ -349,9 +353,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     // database unchanged.
                     return;
                 }
-                // The error output from the save is discarded. The success message below is shown
-                // unless the save throws.
-                OrdersService.SaveMarkingCodes(dataList, out _);
+                // A failed save shows the service's error instead of the success message.
+                if (!OrdersService.SaveMarkingCodes(dataList, out loadErrorMessage))
+                {
+                    Utils.ShowErrorMessage($"Ошибка импорта КМ из файла {FilePath} \n {loadErrorMessage}", "Ошибка");
+                    return;
+                }
 
                 Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                 _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
@@ -409,7 +416,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                             });
                         }
                         //Добавляем список в БД
-                        OrdersService.SaveCodesToTmp(dataList, out _);
+                        if (!OrdersService.SaveCodesToTmp(dataList, out loadErrorMessage))
+                        {
+                            Utils.ShowErrorMessage($"Ошибка импорта КМ из файла {FilePath} \n {loadErrorMessage}", "Ошибка");
+                            return;
+                        }
 
                         Utils.ShowInfoMessage($"Импорт КМ из файла {FilePath} успешно завершен", "Информация");
                         _log.Info($"Импорт КМ из файла {FilePath} успешно завершен");
@@ -464,7 +475,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     _log.Error($"{duplicatesMessage}");
                     return;
                 }
-                OrdersService.SaveMarkingCodes(dataList, out _);
+                if (!OrdersService.SaveMarkingCodes(dataList, out loadErrorMessage))
+                {
+                    Utils.ShowErrorMessage($"Ошибка импорта SSCC-кодов из файла {FilePath} \n {loadErrorMessage}", "Ошибка");
+                    return;
+                }
 
                 Utils.ShowInfoMessage($"Импорт SSCC кодов из файла {FilePath} успешно завершен", "Информация");
                 _log.Info($"Импорт SSCC кодов из файла {FilePath} успешно завершен");
@@ -522,7 +537,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     _log.Error($"{duplicatesMessage}");
                     return;
                 }
-                OrdersService.SaveMarkingCodes(dataList, out _);
+                if (!OrdersService.SaveMarkingCodes(dataList, out loadErrorMessage))
+                {
+                    Utils.ShowErrorMessage($"Ошибка импорта транспортных-кодов из файла {FilePath} \n {loadErrorMessage}", "Ошибка");
+                    return;
+                }
 
                 Utils.ShowInfoMessage($"Импорт транспортных кодов из файла {FilePath} успешно завершен", "Информация");
                 _log.Info($"Импорт транспортных кодов из файла {FilePath} успешно завершен");
