@@ -51,7 +51,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 // Concatenates the codes and values in element order with no brackets or
                 // separators, e.g. "01" + gtin + "21" + serial. If the barcode cannot be parsed,
                 // Parse throws ArgumentException rather than returning "".
-                if (el.AICode.Equals("01") | el.AICode.Equals("21")) rezult = rezult + el.AICode.ToString() + el.Value.ToString();
+                if (el.AICode == "01" | el.AICode == "21") rezult = rezult + el.AICode.ToString() + el.Value.ToString();
             }
             return rezult;
         }
@@ -93,7 +93,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 {
                     // Returns the first AI 01 found; any parse failure is swallowed and yields
                     // null.
-                    if (el.AICode.Equals("01")) return el.Value.ToString();
+                    if (el.AICode == "01") return el.Value.ToString();
                 }
                 return null;
             }
@@ -119,7 +119,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                     // applied from the AI's last digit. A missing AI, a parse failure or a
                     // non-numeric value all give 0, so a real zero weight cannot be told apart
                     // from an error.
-                    if (el.AICode.Equals("3103")) return double.Parse(el.Value.ToString());
+                    if (el.AICode == "3103") return double.Parse(el.Value.ToString());
                 }
                 return 0d;
             }
@@ -555,6 +555,8 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 }
                 // Removal matches on the exact code string, so "3103" and "3102" can coexist.
                 _elements.RemoveAll(delegate (Element x) { return x.AICode == aiCode; });
+                // The parsers pass the count taken before the removal; a replaced AI goes to the end.
+                if (index > _elements.Count) index = _elements.Count;
             }
 
             // 2) Проверка корректности значения

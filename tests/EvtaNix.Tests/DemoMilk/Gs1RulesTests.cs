@@ -16,9 +16,20 @@ namespace EvtaNix.Tests
         [InlineData(Code + DemoMilkData.Gs + "3103002500", 2500d)]
         [InlineData(Code, 0d)]
         [InlineData("0104601234567890" + "213103ab" + DemoMilkData.Gs + "93dGVz", 0d)]
+        [InlineData(Code + DemoMilkData.Gs + "05xyz" + DemoMilkData.Gs + "3103002500", 2500d)]
         public void Weight_IsReadFromAi3103Only(string markingCode, double weight)
         {
             Assert.Equal(weight, GS1.Parse2Weight(markingCode));
+        }
+
+        [Theory]
+        [InlineData(Code + DemoMilkData.Gs + "05xyz", "0104601234567890" + "21Sx0001")]
+        [InlineData(Code + DemoMilkData.Gs + "21Sx0002", "0104601234567890" + "21Sx0002")]
+        [InlineData("(01)04601234567890(21)Sx0001(93)dGVz(21)Sx0002", "0104601234567890" + "21Sx0002")]
+        public void GtinAndSerial_OfCodeWithUnknownDataOrRepeatedAi(string markingCode, string expected)
+        {
+            // Данные без известного AI пропускаются; повторный AI заменяет прежний
+            Assert.Equal(expected, GS1.Parse2String(markingCode));
         }
 
         [Fact]
