@@ -20,16 +20,20 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 string st = "";
                 int pos = 0;
                 int position = subject.IndexOf(fieldName + "=");
+                if (position < 0) return result;
                 st = subject.Substring(position + fieldName.Length + 1);
-                // Skips the opening quote so that the next quote found ends the value.
+                // Skips the opening quote so that the next quote found ends the value. An unquoted
+                // value ends at the next comma or at the end.
+                string end = ",";
                 if (st.IndexOf("\"") == 0)
                 {
                     st = st.Substring(1);
+                    end = "\"";
                 }
                 if (fieldName == "STREET")
                 {
-                    pos = st.IndexOf("\"");
-                    st = st.Substring(0, pos);
+                    pos = st.IndexOf(end);
+                    if (pos >= 0) st = st.Substring(0, pos);
                     return st;
                 }
                 return result;    

@@ -339,26 +339,26 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 // The field name must include its leading space and '=', e.g. " O=". The first
                 // match anywhere wins, even inside another value.
                 result = subject.Substring(i + fieldName.Length);
-                if (fieldName == " STREET=")
+                if (fieldName == " STREET=" && result.StartsWith("\""))
                 {
-                    // STREET and O values are assumed to be quoted; the first character is skipped
-                    // as the opening quote. O unescapes doubled quotes and ends at '", '.
+                    // A quoted STREET or O value skips its opening quote; an unquoted one ends at the
+                    // next comma like other fields. O unescapes doubled quotes and ends at '", '.
                     result = result.Substring(1);
                     n = result.IndexOf("\"");
                     result = result.Substring(0, n);
                     return result;
                 }
-                if (fieldName == " O=")
+                if (fieldName == " O=" && result.StartsWith("\""))
                 {
                     result = result.Substring(1);
                     n = result.IndexOf("\", ");
                     result = result.Substring(0, n).Replace("\"\"", "\"");
                     return result;
                 }
-                // Other fields end at the next comma. If the field is last with no comma,
-                // Substring throws and the result is "".
+                // Other fields end at the next comma. If the field is last with no comma, it runs
+                // to the end.
                 n = result.IndexOf(",");
-                result = result.Substring(0, n);
+                if (n >= 0) result = result.Substring(0, n);
                 // For this OID, the first two characters of the value are dropped.
                 if (fieldName == " OID.1.2.643.100.4=" & result != "") result = result.Substring(2);
                 return result;

@@ -40,18 +40,33 @@ namespace EvtaNix.Tests
             Assert.Equal(full, position.FullAmount, 6);
         }
 
-        [Fact]
-        public void Signer_ReadFromCertificateSubject()
+        [Theory]
+        // Как в конструкторе: к FullName сертификата добавляется запятая
+        [InlineData(Subject + ",", "ООО \"Ромашка\"")]
+        // Последнее поле (ИНН ЮЛ) без запятой после него
+        [InlineData(Subject, "ООО \"Ромашка\"")]
+        // Значение O без кавычек, за ним поле в кавычках
+        [InlineData("CN=Иванов Иван Иванович, SN=Иванов, G=Иван Иванович, T=Генеральный директор, O=ИП Иванов Иван Иванович, " +
+            "STREET=\"ул. Ленина, д. 1\", C=RU, ИНН ЮЛ=7701234567,", "ИП Иванов Иван Иванович")]
+        public void Signer_ReadFromCertificateSubject(string subject, string organisation)
         {
-            // Как в конструкторе: к FullName сертификата добавляется запятая
-            var signer = new SignerDto(Subject + ",");
+            var signer = new SignerDto(subject);
 
             Assert.Equal("Иванов", signer.SurName);
             Assert.Equal("Иван", signer.Name);
             Assert.Equal("Иванович", signer.MiddleName);
             Assert.Equal("Генеральный директор", signer.Position);
-            Assert.Equal("ООО \"Ромашка\"", signer.Organisation);
+            Assert.Equal(organisation, signer.Organisation);
             Assert.Equal("7701234567", signer.Inn);
+        }
+
+        [Theory]
+        [InlineData("CN=Иванов, STREET=ул. Ленина д. 1, O=\"ООО \"\"Ромашка\"\"\", C=RU", "ул. Ленина д. 1")]
+        [InlineData("CN=\"ООО \"\"Ромашка\"\"\", C=RU", "")]
+        public void Street_ReadFromCertificateSubject(string subject, string street)
+        {
+            Assert.Equal(street, CertificateDecoder.GetSubjectFieldValueByName(subject, "STREET"));
+            Assert.Equal(street, Utils.GetSubjectFieldValueByName(subject, " STREET="));
         }
 
         [Theory]
