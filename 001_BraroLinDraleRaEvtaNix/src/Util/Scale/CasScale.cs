@@ -80,13 +80,13 @@ namespace BraroLin.DraleRa.EvtaNix.Util.Scale
                 line = line.Replace("kg", "");
                 Console.WriteLine("Data Received2:" + line);
                 line = line.Replace(" ", "");
-                // The swap to ',' suits a culture whose decimal separator is a comma; under '.'
-                // cultures, "1.5" would parse as 15. On failure, TryParse sets _value to 0 but
-                // leaves _isNewValue unchanged.
-                line = line.Replace(".", ",");
+                // The point is swapped for the current culture's decimal separator. A line that
+                // does not parse leaves the last weight and its flag unchanged.
+                line = line.Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                 Console.WriteLine("Data Received3:" + line);
-                if (line != "" && double.TryParse(line, out _value))
+                if (line != "" && double.TryParse(line, out double value))
                 {
+                    _value = value;
                     _isNewValue = true;
                     Console.WriteLine("Weight:" + _value.ToString());
                 }
@@ -109,9 +109,9 @@ namespace BraroLin.DraleRa.EvtaNix.Util.Scale
             {
                 SerialPort sp = (SerialPort)sender;
                 int n = sp.BytesToRead; // количество принятых байт
-                // Reads only when exactly 10 bytes are pending; other counts are left for a later
-                // event.
-                if (n == 10)
+                // Reads once at least 10 bytes are pending, takes the first frame and discards the
+                // rest; fewer are left for a later event.
+                if (n >= 10)
                 {
                     byte[] buf = new byte[n];
                     sp.Read(buf, 0, n);
