@@ -129,6 +129,10 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                         }
                         File.Move(tempFilePath, saveFileDialog.FileName);
                     }
+                    else
+                    {
+                        File.Delete(tempFilePath);
+                    }
                     // True only when the user saved. Cancelling or closing the dialog gives false.
                     return result.GetValueOrDefault();
                 }
