@@ -121,6 +121,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             }
             catch (Exception ex)
             {
+                _ismp = null;
                 _log.Warn("Ошибка при инициализации ИСМП-модели", ex);
             }
         }
@@ -177,6 +178,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             }
             catch (Exception ex)
             {
+                _suz = null;
                 _log.Warn("Ошибка при инициализации СУЗ-модели", ex);
             }
         }
@@ -339,6 +341,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             catch (Exception ex)
             {
                 _log.Error("Ошибка при сохранении КМ в файл (" + targetFilePath + ")", ex);
+                Utils.ShowErrorMessage(ex.Message, "Ошибка");
             }
         }
 
@@ -378,6 +381,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             catch (Exception ex)
             {
                 _log.Error("Ошибка при сохранении КМ в файл (" + targetFilePath + ")", ex);
+                Utils.ShowErrorMessage(ex.Message, "Ошибка");
             }
         }
 
@@ -422,6 +426,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             catch (Exception ex)
             {
                 _log.Error("Ошибка при сохранении КМ в файл (" + targetFilePath + ")", ex);
+                Utils.ShowErrorMessage(ex.Message, "Ошибка");
             }
         }
 
@@ -465,6 +470,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
             catch (Exception ex)
             {
                 _log.Error("Ошибка при сохранении КМ в файл (" + targetFilePath + ")", ex);
+                Utils.ShowErrorMessage(ex.Message, "Ошибка");
             }
         }
 
