@@ -178,7 +178,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 						Gost = mk.n?.Gost,
 						Country = "Страна производства Россия",
 						ShiftNumber = _shiftNumber,
-						Multiplier = mk.n.Multiplier,
+						Multiplier = mk.n?.Multiplier ?? 0,
 						StoragePeriod = mk.n?.StoragePeriod,
 						StorageMaxTemp = mk.n?.StorageMaxTemp,
 						StorageMinTemp = mk.n?.StorageMinTemp,
@@ -224,7 +224,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 						ExpireDate = ProductExpireDate.ToString("dd.MM.yy"),
 						CompanyInfo = Settings.Instance.CompanyInfo,
 						Country = "Страна производства Россия",
-						Multiplier = mk.n.Multiplier,
+						Multiplier = mk.n?.Multiplier ?? 0,
 						ShiftNumber = ShiftNumber,
 						Producer = MKParameters.SelectedProducer,
 						Owner = MKParameters.SelectedOwner,
@@ -285,12 +285,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 						ProductCreatedOn = ProductCreatedOn.ToString("dd.MM.yy"),
 						MarkingDate = DateTime.Now.ToString("dd.MM.yy"),
 						ExpireDate = ProductExpireDate.ToString("dd.MM.yy"),
-						Multiplier = mk.n.Multiplier,
+						Multiplier = mk.n?.Multiplier ?? 0,
 						ShiftNumber = ShiftNumber,
-						ConsumerPackageVolume = mk.n.СonsumerPackageVolume,
+						ConsumerPackageVolume = mk.n?.СonsumerPackageVolume,
 						Producer = MKParameters.SelectedProducer,
 						Owner = MKParameters.SelectedOwner,
-						VolumeFractionEthylAlcohol = mk.n.VolumeFractionEthylAlcohol
+						VolumeFractionEthylAlcohol = mk.n?.VolumeFractionEthylAlcohol
 					});
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureWheelchairs)
