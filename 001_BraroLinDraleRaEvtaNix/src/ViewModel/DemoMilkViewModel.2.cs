@@ -468,8 +468,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                         }
                                         // Every pending unit code gets the chosen parent's
                                         // MarkingCodeId, the whole set is saved in one call and
-                                        // the pending list is cleared for the next package.
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        // the pending list is cleared for the next package. With
+                                        // no status 0 code the codes stay pending until a scanned
+                                        // package code takes them below.
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
@@ -578,7 +580,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                             GroupParameters.Status = 1;
                                         }
 
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
@@ -688,7 +690,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                             GroupParameters.Status = 1;
                                         }
 
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
