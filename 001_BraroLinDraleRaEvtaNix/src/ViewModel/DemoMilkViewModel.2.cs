@@ -377,8 +377,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             {
                 _tcpServer.Start();
 
-                // Only one client is ever accepted. After it disconnects the loop keeps checking
-                // client.Connected, and no second connection is taken until the method runs again.
+                // One client is served at a time. When it disconnects, the next one is accepted.
                 TcpClient client = _tcpServer.AcceptTcpClient();
 
                 NetworkStream tcpStream = client.GetStream();
@@ -409,6 +408,16 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         // in a single read, reaches SetMarkingCodeStatus as one string as
                         // received.
                         int byteValue = tcpStream.Read(recievedBytes, 0, recievedBytes.Length);
+                        // Read returns 0 once the client has disconnected. The next accept waits
+                        // like the first one, until OnWindowClosing stops the listener.
+                        if (byteValue == 0)
+                        {
+                            client.Close();
+                            tcpStream.Close();
+                            client = _tcpServer.AcceptTcpClient();
+                            tcpStream = client.GetStream();
+                            continue;
+                        }
                         Console.Write(Encoding.Default.GetString(recievedBytes, 0, byteValue));
                         recievedCode = Encoding.Default.GetString(recievedBytes, 0, byteValue);
                         // Carriage returns, the 0x02 control character and '#' are removed before
