@@ -804,8 +804,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(category).ToList();
                     string errorMessage;
-                    ProductsService.ClearProducts(category, out errorMessage);
-                    ProductsService.SaveProducts(_crptNomenclatures, category, out errorMessage);
+                    if (!ProductsService.ClearProducts(category, out errorMessage)
+                        || !ProductsService.SaveProducts(_crptNomenclatures, category, out errorMessage))
+                    {
+                        _log.Error("Ошибка обновления номенклатуры: " + errorMessage);
+                        Utils.ShowErrorMessage(errorMessage, "Ошибка обновления номенклатуры");
+                        return;
+                    }
                 }
             }
             catch (Exception ex)
