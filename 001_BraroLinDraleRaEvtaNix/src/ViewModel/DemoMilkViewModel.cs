@@ -726,9 +726,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
             ProductCreatedOn = DateTime.Now; ;
             ProductExpireDate = DateTime.Now; ;
-            // The pattern gives 12 characters. "hh" is the 12-hour clock, so 14:05 appears as
-            // "0205" and shifts twelve hours apart produce the same time part.
-            ShiftNumber = DateTime.Now.ToString("ddMMyyyyhhmm");
+            // The pattern gives 12 characters. "HH" is the 24-hour clock, so 14:05 appears as
+            // "1405" and shifts twelve hours apart get different numbers.
+            ShiftNumber = DateTime.Now.ToString("ddMMyyyyHHmm");
             PackerName = "Иванов Иван";
             CountToPrint = 1;
 
