@@ -2535,6 +2535,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     }
                     result = _model.Ismp.PutDocument(JsonConvert.SerializeObject(RecilculationDocument, _serializerSettings), SelectedReportCategory.Id, docType).Body;
                 }
+                else
+                {
+                    // No document of this type is built here, so nothing is sent or recorded.
+                    Utils.ShowErrorMessage($"Способ выпуска {SelectedReportReleaseMethodType.Name} не поддерживается", "Ошибка");
+                    return;
+                }
                 // The response body is used as the document id. The document is recorded as type
                 // 4, and the codes move to status 4 under the same id. OnUpdateCodeStatuses later
                 // reads these reports back from Ismp.
