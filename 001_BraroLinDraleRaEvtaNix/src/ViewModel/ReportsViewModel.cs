@@ -2518,9 +2518,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     RecilculationDocument.ParticipantInn = Settings.Instance.Inn;
                     RecilculationDocument.CustomCode = CustomInfo.CustomCode;
                     RecilculationDocument.DecisionCode = CustomInfo.DecisionCode;
-                    // The customs code, decision code and declaration date come from CustomInfo.
+                    // The customs code, decision code, declaration date and declaration number come
+                    // from CustomInfo.
                     RecilculationDocument.DeclarationDate = ((DateTime)CustomInfo.DeclarationDate).ToString("yyyy-MM-dd");
-                    RecilculationDocument.DeclarationNumber = "10129000/141222/0090378";
+                    RecilculationDocument.DeclarationNumber = CustomInfo.DeclarationNumber;
                     RecilculationDocument.Products = new PutToRecilculationProductItem[SelectedReportMarkingCodes.Count];
                     foreach (Code mk in SelectedReportMarkingCodes)
                     {
