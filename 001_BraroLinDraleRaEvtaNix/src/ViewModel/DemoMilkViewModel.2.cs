@@ -377,8 +377,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             {
                 _tcpServer.Start();
 
-                // Only one client is ever accepted. After it disconnects the loop keeps checking
-                // client.Connected, and no second connection is taken until the method runs again.
+                // One client is served at a time. When it disconnects, the next one is accepted.
                 TcpClient client = _tcpServer.AcceptTcpClient();
 
                 NetworkStream tcpStream = client.GetStream();
@@ -409,6 +408,16 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         // in a single read, reaches SetMarkingCodeStatus as one string as
                         // received.
                         int byteValue = tcpStream.Read(recievedBytes, 0, recievedBytes.Length);
+                        // Read returns 0 once the client has disconnected. The next accept waits
+                        // like the first one, until OnWindowClosing stops the listener.
+                        if (byteValue == 0)
+                        {
+                            client.Close();
+                            tcpStream.Close();
+                            client = _tcpServer.AcceptTcpClient();
+                            tcpStream = client.GetStream();
+                            continue;
+                        }
                         Console.Write(Encoding.Default.GetString(recievedBytes, 0, byteValue));
                         recievedCode = Encoding.Default.GetString(recievedBytes, 0, byteValue);
                         // Carriage returns, the 0x02 control character and '#' are removed before
@@ -468,8 +477,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                         }
                                         // Every pending unit code gets the chosen parent's
                                         // MarkingCodeId, the whole set is saved in one call and
-                                        // the pending list is cleared for the next package.
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        // the pending list is cleared for the next package. With
+                                        // no status 0 code the codes stay pending until a scanned
+                                        // package code takes them below.
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
@@ -578,7 +589,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                             GroupParameters.Status = 1;
                                         }
 
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
@@ -688,7 +699,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                             GroupParameters.Status = 1;
                                         }
 
-                                        if (AggregatedMarkingCodes.Count == Multiplier)
+                                        if (AggregatedMarkingCodes.Count == Multiplier && parentMarkingCode != null)
                                         {
                                             GroupParameters.Status = 2;
 
@@ -793,8 +804,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     _crptNomenclatures = _model.Ismp.GetTrueCrptNomenclatures(category).ToList();
                     string errorMessage;
-                    ProductsService.ClearProducts(category, out errorMessage);
-                    ProductsService.SaveProducts(_crptNomenclatures, category, out errorMessage);
+                    if (!ProductsService.ClearProducts(category, out errorMessage)
+                        || !ProductsService.SaveProducts(_crptNomenclatures, category, out errorMessage))
+                    {
+                        _log.Error("Ошибка обновления номенклатуры: " + errorMessage);
+                        Utils.ShowErrorMessage(errorMessage, "Ошибка обновления номенклатуры");
+                        return;
+                    }
                 }
             }
             catch (Exception ex)

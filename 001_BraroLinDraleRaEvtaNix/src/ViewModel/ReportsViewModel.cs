@@ -2518,9 +2518,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     RecilculationDocument.ParticipantInn = Settings.Instance.Inn;
                     RecilculationDocument.CustomCode = CustomInfo.CustomCode;
                     RecilculationDocument.DecisionCode = CustomInfo.DecisionCode;
-                    // The customs code, decision code and declaration date come from CustomInfo.
+                    // The customs code, decision code, declaration date and declaration number come
+                    // from CustomInfo.
                     RecilculationDocument.DeclarationDate = ((DateTime)CustomInfo.DeclarationDate).ToString("yyyy-MM-dd");
-                    RecilculationDocument.DeclarationNumber = "10129000/141222/0090378";
+                    RecilculationDocument.DeclarationNumber = CustomInfo.DeclarationNumber;
                     RecilculationDocument.Products = new PutToRecilculationProductItem[SelectedReportMarkingCodes.Count];
                     foreach (Code mk in SelectedReportMarkingCodes)
                     {
@@ -2534,6 +2535,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         numberCodes++;
                     }
                     result = _model.Ismp.PutDocument(JsonConvert.SerializeObject(RecilculationDocument, _serializerSettings), SelectedReportCategory.Id, docType).Body;
+                }
+                else
+                {
+                    // No document of this type is built here, so nothing is sent or recorded.
+                    Utils.ShowErrorMessage($"Способ выпуска {SelectedReportReleaseMethodType.Name} не поддерживается", "Ошибка");
+                    return;
                 }
                 // The response body is used as the document id. The document is recorded as type
                 // 4, and the codes move to status 4 under the same id. OnUpdateCodeStatuses later
