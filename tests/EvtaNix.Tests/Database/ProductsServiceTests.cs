@@ -101,6 +101,22 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
+        public void ImportedCatalogue_ThatFailsToSave_KeepsTheCategoryRows()
+        {
+            string kept = Db.NewGtin(), milk = Db.NewGtin();
+            ProductsService.SaveProducts(new List<CrptNomenclatureBase> { new CrptNomenclatureMilk { Gtin = milk, Name = "Молоко" } }, CrptProductCategory.Milk, out _);
+            Assert.True(ProductsService.SaveProducts(new List<CrptNomenclaturePerfum> { new CrptNomenclaturePerfum { Gtin = kept, Name = "Старый" } }, 6, out string error), error);
+
+            // import screen: a perfume file that repeats a GTIN kept under milk
+            var file = new List<CrptNomenclaturePerfum> { new CrptNomenclaturePerfum { Gtin = kept, Name = "Новый" }, new CrptNomenclaturePerfum { Gtin = milk, Name = "Духи" } };
+            Assert.False(ProductsService.SaveProducts(file, 6, out error));
+
+            Assert.Equal(("Старый", 6), (ProductsService.GetProductByGtin(kept, out error)?.Name, ProductsService.GetProductByGtin(kept, out error)?.ProductCategoryId ?? 0));
+            Assert.True(ProductsService.SaveProducts(file.Take(1).ToList(), 6, out error), error);
+            Assert.Equal("Новый", ProductsService.GetProductByGtin(kept, out error).Name);
+        }
+
+        [Fact]
         public void AvailableProducts_AreThoseWithOpenCodesOfTheMarkingModeAndPackType()
         {
             string unit = Db.NewGtin(), pack = Db.NewGtin(), idle = Db.NewGtin(), done = Db.NewGtin();

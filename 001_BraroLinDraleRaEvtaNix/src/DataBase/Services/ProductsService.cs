@@ -456,7 +456,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
         /// <summary>
         /// Replaces a category's rows: clears the category, then inserts one row per item. Every
         /// element of the list must be of the nomenclature type for that id, or Cast throws during
-        /// the loop.
+        /// the loop and the category keeps its rows.
         /// </summary>
         public static bool SaveProducts<T>(List<T> nomenclature, int productCategoryId, out string serviceError)
         {
@@ -467,13 +467,12 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
             };
 
-            // The clear runs outside the try and in its own context, and its result is discarded.
-            // If the insert below fails, the category is already empty and stays empty.
-            ClearProductsByCategoryId(productCategoryId, out _);
-
             try
             {
                 var db = new CsmDatabaseContext();
+                // The clear goes in the same context as the insert below, so one SaveChanges
+                // commits both or neither: a failed insert leaves the category as it was.
+                db.Products.RemoveRange(db.Products.Where(p => p.ProductCategoryId == productCategoryId));
                 
                 switch (productCategoryId)
                 {
