@@ -172,6 +172,20 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
+        public void EditedCodes_OneOfThemGone_ReportTheFailure_AndSaveTheRest()
+        {
+            var gtin = Db.NewGtin();
+            var codes = Db.Save(Db.NewCode(gtin, 1), Db.NewCode(gtin, 1));
+            // edit codes screen: its list was loaded before one of the codes was dropped
+            OrdersService.DropCodes(codes.Take(1).ToList(), out _);
+            codes.ForEach(c => c.StatusId = 2);
+
+            Assert.False(OrdersService.UpdateMarkingCodes(codes, out string error));
+            Assert.NotEqual("Success", error);
+            Assert.Equal(2, Db.Status(codes[1]));
+        }
+
+        [Fact]
         public void UpdatePrintedMarkingCodes_NumbersCodesInTheShift_AndTheExportDtoCarriesTheNumber()
         {
             var gtin = Db.NewGtin();

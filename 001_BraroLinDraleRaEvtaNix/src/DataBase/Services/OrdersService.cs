@@ -215,9 +215,8 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 		}
 
 		/// <summary>
-		/// Updates the group code itself and then each direct child, one context per code. Errors
-		/// from the individual updates are ignored, so the method still reports "Success" when some
-		/// of them fail.
+		/// Updates the group code itself and then each direct child, one context per code. A failed
+		/// update does not stop the others; the method then returns false with the last error.
 		/// </summary>
 		public static bool SetGroupMarkingCodeStatusAndReportId(string markingCodeId, int statusId, string reportId, int reportTypeId, out string serviceError)
 		{
@@ -227,14 +226,18 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				IEnumerable<Code> enumerable = csmDatabaseContext.Codes.Where((Code cs) => cs.ParentMarkingCodeId == markingCodeId).ToList<Code>();
 				string markingCode = csmDatabaseContext.Codes.Where((Code cs) => cs.MarkingCodeId == markingCodeId).FirstOrDefault<Code>().MarkingCode;
 				string parentError;
-				SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out parentError);
+				bool result = SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out parentError);
 				foreach (Code code in enumerable)
 				{
 					string childError;
-					SetMarkingCodeStatusAndReportId(code.MarkingCode, statusId, reportId, reportTypeId, out childError);
+					if (!SetMarkingCodeStatusAndReportId(code.MarkingCode, statusId, reportId, reportTypeId, out childError))
+					{
+						result = false;
+						parentError = childError;
+					}
 				}
-				serviceError = "Success";
-				return true;
+				serviceError = result ? "Success" : parentError;
+				return result;
 			}
 			catch (Exception ex)
 			{
@@ -745,12 +748,17 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			bool result = true;
 			try
 			{
+				string failure = null;
 				foreach (Code markingCode in markingCodes)
 				{
 					string text;
-					UpdateMarkingCode(markingCode, out text);
+					if (!UpdateMarkingCode(markingCode, out text))
+					{
+						result = false;
+						failure = text;
+					}
 				}
-				serviceError = "Success";
+				serviceError = result ? "Success" : failure;
 				return result;
 			}
 			catch (Exception ex)
