@@ -124,6 +124,7 @@ namespace EvtaNix.Tests
             Assert.Equal(new[] { report, report, report, null }, rows.Select(r => new[] { r.PrintReportId, r.DropoutReportId, r.AggregationReportId }[reportTypeId - 1]));
             Assert.Equal(Ids(codes.Take(3)), Ids(OrdersService.GetMarkingCodesByReportAndReportType(report, documentTypeId, out error)));
             Assert.Contains(report, OrdersService.GetReportsListByGtin(gtin, reportTypeId, out error));
+            Assert.DoesNotContain(report, OrdersService.GetReportsListByGtin(Db.NewGtin(), reportTypeId, out error));
             Assert.False(OrdersService.SetMarkingCodeStatusAndReportId(Db.NewCode(gtin, 0).MarkingCode, status, report, reportTypeId, out _));
         }
 

@@ -1666,10 +1666,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					return null;
 				}
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				// Each report type is tied to one fixed status: 1 with 3, 2 with 9, 3 with 12. The
-				// gtin argument is not used.
-				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} ", arg, arg2);
-				list = csmDatabaseContext.Database.SqlQuery<string>(sql).ToList<string>();
+				// Each report type is tied to one fixed status: 1 with 3, 2 with 9, 3 with 12. Only
+				// codes of this gtin are read.
+				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} and c.gtin = @p1", arg, arg2);
+				list = csmDatabaseContext.Database.SqlQuery<string>(sql, new SQLiteParameter("p1", gtin)).ToList<string>();
 				serviceError = "Success";
 				return list;
 			}
