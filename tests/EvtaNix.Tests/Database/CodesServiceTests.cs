@@ -187,6 +187,20 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
+        public void CodeDtos_ConvertBackToCodes_WithTheirOrderUpdAndPrintData()
+        {
+            var code = Db.NewCode(Db.NewGtin(), 1);
+            code.UpdId = Db.NewId();
+            code.PrintedTimestamp = "2024-03-15 10:00 ";
+            code.ShiftNumber = "S1";
+            code.CodeNumberInShift = 4;
+
+            var back = Assert.Single(CodeDto.ToModelList(CodeDto.FromModelList(new List<Code> { code })));
+            Assert.Equal((code.OrderId, code.UpdId, code.PrintedTimestamp, code.ShiftNumber, code.CodeNumberInShift),
+                (back.OrderId, back.UpdId, back.PrintedTimestamp, back.ShiftNumber, back.CodeNumberInShift));
+        }
+
+        [Fact]
         public void UpdatePrintedMarkingCodes_NumbersCodesInTheShift_AndTheExportDtoCarriesTheNumber()
         {
             var gtin = Db.NewGtin();

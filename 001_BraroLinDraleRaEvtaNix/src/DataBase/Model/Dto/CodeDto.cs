@@ -101,6 +101,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
                     PutReportId = codeDto.PutReportId,
                     DropoutReportId = codeDto.DropoutReportId,
                     AggregationReportId = codeDto.AggregationReportId,
+                    OrderId = codeDto.OrderId,
+                    UpdId = codeDto.UpdId,
+                    PrintedTimestamp = codeDto.PrintedTimestamp,
+                    CodeNumberInShift = codeDto.CodeNumberInShift,
                     ShiftNumber = !string.IsNullOrEmpty(codeDto.ShiftNumber) ? codeDto.ShiftNumber : ""
                 });
             }
