@@ -49,7 +49,8 @@ namespace EvtaNix.Tests
             var first = NewPartner("ИП Иванов");
             var list = new List<Partner> { first, NewPartner("ООО Лютик"), new Partner { PartnerId = first.PartnerId, Name = "Дубль" } };
 
-            Assert.True(PartnersService.SavePartners(list, false, out string error), error);
+            Assert.False(PartnersService.SavePartners(list, false, out string error));
+            Assert.NotEqual("Success", error);
             Assert.Equal(new[] { "ИП Иванов", "ООО Лютик" }, PartnersService.GetPartners(out error)
                 .Where(p => p.PartnerId == list[0].PartnerId || p.PartnerId == list[1].PartnerId).Select(p => p.Name).OrderBy(n => n));
 

@@ -256,19 +256,23 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                 var db = new CsmDatabaseContext();
 
                 // Each partner is saved through SavePartner with its own context and its own
-                // SaveChanges, so one failing partner does not stop the rest, and its error is
-                // overwritten by the next call. The result still reports "Success" and true
-                // whatever the individual saves returned.
+                // SaveChanges, so one failing partner does not stop the rest. A failed save makes
+                // the result false, with the last failing partner's error.
+                var error = "Success";
                 foreach (var partner in partnerList)
                 {
-                    SavePartner(partner, out serviceError);
+                    if (!SavePartner(partner, out serviceError))
+                    {
+                        isCorrect = false;
+                        error = serviceError;
+                    }
                 }
 
                 // This context has no pending changes, because the partners were added through
                 // separate contexts.
                 db.SaveChanges();
 
-                serviceError = "Success";
+                serviceError = error;
                 return isCorrect;
             }
             catch (Exception e)
