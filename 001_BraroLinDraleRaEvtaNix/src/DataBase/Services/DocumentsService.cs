@@ -9,12 +9,13 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 		internal static System.Collections.Generic.List<DocumentDto> getDocumentsByProductCategory(int productCategory, out string serviceError)
 		{
 			try {
-				var context = new CsmDatabaseContext();
-				// ToList runs the query inside the try, so database errors become serviceError
-				// instead of escaping.
-				var documents = context.Documents.Where(o => o.CategoryId == productCategory).OrderByDescending(o => o.CreatedTimestamp).ToList();
-				serviceError = "Success";
-				return DocumentDto.fromModelList(documents);
+				using (var context = new CsmDatabaseContext()) {
+					// ToList runs the query inside the try, so database errors become serviceError
+					// instead of escaping.
+					var documents = context.Documents.Where(o => o.CategoryId == productCategory).OrderByDescending(o => o.CreatedTimestamp).ToList();
+					serviceError = "Success";
+					return DocumentDto.fromModelList(documents);
+				}
 			} catch (System.Exception e) {
 				serviceError = e.Message;
 				// On failure callers get null rather than an empty list, with the exception
@@ -36,10 +37,11 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				};
 				// The collection initializer calls Add on the Documents set, so SaveChanges
 				// inserts this entity.
-				var context = new CsmDatabaseContext {
+				using (var context = new CsmDatabaseContext {
 					Documents = { documentEntryEntity }
-				};
-				context.SaveChanges();
+				}) {
+					context.SaveChanges();
+				}
 				serviceError = "Success";
 				return true;
 			} catch (System.Exception e) {

@@ -26,10 +26,12 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
-                partnerList = db.Partners.ToList();
-                serviceError = "Success";
-                return partnerList;
+                using (var db = new CsmDatabaseContext())
+                {
+                    partnerList = db.Partners.ToList();
+                    serviceError = "Success";
+                    return partnerList;
+                }
             }
             catch (Exception e)
             {
@@ -113,11 +115,13 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
             var isCorrect = true;
             try
             {
-                var db = new CsmDatabaseContext();
-                db.Partners.Add(newPartner);
-                db.SaveChanges();
-                serviceError = "Success";
-                return isCorrect;
+                using (var db = new CsmDatabaseContext())
+                {
+                    db.Partners.Add(newPartner);
+                    db.SaveChanges();
+                    serviceError = "Success";
+                    return isCorrect;
+                }
             }
             catch (Exception e)
             {
