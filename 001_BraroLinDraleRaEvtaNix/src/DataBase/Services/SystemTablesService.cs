@@ -103,19 +103,22 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                         Console.WriteLine($"update DB error{e}");
                     }
                 }
-                // One threshold covers ids 8 to 10 because they are added together; a table with
-                // eight or nine rows gets all three again.
+                // One threshold covers ids 8 to 10 because they are added together; each is added
+                // only when its id is missing, so a table with eight or nine rows gets only the rest.
                 if (csmDatabaseContext.ProductCategories.Count() < 10)
                 {
                     ProductCategory productCategory;
                     productCategory = new ProductCategory() { Id = 8, Name = "Медицинские изделия", Prefix = "Wheelchairs" };
-                    csmDatabaseContext.ProductCategories.Add(productCategory);
+                    if (csmDatabaseContext.ProductCategories.Find(8) == null)
+                        csmDatabaseContext.ProductCategories.Add(productCategory);
                     csmDatabaseContext.SaveChanges();
                     productCategory = new ProductCategory() { Id = 9, Name = "БАДы", Prefix = "Bio" };
-                    csmDatabaseContext.ProductCategories.Add(productCategory);
+                    if (csmDatabaseContext.ProductCategories.Find(9) == null)
+                        csmDatabaseContext.ProductCategories.Add(productCategory);
                     csmDatabaseContext.SaveChanges();
                     productCategory = new ProductCategory() { Id = 10, Name = "Антисептики", Prefix = "Antiseptic" };
-                    csmDatabaseContext.ProductCategories.Add(productCategory);
+                    if (csmDatabaseContext.ProductCategories.Find(10) == null)
+                        csmDatabaseContext.ProductCategories.Add(productCategory);
                     csmDatabaseContext.SaveChanges();
                     try
                     {
