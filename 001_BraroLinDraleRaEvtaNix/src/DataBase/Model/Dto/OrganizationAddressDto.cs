@@ -10,14 +10,14 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
 
         /// <summary>
         /// Built on every read and never stored; the empty setter discards assigned or deserialized
-        /// values. Reading it requires OrganizationRegion to be set. Building and Settlement are
+        /// values. Without OrganizationRegion its part is empty. Building and Settlement are
         /// not part of the text.
         /// </summary>
         public string FullAddress
         {
             get
             {
-                return Index + ", " + OrganizationRegion.Name + ",  " + District + ", " + Town + ", " + Street + ",  " + House + ",  " + Appartment;
+                return Index + ", " + OrganizationRegion?.Name + ",  " + District + ", " + Town + ", " + Street + ",  " + House + ",  " + Appartment;
             }
             set { }
         }
