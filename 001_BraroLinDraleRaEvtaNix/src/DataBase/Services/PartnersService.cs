@@ -259,6 +259,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
             {
                 var db = new CsmDatabaseContext();
 
+                // isClear empties the table first, as ClearPartners does.
+                if (isClear && !ClearPartners(out serviceError))
+                    return false;
+
                 // Each partner is saved through SavePartner with its own context and its own
                 // SaveChanges, so one failing partner does not stop the rest. A failed save makes
                 // the result false, with the last failing partner's error.
