@@ -124,6 +124,7 @@ namespace EvtaNix.Tests
             Assert.Equal(new[] { report, report, report, null }, rows.Select(r => new[] { r.PrintReportId, r.DropoutReportId, r.AggregationReportId }[reportTypeId - 1]));
             Assert.Equal(Ids(codes.Take(3)), Ids(OrdersService.GetMarkingCodesByReportAndReportType(report, documentTypeId, out error)));
             Assert.Contains(report, OrdersService.GetReportsListByGtin(gtin, reportTypeId, out error));
+            Assert.DoesNotContain(report, OrdersService.GetReportsListByGtin(Db.NewGtin(), reportTypeId, out error));
             Assert.False(OrdersService.SetMarkingCodeStatusAndReportId(Db.NewCode(gtin, 0).MarkingCode, status, report, reportTypeId, out _));
         }
 
@@ -169,6 +170,34 @@ namespace EvtaNix.Tests
             Assert.True(OrdersService.SaveAggregation(units.Skip(1).ToList(), pack.MarkingCodeId, out error), error);
             Assert.Equal(Ids(units[1], units[2]), Ids(OrdersService.GetMarkingCodesByParentId(pack.MarkingCodeId, out error)));
             Assert.Equal(units.Skip(1).Select(u => GS1.Parse2String(u.MarkingCode)).OrderBy(s => s), OrdersService.GetSntinsByGroupCode(pack).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void EditedCodes_OneOfThemGone_ReportTheFailure_AndSaveTheRest()
+        {
+            var gtin = Db.NewGtin();
+            var codes = Db.Save(Db.NewCode(gtin, 1), Db.NewCode(gtin, 1));
+            // edit codes screen: its list was loaded before one of the codes was dropped
+            OrdersService.DropCodes(codes.Take(1).ToList(), out _);
+            codes.ForEach(c => c.StatusId = 2);
+
+            Assert.False(OrdersService.UpdateMarkingCodes(codes, out string error));
+            Assert.NotEqual("Success", error);
+            Assert.Equal(2, Db.Status(codes[1]));
+        }
+
+        [Fact]
+        public void CodeDtos_ConvertBackToCodes_WithTheirOrderUpdAndPrintData()
+        {
+            var code = Db.NewCode(Db.NewGtin(), 1);
+            code.UpdId = Db.NewId();
+            code.PrintedTimestamp = "2024-03-15 10:00 ";
+            code.ShiftNumber = "S1";
+            code.CodeNumberInShift = 4;
+
+            var back = Assert.Single(CodeDto.ToModelList(CodeDto.FromModelList(new List<Code> { code })));
+            Assert.Equal((code.OrderId, code.UpdId, code.PrintedTimestamp, code.ShiftNumber, code.CodeNumberInShift),
+                (back.OrderId, back.UpdId, back.PrintedTimestamp, back.ShiftNumber, back.CodeNumberInShift));
         }
 
         [Fact]

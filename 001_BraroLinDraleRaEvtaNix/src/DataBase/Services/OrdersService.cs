@@ -215,9 +215,8 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 		}
 
 		/// <summary>
-		/// Updates the group code itself and then each direct child, one context per code. Errors
-		/// from the individual updates are ignored, so the method still reports "Success" when some
-		/// of them fail.
+		/// Updates the group code itself and then each direct child, one context per code. A failed
+		/// update does not stop the others; the method then returns false with the last error.
 		/// </summary>
 		public static bool SetGroupMarkingCodeStatusAndReportId(string markingCodeId, int statusId, string reportId, int reportTypeId, out string serviceError)
 		{
@@ -227,14 +226,18 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				IEnumerable<Code> enumerable = csmDatabaseContext.Codes.Where((Code cs) => cs.ParentMarkingCodeId == markingCodeId).ToList<Code>();
 				string markingCode = csmDatabaseContext.Codes.Where((Code cs) => cs.MarkingCodeId == markingCodeId).FirstOrDefault<Code>().MarkingCode;
 				string parentError;
-				SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out parentError);
+				bool result = SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out parentError);
 				foreach (Code code in enumerable)
 				{
 					string childError;
-					SetMarkingCodeStatusAndReportId(code.MarkingCode, statusId, reportId, reportTypeId, out childError);
+					if (!SetMarkingCodeStatusAndReportId(code.MarkingCode, statusId, reportId, reportTypeId, out childError))
+					{
+						result = false;
+						parentError = childError;
+					}
 				}
-				serviceError = "Success";
-				return true;
+				serviceError = result ? "Success" : parentError;
+				return result;
 			}
 			catch (Exception ex)
 			{
@@ -745,12 +748,17 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			bool result = true;
 			try
 			{
+				string failure = null;
 				foreach (Code markingCode in markingCodes)
 				{
 					string text;
-					UpdateMarkingCode(markingCode, out text);
+					if (!UpdateMarkingCode(markingCode, out text))
+					{
+						result = false;
+						failure = text;
+					}
 				}
-				serviceError = "Success";
+				serviceError = result ? "Success" : failure;
 				return result;
 			}
 			catch (Exception ex)
@@ -1658,10 +1666,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					return null;
 				}
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				// Each report type is tied to one fixed status: 1 with 3, 2 with 9, 3 with 12. The
-				// gtin argument is not used.
-				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} ", arg, arg2);
-				list = csmDatabaseContext.Database.SqlQuery<string>(sql).ToList<string>();
+				// Each report type is tied to one fixed status: 1 with 3, 2 with 9, 3 with 12. Only
+				// codes of this gtin are read.
+				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} and c.gtin = @p1", arg, arg2);
+				list = csmDatabaseContext.Database.SqlQuery<string>(sql, new SQLiteParameter("p1", gtin)).ToList<string>();
 				serviceError = "Success";
 				return list;
 			}

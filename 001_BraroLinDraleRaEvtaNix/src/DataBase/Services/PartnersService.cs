@@ -26,10 +26,12 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
-                partnerList = db.Partners.ToList();
-                serviceError = "Success";
-                return partnerList;
+                using (var db = new CsmDatabaseContext())
+                {
+                    partnerList = db.Partners.ToList();
+                    serviceError = "Success";
+                    return partnerList;
+                }
             }
             catch (Exception e)
             {
@@ -113,11 +115,13 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
             var isCorrect = true;
             try
             {
-                var db = new CsmDatabaseContext();
-                db.Partners.Add(newPartner);
-                db.SaveChanges();
-                serviceError = "Success";
-                return isCorrect;
+                using (var db = new CsmDatabaseContext())
+                {
+                    db.Partners.Add(newPartner);
+                    db.SaveChanges();
+                    serviceError = "Success";
+                    return isCorrect;
+                }
             }
             catch (Exception e)
             {
@@ -255,20 +259,28 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
             {
                 var db = new CsmDatabaseContext();
 
+                // isClear empties the table first, as ClearPartners does.
+                if (isClear && !ClearPartners(out serviceError))
+                    return false;
+
                 // Each partner is saved through SavePartner with its own context and its own
-                // SaveChanges, so one failing partner does not stop the rest, and its error is
-                // overwritten by the next call. The result still reports "Success" and true
-                // whatever the individual saves returned.
+                // SaveChanges, so one failing partner does not stop the rest. A failed save makes
+                // the result false, with the last failing partner's error.
+                var error = "Success";
                 foreach (var partner in partnerList)
                 {
-                    SavePartner(partner, out serviceError);
+                    if (!SavePartner(partner, out serviceError))
+                    {
+                        isCorrect = false;
+                        error = serviceError;
+                    }
                 }
 
                 // This context has no pending changes, because the partners were added through
                 // separate contexts.
                 db.SaveChanges();
 
-                serviceError = "Success";
+                serviceError = error;
                 return isCorrect;
             }
             catch (Exception e)
