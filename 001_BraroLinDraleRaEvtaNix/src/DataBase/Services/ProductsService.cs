@@ -78,7 +78,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                     ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
                 };
 
-                var db = new CsmDatabaseContext();
+                using var db = new CsmDatabaseContext();
                 // First, not FirstOrDefault: a missing gtin throws and the method returns false
                 // without saving anything.
                 var product = db.Products.Where(p => p.Gtin == gtin).First();
@@ -242,7 +242,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
+                using var db = new CsmDatabaseContext();
                 int productCategoryId;
                 switch (productCategory)
                 {
@@ -469,7 +469,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
+                using var db = new CsmDatabaseContext();
                 // The clear goes in the same context as the insert below, so one SaveChanges
                 // commits both or neither: a failed insert leaves the category as it was.
                 db.Products.RemoveRange(db.Products.Where(p => p.ProductCategoryId == productCategoryId));
@@ -756,7 +756,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
+                using var db = new CsmDatabaseContext();
                 // Reads every product row and filters in memory, so the cost grows with the whole
                 // table, not the category. Remove while enumerating the DbSet only marks rows, and
                 // the deletes run at SaveChanges.
@@ -788,7 +788,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
             try
             {
-                var db = new CsmDatabaseContext();
+                using var db = new CsmDatabaseContext();
                 foreach (var item in db.Products)
                 {
                     if (item.ProductCategoryId == productCategoryId)

@@ -18,7 +18,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
         {
             try
             {
-                CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
+                using CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
                 // An empty table gets all ten categories in one SaveChanges, so the later count
                 // checks then see ten rows and add nothing.
                 if (csmDatabaseContext.ProductCategories.Count() == 0)

@@ -19,7 +19,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
         {
             try
             {
-                CsmDatabaseContext database = new CsmDatabaseContext();
+                using CsmDatabaseContext database = new CsmDatabaseContext();
                 try
                 {
                     // SQLite has no ADD COLUMN IF NOT EXISTS, so the duplicate-column error on
