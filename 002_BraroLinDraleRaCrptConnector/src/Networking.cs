@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using log4net;
 using Newtonsoft.Json;
 using BraroLin.DraleRa.CrptConnector.Suz.ApiObjects;
@@ -347,14 +348,11 @@ namespace BraroLin.DraleRa.CrptConnector
 
                 var parameter = par;
 
-                if (parameter.Contains("\""))
-                {
-                    parameter = parameter.Replace("\"", "\\\"");
-                }
-                if (parameter.Contains("'"))
-                {
-                    parameter = parameter.Replace("'", "\\'");
-                }
+                // Windows argument rules: inside double quotes a quote is escaped with a backslash,
+                // and only the backslashes just before a quote or the closing quote are doubled; an
+                // apostrophe stays as it is.
+                parameter = Regex.Replace(parameter, @"(\\*)""", "$1$1\\\"");
+                parameter = Regex.Replace(parameter, @"(\\+)$", "$1$1");
 
                 args.Append("\"" + parameter + "\"");
                 args.Append(" ");
@@ -375,9 +373,14 @@ namespace BraroLin.DraleRa.CrptConnector
             })
             {
                 process.Start();
-                process.WaitForExit(timeoutInSeconds * 1000);
+                // Both redirected streams are read while curl runs, so a full pipe cannot block it;
+                // past the timeout curl is killed.
+                var output = process.StandardOutput.ReadToEndAsync();
+                process.StandardError.ReadToEndAsync();
+                if (!process.WaitForExit(timeoutInSeconds * 1000))
+                    process.Kill();
 
-                return process.StandardOutput.ReadToEnd();
+                return output.Result;
             }
         }
 
