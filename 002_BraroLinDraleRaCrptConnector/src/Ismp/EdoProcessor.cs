@@ -257,14 +257,25 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 var response = JsonConvert.DeserializeObject<SendUpdResponse>(responseResult);
 
-                // The id is escaped for use in a URL path. A missing id becomes an empty segment.
-                var _docId = Uri.EscapeDataString(response.Id ?? string.Empty);
+                // The id is escaped for use in a URL path. A missing id, or an empty upload reply,
+                // becomes an empty segment.
+                var _docId = Uri.EscapeDataString(response?.Id ?? string.Empty);
 
                 var url = _edoServer + "/api/v1/outgoing-documents/" + _docId + "/signature";
 
-                // The second request's result is not checked. Success is reported once the upload
-                // response has been parsed.
-                Networking.ExecuteCurl("curl --location --request POST '" + url + "' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
+                // Success is reported only when the signature is not refused: an error reply of the
+                // second request comes back with its text and an empty body, so the document counts
+                // as not sent.
+                var signatureResult = Networking.ExecuteCurl("curl --location --request POST '" + url + "' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
+                var signatureErrors = JsonConvert.DeserializeObject<ErrorResponse>(signatureResult);
+                if (signatureErrors?.GlobalErrors?.Length > 0 || signatureErrors?.FieldErrors?.Length > 0)
+                {
+                    return new NetworkingResponse
+                    {
+                        GlobalError = new GlobalError { ErrorCode = -1, Error = signatureResult },
+                        Body = ""
+                    };
+                }
 
                 GlobalError globalError = new GlobalError { ErrorCode = 0, Error = "Успешно отправлено" };
 
@@ -274,7 +285,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                     Body = responseResult
                 };
             }
-            catch (JsonSerializationException e)
+            catch (JsonException e)
             {
                 _log.Error($"Ошибка при полчении документов", e);
 
