@@ -63,13 +63,13 @@ public sealed partial class CrptServer
         return null;
     }
 
-    /// <summary>Dates go out as .NET ticks: the connector reads them with new DateTime(long).</summary>
+    /// <summary>Dates go out as epoch milliseconds, as the EDO server sends them.</summary>
     static Reply EdoList(List<EdoDocument> docs, string partner) => Json(new
     {
         items = docs.Select(d => new JsonObject
         {
             ["id"] = d.Id,
-            ["date"] = d.Date.Ticks,
+            ["date"] = new DateTimeOffset(d.Date).ToUnixTimeMilliseconds(),
             ["number"] = d.Number,
             [partner] = d.Partner?.DeepClone(),
             ["status"] = d.Status,

@@ -32,6 +32,23 @@ namespace EvtaNix.Tests.Connector
         }
 
         [Fact]
+        public void OutgoingDocumentDate_IsReadFromEpochMilliseconds()
+        {
+            var outgoing = _f.Edo().GetOutgoingDocuments().Items.Single(d => d.Number == "УПД-1001");
+
+            Assert.Equal((new DateTime(2024, 3, 18, 14, 0, 0), new DateTime(2024, 3, 18, 14, 0, 0)),
+                (EdoCrptDocumentDto.fromModel(outgoing).DocumentDate, outgoing.DocumentDate));
+        }
+
+        [Fact]
+        public void UpdLineAmount_AddsTheVat()
+        {
+            var item = new UpdItem { Quantity = 2, UnitPrice = 50, ItemVat = Vat.GetVats().Single(v => v.Value == 20) };
+
+            Assert.Equal(120f, item.GetAmount());
+        }
+
+        [Fact]
         public void Content_IsDecodedFromWindows1251()
         {
             var edo = _f.Edo();

@@ -43,10 +43,9 @@ namespace BraroLin.DraleRa.CrptConnector.Edo.Model
         public int Total_price { get; set; }
         public int Total_vat_amount { get; set; }
         /// <summary>
-        /// Reads Date as ticks, so epoch milliseconds would give a year near the start of the
-        /// calendar.
+        /// Reads Date as epoch milliseconds, in local time.
         /// </summary>
-        public DateTime DocumentDate { get { return new DateTime(Date); } }
+        public DateTime DocumentDate { get { return DateTimeOffset.FromUnixTimeMilliseconds(Date).LocalDateTime; } }
 
         #endregion
     }
@@ -125,7 +124,7 @@ namespace BraroLin.DraleRa.CrptConnector.Edo.Model
                     Total_price      = document.Total_price/100f,
                     DocumentType     = "Входящий УПД",
                     Total_vat_amount = document.Total_vat_amount/100f,
-                    DocumentDate     = new DateTime(document.Date),
+                    DocumentDate     = DateTimeOffset.FromUnixTimeMilliseconds(document.Date).LocalDateTime,
                     Status           = document.Status,
                 Id = document.Id
             };
@@ -152,7 +151,7 @@ namespace BraroLin.DraleRa.CrptConnector.Edo.Model
                     Total_price      = document.Total_price/100f,
                     DocumentType     = "Исходящий УПД",
                     Total_vat_amount = document.Total_vat_amount/100f,
-                    DocumentDate     = new DateTime(document.Date),
+                    DocumentDate     = DateTimeOffset.FromUnixTimeMilliseconds(document.Date).LocalDateTime,
                     Status           = document.Status,
                     Id               = document.Id
             };

@@ -34,8 +34,8 @@ namespace BraroLin.DraleRa.CrptConnector.Edo.Model
         }
 
         public float GetAmount(){
-            // Subtracts VAT from the net amount instead of adding it: 2 × 50 at 20 gives 80.
-            return this.Quantity * this.UnitPrice -  this.Quantity * this.UnitPrice * this.ItemVat.Value / 100.0f;
+            // Adds VAT to the net amount: 2 × 50 at 20 gives 120.
+            return this.Quantity * this.UnitPrice +  this.Quantity * this.UnitPrice * this.ItemVat.Value / 100.0f;
         }
     }
 
