@@ -189,9 +189,9 @@ public sealed partial class CrptServer : IDisposable
     static Reply Error(int status, int code, string text) =>
         Json(new { success = false, globalErrors = new[] { new { error = text, errorCode = code } } }, status);
 
-    /// <summary>A field validation error: fieldErrors[0].fieldError / errorCode.</summary>
+    /// <summary>A field validation error: fieldErrors[0].fieldName (the text before ':') / fieldError / errorCode.</summary>
     static Reply FieldError(string text) =>
-        Json(new { success = false, fieldErrors = new[] { new { fieldError = text, errorCode = 400 } } }, 400);
+        Json(new { success = false, fieldErrors = new[] { new { fieldName = text.Split(':')[0], fieldError = text, errorCode = 400 } } }, 400);
 
     // ---- request and JSON helpers ---------------------------------------------------------------------
 

@@ -231,9 +231,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 _log.Error("Ошибка получения токена СУЗ", err);
             }
 
-            // Reached only after an exception has been logged. Callers get null instead of a
-            // response.
-            return null;
+            // Reached only after an exception has been logged. Callers get the renewal error in
+            // GlobalError, as for a refused renewal.
+            return new TokenResponse { GlobalError = new GlobalError("Ошибка получения токена СУЗ", -1) };
         }
 
         /// <summary>

@@ -11,10 +11,10 @@ namespace BraroLin.DraleRa.CrptConnector.Suz.ApiObjects
     public string FieldErrorDescr { get; set; }
 
     /// <summary>
-    /// Declared as int, so a non-numeric fieldName in the JSON fails deserialization.
+    /// The name of the field in error, as text.
     /// </summary>
     [JsonProperty("fieldName")]
-    public int FieldName { get; set; }
+    public string FieldName { get; set; }
 
     [JsonProperty("errorCode")]
     public int ErrorCode { get; set; }
