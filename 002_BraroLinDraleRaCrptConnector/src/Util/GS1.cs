@@ -16,7 +16,8 @@ namespace BraroLin.DraleRa.CrptConnector.Util
     /// </summary>
     private List<Element> _elements;
     /// <summary>
-    /// Cached ToString result; every AddElement call clears it so the next ToString re-renders.
+    /// Cached ToString result; every AddElement call and every removal clears it so the next
+    /// ToString re-renders.
     /// </summary>
     private string _text;
 
@@ -54,7 +55,10 @@ namespace BraroLin.DraleRa.CrptConnector.Util
           AddElement(-1, ai, ai.AICode, value);
         }
         else
+        {
+          _text = null;                                                                        // Сбрасываем предварительно вычисленное строковое представление.
           _elements.RemoveAll(delegate(Element x) { return x.AI == ai; });
+        }
       }
     }
 
@@ -78,7 +82,10 @@ namespace BraroLin.DraleRa.CrptConnector.Util
         if (value != null)
           AddElement(-1, null, aiCode, value);
         else
+        {
+          _text = null;                                                                        // Сбрасываем предварительно вычисленное строковое представление.
           _elements.RemoveAll(delegate(Element x) { return x.AICode == aiCode; });
+        }
       }
     }
 
@@ -110,7 +117,7 @@ namespace BraroLin.DraleRa.CrptConnector.Util
         string barcode_out = "";
         foreach (var element in Parse(barcode))
         {
-            if (element.AICode.Equals("01") || element.AICode.Equals("21"))
+            if ("01".Equals(element.AICode) || "21".Equals(element.AICode))
                 barcode_out += element.AICode.ToString()+element.Value.ToString();
         }
         return barcode_out;
