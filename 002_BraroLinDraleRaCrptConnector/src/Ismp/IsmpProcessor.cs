@@ -751,6 +751,22 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                     case 6:
                         requestUrl += $"{inn}?pg=perfumery";
                         break;
+
+                    case 7:
+                        requestUrl += $"{inn}?pg=beer";
+                        break;
+
+                    case 8:
+                        requestUrl += $"{inn}?pg=wheelchairs";
+                        break;
+
+                    case 9:
+                        requestUrl += $"{inn}?pg=bio";
+                        break;
+
+                    case 10:
+                        requestUrl += $"{inn}?pg=antiseptic";
+                        break;
                 }
                 return Networking.SendGetRequest(Networking.GetApiUrl(_markingServer, requestUrl), HttpHeaders);
             }

@@ -32,6 +32,14 @@ namespace EvtaNix.Tests.Connector
         }
 
         [Fact]
+        public void BeerCard_KeepsItsConsumerPackageVolume()
+        {
+            var beer = (CrptNomenclatureBeer)_f.Ismp().GetTrueCrptNomenclatures(CrptProductCategory.Beer).Single();
+
+            Assert.Equal("0.5", beer.СonsumerPackageVolume);
+        }
+
+        [Fact]
         public void PutDocument_IsFoundByNumber_CheckedAgainstIssuedCodes()
         {
             var ismp = _f.Ismp();
@@ -74,6 +82,18 @@ namespace EvtaNix.Tests.Connector
             Assert.Equal("ООО «Молочный двор»", (string)participant["name"]);
             Assert.Equal(15000, ismp.GetBalance(1));   // 1 500 000 kopecks
             Assert.Equal(735, ismp.GetBalance(2));
+        }
+
+        [Theory]
+        [InlineData(7)]
+        [InlineData(8)]
+        [InlineData(9)]
+        [InlineData(10)]
+        public void Participant_IsFoundForTheOtherCategoryIds(int productCategoryId)
+        {
+            var participant = JObject.Parse(_f.Ismp().GetParticipant(productCategoryId, Inn).Body);
+
+            Assert.Equal("ООО «Молочный двор»", (string)participant["name"]);
         }
 
         [Fact]

@@ -182,8 +182,9 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp.Model
         public string   DeclNumber              { get; set; }
         /// <summary>
         /// The first letter of this name is a Cyrillic character, so searching for the name with a
-        /// Latin C will not find it.
+        /// Latin C will not find it; the JSON name is given in Latin letters.
         /// </summary>
+        [JsonProperty("consumerPackageVolume")]
         public string   СonsumerPackageVolume   { get; set; }
         public string   VolumeFractionEthylAlcohol { get; set; }
         public string   DeclarationNumber       { get; set; } 
