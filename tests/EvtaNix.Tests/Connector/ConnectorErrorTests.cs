@@ -43,6 +43,16 @@ namespace EvtaNix.Tests.Connector
         }
 
         [Fact]
+        public void RefusedToken_WithDynamicFlag_SignedReportAndClose_AreRetriedWithTheRenewedToken()
+        {
+            var report = JsonConvert.SerializeObject(new UtilisationReportDtoMilk { UsageType = "VERIFIED", Sntins = _f.NewCodes(1), ParticipantId = Inn }, AppJson);
+            var orderId = PostOrder(_f.Suz(), 1, ShoesGtin);
+
+            Assert.True(_f.Suz(useDynamicToken: true, dynamicToken: "expired").PostUtilization(out string error, out string reportId, report), error);
+            Assert.True(_f.Suz(useDynamicToken: true, dynamicToken: "expired").CloseOrder(out error, orderId), error);
+        }
+
+        [Fact]
         public void RefusedToken_WithoutDynamicFlag_IsReturned()
         {
             Assert.False(_f.Suz(staticToken: "expired").CheckConnection(out string error));
