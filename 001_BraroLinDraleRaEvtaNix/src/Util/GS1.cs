@@ -241,6 +241,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 }
                 else
                 {
+                    _text = null;
                     _elements.RemoveAll(delegate (Element x) { return x.AI == ai; });
                 }
             }
@@ -271,6 +272,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 }
                 else
                 {
+                    _text = null;
                     _elements.RemoveAll(delegate (Element x) { return x.AICode == aiCode; });
                 }
             }

@@ -120,58 +120,52 @@ namespace BraroLin.DraleRa.CrptConnector.Cryptography
             string inPath = Path.GetTempFileName();
             string outPath = Path.GetTempFileName();
 
-            // The temp files hold the data and its signature, so both are deleted on every way out.
-            try
+            File.WriteAllText(inPath, input);
+
+            // Вызов команды csptest.
+            Process process = new Process();
+            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            process.StartInfo.CreateNoWindow = true;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.RedirectStandardError = true;
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(cryptoProvider.ImagePath), "csptest.exe");
+            // Embedded quotes are backslash-escaped so the PIN stays one quoted argument.
+            string passwordArgument = string.Format("-password \"{0}\" ", (certificatePin ?? string.Empty).Replace("\"", "\\\""));
+            // The signature is written base64 to the output file; -add includes the certificate in
+            // the signature and -detached leaves the data out.
+            process.StartInfo.Arguments = string.Format("-sfsign -sign {0}-in \"{1}\" -out \"{2}\" -my \"{3}\" {4}-base64 -add",
+                detached ? "-detached " : string.Empty,inPath,outPath, certificate.Thumbprint.Replace("\"", "\\\""),
+                passwordArgument);
+            process.EnableRaisingEvents = true;
+            // The password argument is masked before logging.
+            _log.Debug($"Вызов криптопровайдера ({process.StartInfo.FileName}) с параметрами {process.StartInfo.Arguments.Replace(passwordArgument, "-password \"***\" ")}");
+            process.Start();
+            // Both redirected streams are read while csptest runs, so a full pipe cannot block it.
+            var outputTask = process.StandardOutput.ReadToEndAsync();
+            var errorTask = process.StandardError.ReadToEndAsync();
+            // The output file is read only after the process exits.
+            process.WaitForExit();
+
+            // Line breaks from the base64 output are removed to give a single-line signature.
+            string signedResult = File.ReadAllText(outPath)?.Replace("\r\n", "");
+            // The temp files hold the data and its signature; they are not needed once read.
+            File.Delete(inPath);
+            File.Delete(outPath);
+
+            using (StreamReader outputStreamReader = process.StandardOutput)
+            using (StreamReader errorStreamReader = process.StandardError)
             {
-                File.WriteAllText(inPath, input);
-
-                // Вызов команды csptest.
-                Process process = new Process();
-                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                process.StartInfo.CreateNoWindow = true;
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.RedirectStandardError = true;
-                process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(cryptoProvider.ImagePath), "csptest.exe");
-                // Embedded quotes are backslash-escaped so the PIN stays one quoted argument.
-                string passwordArgument = string.Format("-password \"{0}\" ", (certificatePin ?? string.Empty).Replace("\"", "\\\""));
-                // The signature is written base64 to the output file; -add includes the certificate in
-                // the signature and -detached leaves the data out.
-                process.StartInfo.Arguments = string.Format("-sfsign -sign {0}-in \"{1}\" -out \"{2}\" -my \"{3}\" {4}-base64 -add",
-                    detached ? "-detached " : string.Empty,inPath,outPath, certificate.Thumbprint.Replace("\"", "\\\""),
-                    passwordArgument);
-                process.EnableRaisingEvents = true;
-                // The password argument is masked before logging.
-                _log.Debug($"Вызов криптопровайдера ({process.StartInfo.FileName}) с параметрами {process.StartInfo.Arguments.Replace(passwordArgument, "-password \"***\" ")}");
-                process.Start();
-                // Both redirected streams are read while csptest runs, so a full pipe cannot block it.
-                var outputTask = process.StandardOutput.ReadToEndAsync();
-                var errorTask = process.StandardError.ReadToEndAsync();
-                // The output file is read only after the process exits.
-                process.WaitForExit();
-
-                // Line breaks from the base64 output are removed to give a single-line signature.
-                string signedResult = File.ReadAllText(outPath)?.Replace("\r\n", "");
-
-                using (StreamReader outputStreamReader = process.StandardOutput)
-                using (StreamReader errorStreamReader = process.StandardError)
-                {
-                    string output = outputTask.Result;
-                    string error = errorTask.Result;
-                    _log.Debug($"Результат вызова криптопровайдера:\r\nКод возврата: {process.ExitCode}.\r\nВозвращаемые данные: {signedResult}.\r\noutput:\r\n{output}\r\nerror:\r\n{error}");
-                }
-
-                // An empty output file is the failure signal; the exit code itself is not checked.
-                if (string.IsNullOrEmpty(signedResult))
-                    throw new Exception(string.Format("Ошибка при формировании данных криптопровайдером. Код возврата: {0}", process.ExitCode));
-
-                return signedResult;
+                string output = outputTask.Result;
+                string error = errorTask.Result;
+                _log.Debug($"Результат вызова криптопровайдера:\r\nКод возврата: {process.ExitCode}.\r\nВозвращаемые данные: {signedResult}.\r\noutput:\r\n{output}\r\nerror:\r\n{error}");
             }
-            finally
-            {
-                File.Delete(inPath);
-                File.Delete(outPath);
-            }
+
+            // An empty output file is the failure signal; the exit code itself is not checked.
+            if (string.IsNullOrEmpty(signedResult))
+                throw new Exception(string.Format("Ошибка при формировании данных криптопровайдером. Код возврата: {0}", process.ExitCode));
+
+            return signedResult;
         }
 
         /// <summary>
@@ -193,48 +187,42 @@ namespace BraroLin.DraleRa.CrptConnector.Cryptography
             string inPath = filePath;
             string outPath = Path.GetTempFileName();
 
-            // The temp output file is deleted on every way out; the input is the caller's file and stays.
-            try
+            // Вызов команды csptest.
+            Process process = new Process();
+            process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            process.StartInfo.CreateNoWindow = true;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.RedirectStandardError = true;
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(cryptoProvider.ImagePath), "csptest.exe");
+            string passwordArgument = string.Format("-password \"{0}\" ", (certificatePin ?? string.Empty).Replace("\"", "\\\""));
+            process.StartInfo.Arguments = string.Format("-sfsign -sign {0}-in \"{1}\" -out \"{2}\" -my \"{3}\" {4}-base64 -add",
+                detached ? "-detached " : string.Empty,inPath,outPath, certificate.Thumbprint.Replace("\"", "\\\""),
+                passwordArgument);                                        
+            process.EnableRaisingEvents = true;
+            _log.Debug($"Вызов криптопровайдера ({process.StartInfo.FileName}) с параметрами {process.StartInfo.Arguments.Replace(passwordArgument, "-password \"***\" ")}");
+            process.Start();
+            // Both redirected streams are read while csptest runs, so a full pipe cannot block it.
+            var outputTask = process.StandardOutput.ReadToEndAsync();
+            var errorTask = process.StandardError.ReadToEndAsync();
+            process.WaitForExit();
+
+            string signedResult = File.ReadAllText(outPath)?.Replace("\r\n", "");
+            // The input is the caller's file and stays.
+            File.Delete(outPath);
+
+            using (StreamReader outputStreamReader = process.StandardOutput)
+            using (StreamReader errorStreamReader = process.StandardError)
             {
-                // Вызов команды csptest.
-                Process process = new Process();
-                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                process.StartInfo.CreateNoWindow = true;
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.RedirectStandardError = true;
-                process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(cryptoProvider.ImagePath), "csptest.exe");
-                string passwordArgument = string.Format("-password \"{0}\" ", (certificatePin ?? string.Empty).Replace("\"", "\\\""));
-                process.StartInfo.Arguments = string.Format("-sfsign -sign {0}-in \"{1}\" -out \"{2}\" -my \"{3}\" {4}-base64 -add",
-                    detached ? "-detached " : string.Empty,inPath,outPath, certificate.Thumbprint.Replace("\"", "\\\""),
-                    passwordArgument);                                        
-                process.EnableRaisingEvents = true;
-                _log.Debug($"Вызов криптопровайдера ({process.StartInfo.FileName}) с параметрами {process.StartInfo.Arguments.Replace(passwordArgument, "-password \"***\" ")}");
-                process.Start();
-                // Both redirected streams are read while csptest runs, so a full pipe cannot block it.
-                var outputTask = process.StandardOutput.ReadToEndAsync();
-                var errorTask = process.StandardError.ReadToEndAsync();
-                process.WaitForExit();
-
-                string signedResult = File.ReadAllText(outPath)?.Replace("\r\n", "");
-
-                using (StreamReader outputStreamReader = process.StandardOutput)
-                using (StreamReader errorStreamReader = process.StandardError)
-                {
-                    string output = outputTask.Result;
-                    string error = errorTask.Result;
-                    _log.Debug($"Результат вызова криптопровайдера:\r\nКод возврата: {process.ExitCode}.\r\nВозвращаемые данные: {signedResult}.\r\noutput:\r\n{output}\r\nerror:\r\n{error}");
-                }
-
-                if (string.IsNullOrEmpty(signedResult))
-                    throw new Exception($"Ошибка при формировании данных криптопровайдером. Код возврата: {process.ExitCode}");
-
-                return signedResult;
+                string output = outputTask.Result;
+                string error = errorTask.Result;
+                _log.Debug($"Результат вызова криптопровайдера:\r\nКод возврата: {process.ExitCode}.\r\nВозвращаемые данные: {signedResult}.\r\noutput:\r\n{output}\r\nerror:\r\n{error}");
             }
-            finally
-            {
-                File.Delete(outPath);
-            }
+
+            if (string.IsNullOrEmpty(signedResult))
+                throw new Exception($"Ошибка при формировании данных криптопровайдером. Код возврата: {process.ExitCode}");
+
+            return signedResult;
         }
     }
 }

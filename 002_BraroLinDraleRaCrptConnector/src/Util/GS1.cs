@@ -381,6 +381,8 @@ namespace BraroLin.DraleRa.CrptConnector.Util
         // Removes earlier elements with the exact same code, so the indexers and AddElement
         // replace a value instead of duplicating it.
         _elements.RemoveAll(delegate(Element x) { return x.AICode == aiCode; });                // Заменяет имеющееся значение для того же AI.
+        // The parsers pass the count taken before the removal; a replaced AI goes to the end.
+        if (index > _elements.Count) index = _elements.Count;
       }
 
       if (ai != null)

@@ -8,10 +8,13 @@ namespace EvtaNix.Tests.Connector
     {
         private const string Ki = "0104607012345004" + "21Abc123";
 
-        [Fact]
-        public void Parse2String_SkipsATailWithNoKnownAi()
+        [Theory]
+        [InlineData(Ki + "\u001d" + "XYZ0001", Ki)]
+        [InlineData(Ki + "\u001d" + "21Abc124", "0104607012345004" + "21Abc124")]
+        [InlineData("(01)04607012345004(21)Abc123(93)dGVz(21)Abc124", "0104607012345004" + "21Abc124")]
+        public void Parse2String_SkipsATailWithNoKnownAi_AndARepeatedAiReplacesTheEarlier(string barcode, string expected)
         {
-            Assert.Equal(Ki, GS1.Parse2String(Ki + "\u001d" + "XYZ0001"));
+            Assert.Equal(expected, GS1.Parse2String(barcode));
         }
 
         [Fact]

@@ -33,6 +33,17 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
+        public void ToString_DropsARemovedElement()
+        {
+            var gs1 = GS1.Parse(Code);
+            gs1.ToString();
+
+            gs1["93"] = null;
+
+            Assert.Equal("(01)04601234567890(21)Sx0001", gs1.ToString());
+        }
+
+        [Fact]
         public void WeightBarcode_IsEan13WithItsCheckDigit()
         {
             // "2" + отдел + 5 цифр штрихкода товара с 8-й позиции + вес в граммах (5 цифр);
