@@ -27,7 +27,7 @@ namespace EvtaNix.Tests
         }
 
         [Fact]
-        public void Partners_ListedWithAddress_FallbackAddress_OrNullWhenNoAddress()
+        public void Partners_ListedWithAddress_OrFallbackAddressWhenItIsMalformedOrMissing()
         {
             string inn = DateTime.Now.Ticks.ToString().Substring(8);
             Region region = PartnersService.GetRegions().First(r => r.Id == 50);
@@ -53,9 +53,8 @@ namespace EvtaNix.Tests
             Assert.Equal(1, fallback.TypeId);
             Assert.Equal(77, fallback.Address.OrganizationRegion.Id);
             Assert.Equal("", fallback.Address.Street);
-            // Без адреса (FullAddress NULL) контрагент попадает в список как null
-            Assert.DoesNotContain(buyers, p => p?.Inn == inn + "3");
-            Assert.Contains(null, buyers);
+            // Без адреса (FullAddress NULL) контрагент тоже получает пустой адрес с регионом 77
+            Assert.Equal(77, buyers.Single(p => p?.Inn == inn + "3").Address.OrganizationRegion.Id);
         }
 
         [Fact]

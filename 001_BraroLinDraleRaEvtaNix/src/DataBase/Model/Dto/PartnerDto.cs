@@ -27,9 +27,8 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
         public int TypeId { get; set; }
        
         /// <summary>
-        /// The address is kept as JSON text in partner.FullAddress. Malformed JSON gives the partner
-        /// with an empty address; a null partner or null text raises exceptions other than
-        /// JsonException, which reach the last catch and give null.
+        /// The address is kept as JSON text in partner.FullAddress. Missing or malformed JSON gives
+        /// the partner with an empty address; a null partner reaches the last catch and gives null.
         /// </summary>
         public static PartnerDto GetFromModel(Partner partner)
         {
@@ -52,11 +51,11 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
                     TypeId = partner.TypeId
                 };
             }            
-            catch (JsonException ex)
+            catch (Exception ex) when (ex is JsonException || ex is ArgumentNullException)
             {
-                // Malformed JSON and JSON that does not fit OrganizationAddressDto land here. The
-                // partner is kept with empty address parts and the region with Id 77, or no region
-                // if GetRegions has none with that Id.
+                // Missing text, malformed JSON and JSON that does not fit OrganizationAddressDto
+                // land here. The partner is kept with empty address parts and the region with Id
+                // 77, or no region if GetRegions has none with that Id.
                 OrganizationAddressDto address = new OrganizationAddressDto()
                 {
                     Street = "",
