@@ -59,7 +59,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
     {
         [Util.Description("Коробка"), Util.Value(0)] Box = 0,
         [Util.Description("Палетта"), Util.Value(1)] Pallett = 1,
-        [Util.Description("Контейнер"), Util.Value(2)] Сontainer = 2
+        [Util.Description("Контейнер"), Util.Value(2)] Container = 2
     }
 
     /// <summary>

@@ -287,7 +287,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 						ExpireDate = ProductExpireDate.ToString("dd.MM.yy"),
 						Multiplier = mk.n?.Multiplier ?? 0,
 						ShiftNumber = ShiftNumber,
-						ConsumerPackageVolume = mk.n?.СonsumerPackageVolume,
+						ConsumerPackageVolume = mk.n?.ConsumerPackageVolume,
 						Producer = MKParameters.SelectedProducer,
 						Owner = MKParameters.SelectedOwner,
 						VolumeFractionEthylAlcohol = mk.n?.VolumeFractionEthylAlcohol

@@ -2370,12 +2370,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                         ProductionDate = RecilculationDocument.ProductionDate,
                                         UituCode = mk.MarkingCode.Replace("\u001d", ""),
                                         TnvedCode = TnVed,
-                                        Licenсes = new LicenсeInfo[]
+                                        Licences = new LicenceInfo[]
                                         {
-                                            new LicenсeInfo
+                                            new LicenceInfo
                                             {
-                                                LicenсeDate = ((DateTime)LicenceDate).ToString("yyyy-MM-dd"),
-                                                LicenсeNumber = LicenceId
+                                                LicenceDate = ((DateTime)LicenceDate).ToString("yyyy-MM-dd"),
+                                                LicenceNumber = LicenceId
                                             }
                                         }
                                     };
@@ -2410,12 +2410,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                                     {
                                         VsdNumber = VsdCertificateId,
                                         ProductionDate = RecilculationDocument.ProductionDate,
-                                        Licenсes = new LicenсeInfo[]
+                                        Licences = new LicenceInfo[]
                                         {
-                                            new LicenсeInfo
+                                            new LicenceInfo
                                             {
-                                                LicenсeDate = ((DateTime)LicenceDate).ToString("yyyy-MM-dd"),
-                                                LicenсeNumber = LicenceId
+                                                LicenceDate = ((DateTime)LicenceDate).ToString("yyyy-MM-dd"),
+                                                LicenceNumber = LicenceId
                                             }
                                         },
                                         UitCode = GS1.Parse2String(mk.MarkingCode),

@@ -81,9 +81,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
         /// <param name="productCategory">Категория товаров</param>
         /// <param name="omsId">Идентификатор владельца кодов маркировки</param>
         /// <param name="deviceToken">Токен устойства</param>
-        /// <param name="deviceСonnectionId">Уникальный идентификатор подключения</param>
+        /// <param name="deviceConnectionId">Уникальный идентификатор подключения</param>
         /// <param name="suzDynamicToken">Ключ работы с токеном</param>
-        public SuzProcessor(CryptoProvider cryptoProvider, Certificate certificate, string certificatePin, string authServer, string serverAddress, string serverPort, CrptProductCategory productCategory, string omsId, string deviceToken, string deviceСonnectionId, bool suzDynamicToken)
+        public SuzProcessor(CryptoProvider cryptoProvider, Certificate certificate, string certificatePin, string authServer, string serverAddress, string serverPort, CrptProductCategory productCategory, string omsId, string deviceToken, string deviceConnectionId, bool suzDynamicToken)
         {
             // Each instance keeps its own token, serializer settings and request builder, so one
             // instance serves one omsId and one connection id.
@@ -93,7 +93,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
 
             // The request builder maps the category and throws for an unsupported one, so an
             // unsupported category stops construction before any request is sent.
-            _requests = new RequestsProvider(authServer, deviceСonnectionId, serverAddress, serverPort, productCategory, _omsId);
+            _requests = new RequestsProvider(authServer, deviceConnectionId, serverAddress, serverPort, productCategory, _omsId);
             _cryptoProvider = cryptoProvider;
             _certificate = certificate;
             _certificatePin = certificatePin;
@@ -1009,24 +1009,24 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
             /// <summary>
             /// Уникальный идентификатор подключения
             /// </summary>
-            private string _deviceСonnectionId;
+            private string _deviceConnectionId;
 
             /// <summary>
             /// Конструктор
             /// </summary>
             /// <param name="authServerAddress">Адрес сервера аутентификации</param>
-            /// <param name="deviceСonnectionId">Уникальный идентификатор подключения</param>
+            /// <param name="deviceConnectionId">Уникальный идентификатор подключения</param>
             /// <param name="serverAddress">Адрес сервера СУЗ</param>
             /// <param name="serverPort">Порт</param>
             /// <param name="productCategory">Категория товаров</param>
             /// <param name="omsId">Идентификатор владельца кодов маркировки</param>
-            public RequestsProvider(string authServerAddress, string deviceСonnectionId, string serverAddress, string serverPort, CrptProductCategory productCategory, string omsId)
+            public RequestsProvider(string authServerAddress, string deviceConnectionId, string serverAddress, string serverPort, CrptProductCategory productCategory, string omsId)
             {
                 // UriBuilder adds a scheme when the address lacks one, so a bare host name is
                 // accepted.
                 var uriAuth = new UriBuilder(authServerAddress);
                 _authServer = uriAuth.Uri;
-                _deviceСonnectionId = deviceСonnectionId;
+                _deviceConnectionId = deviceConnectionId;
 
                 var uri = new UriBuilder(serverAddress);
                 // The port is applied only when it parses as an integer. Otherwise the port from
@@ -1107,7 +1107,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
             /// </summary>
             /// <returns></returns>
             internal string GetSuzTokenRequest()
-                => new Uri(_authServer, "/api/v3/true-api/auth/simpleSignIn/" + _deviceСonnectionId).ToString();
+                => new Uri(_authServer, "/api/v3/true-api/auth/simpleSignIn/" + _deviceConnectionId).ToString();
 
             /// <summary>
             /// Подготовка запроса на получение списка заказов

@@ -36,7 +36,7 @@ namespace EvtaNix.Tests.Connector
         {
             var beer = (CrptNomenclatureBeer)_f.Ismp().GetTrueCrptNomenclatures(CrptProductCategory.Beer).Single();
 
-            Assert.Equal("0.5", beer.СonsumerPackageVolume);
+            Assert.Equal("0.5", beer.ConsumerPackageVolume);
         }
 
         [Fact]

@@ -186,7 +186,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 
                         // Attribute 15784 is required in the same way; when it is absent, First
                         // throws and nothing is saved.
-                        productBeer.СonsumerPackageVolume = productPropertys.Where(pp => pp.Id == "15784").First()?.Value;
+                        productBeer.ConsumerPackageVolume = productPropertys.Where(pp => pp.Id == "15784").First()?.Value;
 
                         product.ProductInfo = JsonConvert.SerializeObject(productBeer, settings);
                         break;

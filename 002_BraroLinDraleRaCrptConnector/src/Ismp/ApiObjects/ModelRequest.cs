@@ -123,19 +123,15 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp.ApiObjects
         #endregion
     }
 
-    /// <summary>
-    /// The "с" in the class and property names is Cyrillic, while the JSON keys use Latin
-    /// "licence".
-    /// </summary>
-    public class LicenсeInfo
+    public class LicenceInfo
     {
         #region Properties
 
         [JsonProperty("licence_number")]
-        public string LicenсeNumber { get; set; }
+        public string LicenceNumber { get; set; }
 
         [JsonProperty("licence_date")]
-        public string LicenсeDate { get; set; }
+        public string LicenceDate { get; set; }
 
         #endregion
     }
@@ -403,7 +399,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp.ApiObjects
         public string VsdNumber { get; set; }
 
         [JsonProperty("licences")]
-        public LicenсeInfo[] Licenсes { get; set; }
+        public LicenceInfo[] Licences { get; set; }
 
         [JsonProperty("certificate_document_data")]
         public CertificateInfo[] Certificates { get; set; }

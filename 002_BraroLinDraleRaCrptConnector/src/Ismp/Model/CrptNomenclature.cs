@@ -180,12 +180,8 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp.Model
         /// </summary>
         public string   IsVarQuantity           { get; set; }
         public string   DeclNumber              { get; set; }
-        /// <summary>
-        /// The first letter of this name is a Cyrillic character, so searching for the name with a
-        /// Latin C will not find it; the JSON name is given in Latin letters.
-        /// </summary>
         [JsonProperty("consumerPackageVolume")]
-        public string   СonsumerPackageVolume   { get; set; }
+        public string   ConsumerPackageVolume   { get; set; }
         public string   VolumeFractionEthylAlcohol { get; set; }
         public string   DeclarationNumber       { get; set; } 
         public string   CertificateNumber       { get; set; }
