@@ -426,13 +426,13 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
         public bool CloseOrder(out string errorMessage, string orderId)
         {
             // The body is only the omsId object, signed as JSON with camelCase names.
-            string postOrderRequest;
+            string closeOrderRequest;
             Dictionary<string, string> headers;
             errorMessage = string.Empty;
             try
             {
                 _log.Debug(">>>Запрос закрытия заказа в СУЗ");
-                postOrderRequest = _requests.CloseOrderRequest(orderId);
+                closeOrderRequest = _requests.CloseOrderRequest(orderId);
                 headers = new Dictionary<string, string>();
 
                 // The signed object and the posted object are both built as the same OMSIdentifier
@@ -442,7 +442,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(closeOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
                 // A failed call whose body has no omsId gives false, with the server error in
@@ -478,13 +478,13 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
         {
             // Same rule as CloseOrder, but the URL adds a gtin so only that product's buffer in
             // the order is closed.
-            string postOrderRequest;
+            string closeProductOrderRequest;
             Dictionary<string, string> headers;
             errorMessage = string.Empty;
             try
             {
                 _log.Debug(">>>Запрос закрытия подзаказа в СУЗ");
-                postOrderRequest = _requests.CloseProductOrderRequest(orderId, gtin);
+                closeProductOrderRequest = _requests.CloseProductOrderRequest(orderId, gtin);
                 headers = new Dictionary<string, string>();
 
                 // Signature and body are built from identical OMSIdentifier objects, so they
@@ -494,7 +494,7 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                 headers.Add("clientToken", _deviceToken);
                 headers.Add("X-Signature", signedJson);
 
-                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(postOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
+                Func<NetworkingResponse> fQuery = () => { headers["clientToken"] = _deviceToken; return Networking.SendPostRequest(closeProductOrderRequest, JsonConvert.SerializeObject(new OMSIdentifier { omsId = _omsId }, _serializerSettings), headers); };
                 NetworkingResponse response = ExecuteRequest(fQuery);
                 errorMessage = response.GlobalError.Error;
                 OMSIdentifier result = JsonConvert.DeserializeObject<OMSIdentifier>(response.Body);
