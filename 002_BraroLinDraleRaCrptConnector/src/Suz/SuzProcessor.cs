@@ -732,9 +732,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                             var bufferRequest = _requests.GetBufferStatusRequest(order.OrderId, product.Gtin);
                             // Buffer requests go straight to Networking, not through
                             // ExecuteRequest, so a rejected token is not renewed here.
-                            var reponseRequest = Networking.SendGetRequest(bufferRequest, HttpHeaders);
+                            var bufferResponse = Networking.SendGetRequest(bufferRequest, HttpHeaders);
 
-                            BufferInfo bufferInfo = JsonConvert.DeserializeObject<BufferInfo>(reponseRequest.Body);
+                            BufferInfo bufferInfo = JsonConvert.DeserializeObject<BufferInfo>(bufferResponse.Body);
                             buffers.Add(bufferInfo);
                         }
                         catch (Exception err)
@@ -771,10 +771,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
             try
             {
                 var getBufferRequest = _requests.GetBufferStatusRequest(orderId, gtin);
-                var reponseRequest = Networking.SendGetRequest(getBufferRequest, HttpHeaders);
+                var bufferResponse = Networking.SendGetRequest(getBufferRequest, HttpHeaders);
 
-                BufferInfo bufferInfo = JsonConvert.DeserializeObject<BufferInfo>(reponseRequest.Body);
-                return bufferInfo;
+                return JsonConvert.DeserializeObject<BufferInfo>(bufferResponse.Body);
             }
             catch (Exception err)
             {
@@ -811,9 +810,9 @@ namespace BraroLin.DraleRa.CrptConnector.Suz
                         try
                         {
                             var bufferRequest = _requests.GetBufferStatusRequest(order.OrderId, product.Gtin);
-                            var reponseRequest = Networking.SendGetRequest(bufferRequest, HttpHeaders);
+                            var bufferResponse = Networking.SendGetRequest(bufferRequest, HttpHeaders);
 
-                            BufferInfo bufferInfo = JsonConvert.DeserializeObject<BufferInfo>(reponseRequest.Body);
+                            BufferInfo bufferInfo = JsonConvert.DeserializeObject<BufferInfo>(bufferResponse.Body);
                             buffers.Add(bufferInfo);
                         }
                         catch (Exception err)
