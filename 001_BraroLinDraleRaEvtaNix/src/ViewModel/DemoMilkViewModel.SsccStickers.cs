@@ -43,7 +43,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             // exception below is thrown.
             if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureShoes)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureShoes>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureShoes>();
 
                 // The group join with DefaultIfEmpty is a left outer join: every scanned code
                 // yields a sticker, and a code whose GTIN has no catalogue entry gets n == null,
@@ -51,7 +51,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 // yields one sticker per match for the same code.
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerShoes
                     {
@@ -79,11 +79,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureClothes)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureClothes>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureClothes>();
 
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerClothes()
                     {
@@ -110,11 +110,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureTires)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureTires>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureTires>();
 
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerTires()
                     {
@@ -146,13 +146,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureMilk)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureMilk>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureMilk>();
                 // Milk stickers take the GTIN from the selected product rather than from the
                 // scanned code, so every sticker carries the same GTIN even when codes of other
                 // GTINs were scanned; the join itself still matches on the code's own GTIN.
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerMilk()
                     {
@@ -200,13 +200,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureWater)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureWater>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureWater>();
                 // Water, bio and antiseptic stickers take GTIN and product name from the selected
                 // product and add document number, document date, arrival date, pallet quantity
                 // and SSCC quantity from SSCCParameters.
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerWater()
                     {
@@ -233,12 +233,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureBeer)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureBeer>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureBeer>();
                 // Beer codes are turned into MarkingStickerWater objects, so beer stickers have
                 // the water sticker's fields and layout type.
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerWater()
                     {
@@ -259,12 +259,12 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclaturePerfum)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclaturePerfum>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclaturePerfum>();
                 // Perfume stickers set no shift, sender, recipient, order, lot or quantity, so
                 // those stay at the sticker's defaults even though SSCCParameters are filled.
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerPerfum()
                     {
@@ -281,10 +281,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureBio)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureBio>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureBio>();
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerBio()
                     {
@@ -311,10 +311,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             }
             else if (_crptNomenclatures.FirstOrDefault() is CrptNomenclatureAntiseptic)
             {
-                var tempList = _crptNomenclatures.Cast<CrptNomenclatureAntiseptic>();
+                var typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureAntiseptic>();
                 ssccStickers =
                     from mk in markingCodeList
-                    join n in tempList on mk.Gtin equals n.Gtin into nomenclatures
+                    join n in typedNomenclatures on mk.Gtin equals n.Gtin into nomenclatures
                     from n in nomenclatures.DefaultIfEmpty()
                     select new MarkingStickerAntiseptic()
                     {

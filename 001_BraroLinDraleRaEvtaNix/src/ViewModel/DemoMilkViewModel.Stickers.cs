@@ -23,13 +23,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 		/// </summary>
 		private IEnumerable<MarkingStickerBase> CreateStickersByCrpt(List<DataBase.Model.Entities.Code> codeList)
 		{
-			IEnumerable<MarkingStickerBase> enumerable = null;
+			IEnumerable<MarkingStickerBase> stickers = null;
 			// Parses every stored code up front, so a code that MarkingCode cannot parse fails
 			// here, before any category check.
-			List<MarkingCode> list = new List<MarkingCode>();
+			List<MarkingCode> markingCodeList = new List<MarkingCode>();
 			foreach (DataBase.Model.Entities.Code code in codeList)
 			{
-				list.Add(new MarkingCode(code.MarkingCode));
+				markingCodeList.Add(new MarkingCode(code.MarkingCode));
 			}
 			// The category is decided only by the first catalogue entry. If the catalogue is empty
 			// this is null, no branch matches, and the else branch throws even when codeList is
@@ -39,17 +39,17 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			{
 				// Cast is lazy. An entry of another category in the same collection throws
 				// InvalidCastException only when the stickers are enumerated, not here.
-				IEnumerable<CrptNomenclatureShoes> enumerable2 = _crptNomenclatures.Cast<CrptNomenclatureShoes>();
+				IEnumerable<CrptNomenclatureShoes> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureShoes>();
 				// A group join followed by SelectMany over DefaultIfEmpty makes a left outer join
 				// on Gtin. A code with no catalogue match still yields one sticker with every
 				// catalogue field null. A Gtin listed twice in the catalogue yields two stickers
 				// for the same code.
-				var list2 = from mk in list
-					join n in enumerable2 on mk.Gtin equals n.Gtin into j
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
 				// Cast to the base type lets every branch assign the same result variable. The
 				// element order follows the scanned codes.
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list2, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -75,11 +75,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureClothes)
 			{
-				IEnumerable<CrptNomenclatureClothes> enumerable3 = _crptNomenclatures.Cast<CrptNomenclatureClothes>();
-				var list3 = from mk in list
-					join n in enumerable3 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureClothes> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureClothes>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list3, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -103,11 +103,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureTires)
 			{
-				IEnumerable<CrptNomenclatureTires> enumerable4 = _crptNomenclatures.Cast<CrptNomenclatureTires>();
-				var list4 = from mk in list
-					join n in enumerable4 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureTires> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureTires>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list4, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -136,11 +136,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureMilk)
 			{
-				IEnumerable<CrptNomenclatureMilk> enumerable5 = _crptNomenclatures.Cast<CrptNomenclatureMilk>();
-				var list5 = from mk in list
-					join n in enumerable5 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureMilk> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureMilk>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list5, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -193,11 +193,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureWater)
 			{
-				IEnumerable<CrptNomenclatureWater> enumerable6 = _crptNomenclatures.Cast<CrptNomenclatureWater>();
-				var list6 = from mk in list
-					join n in enumerable6 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureWater> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureWater>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list6, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -233,11 +233,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclaturePerfum)
 			{
-				IEnumerable<CrptNomenclaturePerfum> enumerable7 = _crptNomenclatures.Cast<CrptNomenclaturePerfum>();
-				var list7 = from mk in list
-					join n in enumerable7 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclaturePerfum> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclaturePerfum>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list7, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -257,11 +257,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureBeer)
 			{
-				IEnumerable<CrptNomenclatureBeer> enumerable8 = _crptNomenclatures.Cast<CrptNomenclatureBeer>();
-				var list8 = from mk in list
-					join n in enumerable8 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureBeer> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureBeer>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list8, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -295,11 +295,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureWheelchairs)
 			{
-				IEnumerable<CrptNomenclatureWheelchairs> enumerable9 = _crptNomenclatures.Cast<CrptNomenclatureWheelchairs>();
-				var list9 = from mk in list
-					join n in enumerable9 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureWheelchairs> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureWheelchairs>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list9, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -319,11 +319,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureBio)
 			{
-				IEnumerable<CrptNomenclatureBio> enumerable10 = _crptNomenclatures.Cast<CrptNomenclatureBio>();
-				var list10 = from mk in list
-					join n in enumerable10 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureBio> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureBio>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list10, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -343,11 +343,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			else if (crptNomenclatureBase is CrptNomenclatureAntiseptic)
 			{
-				IEnumerable<CrptNomenclatureAntiseptic> enumerable11 = _crptNomenclatures.Cast<CrptNomenclatureAntiseptic>();
-				var list11 = from mk in list
-					join n in enumerable11 on mk.Gtin equals n.Gtin into j
+				IEnumerable<CrptNomenclatureAntiseptic> typedNomenclatures = _crptNomenclatures.Cast<CrptNomenclatureAntiseptic>();
+				var codesWithNomenclatures = from mk in markingCodeList
+					join n in typedNomenclatures on mk.Gtin equals n.Gtin into j
 					select new { MarkingCodeItem = mk, Nomenclatures = j };
-				enumerable = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(list11, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
+				stickers = Enumerable.Cast<MarkingStickerBase>(from mk in Enumerable.SelectMany(codesWithNomenclatures, grouping => grouping.Nomenclatures.DefaultIfEmpty(), (mk, n) => new
 					{
 						mk,
 						n
@@ -373,7 +373,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 			}
 			// Reaching this point means one branch assigned the result, so the returned sequence
 			// is never null.
-			return enumerable;
+			return stickers;
 		}
 	}
 }
