@@ -407,10 +407,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         // One Read is treated as one code. A code split across reads, or two codes
                         // in a single read, reaches SetMarkingCodeStatus as one string as
                         // received.
-                        int byteValue = tcpStream.Read(recievedBytes, 0, recievedBytes.Length);
+                        int bytesRead = tcpStream.Read(recievedBytes, 0, recievedBytes.Length);
                         // Read returns 0 once the client has disconnected. The next accept waits
                         // like the first one, until OnWindowClosing stops the listener.
-                        if (byteValue == 0)
+                        if (bytesRead == 0)
                         {
                             client.Close();
                             tcpStream.Close();
@@ -418,8 +418,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                             tcpStream = client.GetStream();
                             continue;
                         }
-                        Console.Write(Encoding.Default.GetString(recievedBytes, 0, byteValue));
-                        recievedCode = Encoding.Default.GetString(recievedBytes, 0, byteValue);
+                        Console.Write(Encoding.Default.GetString(recievedBytes, 0, bytesRead));
+                        recievedCode = Encoding.Default.GetString(recievedBytes, 0, bytesRead);
                         // Carriage returns, the 0x02 control character and '#' are removed before
                         // the lookup, so these characters never reach the stored code match.
                         recievedCode = recievedCode.Replace("\r", "");
