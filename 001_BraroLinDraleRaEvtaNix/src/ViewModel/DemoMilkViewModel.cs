@@ -724,8 +724,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
             IsAutoMarkingMode = false;
 
-            ProductCreatedOn = DateTime.Now; ;
-            ProductExpireDate = DateTime.Now; ;
+            ProductCreatedOn = DateTime.Now;
+            ProductExpireDate = DateTime.Now;
             // The pattern gives 12 characters. "HH" is the 24-hour clock, so 14:05 appears as
             // "1405" and shifts twelve hours apart get different numbers.
             ShiftNumber = DateTime.Now.ToString("ddMMyyyyHHmm");
