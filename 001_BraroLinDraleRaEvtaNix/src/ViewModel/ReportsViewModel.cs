@@ -47,7 +47,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             DependencyProperty.Register("IsGroupPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         // true - отображать поля для  транспортных отчетов
-        public static readonly DependencyProperty IsIsTransportPackTypeProperty =
+        public static readonly DependencyProperty IsTransportPackTypeProperty =
             DependencyProperty.Register("IsTransportPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ProductionDateProperty =
@@ -340,8 +340,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
         public bool IsTransportPackType
         {
-            get { return (bool)GetValue(IsIsTransportPackTypeProperty); }
-            set { SetValue(IsIsTransportPackTypeProperty, value); }
+            get { return (bool)GetValue(IsTransportPackTypeProperty); }
+            set { SetValue(IsTransportPackTypeProperty, value); }
         }
         public DateTime? ProductionDate
         {
