@@ -65,16 +65,16 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
 
 
-        public static readonly DependencyProperty MarkingCodeProperty =
+        public static readonly DependencyProperty SelectedAviableMarkingCodeProperty =
             DependencyProperty.Register("SelectedAviableMarkingCode", typeof(Code), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ReportMarkingCodesProperty =
+        public static readonly DependencyProperty AviableReportMarkingCodesProperty =
             DependencyProperty.Register("AviableReportMarkingCodes", typeof(ObservableCollection<Code>), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty MarkingPackCodeProperty =
+        public static readonly DependencyProperty SelectedAviableMarkingPackCodeProperty =
            DependencyProperty.Register("SelectedAviableMarkingPackCode", typeof(Code), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ReportMarkingPackCodesProperty =
+        public static readonly DependencyProperty AviableReportMarkingPackCodesProperty =
             DependencyProperty.Register("AviableReportMarkingPackCodes", typeof(ObservableCollection<Code>), typeof(ReportsViewModel), new PropertyMetadata(null));
 
         public static readonly DependencyProperty SelectedReportCodeProperty =
@@ -370,23 +370,23 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
         public Code SelectedAviableMarkingCode
         {
-            get { return (Code)GetValue(MarkingCodeProperty); }
-            set { SetValue(MarkingCodeProperty, value); }
+            get { return (Code)GetValue(SelectedAviableMarkingCodeProperty); }
+            set { SetValue(SelectedAviableMarkingCodeProperty, value); }
         }
         public ObservableCollection<Code> AviableReportMarkingCodes
         {
-            get { return (ObservableCollection<Code>)GetValue(ReportMarkingCodesProperty); }
-            set { SetValue(ReportMarkingCodesProperty, value); }
+            get { return (ObservableCollection<Code>)GetValue(AviableReportMarkingCodesProperty); }
+            set { SetValue(AviableReportMarkingCodesProperty, value); }
         }
         public Code SelectedAviableMarkingPackCode
         {
-            get { return (Code)GetValue(MarkingPackCodeProperty); }
-            set { SetValue(MarkingPackCodeProperty, value); }
+            get { return (Code)GetValue(SelectedAviableMarkingPackCodeProperty); }
+            set { SetValue(SelectedAviableMarkingPackCodeProperty, value); }
         }
         public ObservableCollection<Code> AviableReportMarkingPackCodes
         {
-            get { return (ObservableCollection<Code>)GetValue(ReportMarkingPackCodesProperty); }
-            set { SetValue(ReportMarkingPackCodesProperty, value); }
+            get { return (ObservableCollection<Code>)GetValue(AviableReportMarkingPackCodesProperty); }
+            set { SetValue(AviableReportMarkingPackCodesProperty, value); }
         }
         public Code SelectedReportMarkingCode
         {
