@@ -2071,10 +2071,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     }
                     else
                     {
-                        int num;
-                        if (int.TryParse(AggregationPackItemsCount, out num))
+                        int capacity;
+                        if (int.TryParse(AggregationPackItemsCount, out capacity))
                         {
-                            AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = num;
+                            AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = capacity;
                         }
                     }
                 }
@@ -2082,10 +2082,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     // Transport units use the typed AggregationPackId as their serial number.
                     AggregationKmDocument.AggregationUnits[0].UnitSerialNumber = AggregationPackId;
-                    int num;
-                    if (int.TryParse(AggregationPackItemsCount, out num))
+                    int capacity;
+                    if (int.TryParse(AggregationPackItemsCount, out capacity))
                     {
-                        AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = num;
+                        AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = capacity;
                     }
                 }
                 AggregationKmDocument.AggregationUnits[0].AggregatedItemsCount = numberCodes;
