@@ -47,7 +47,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             DependencyProperty.Register("IsGroupPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         // true - отображать поля для  транспортных отчетов
-        public static readonly DependencyProperty IsIsTransportPackTypeProperty =
+        public static readonly DependencyProperty IsTransportPackTypeProperty =
             DependencyProperty.Register("IsTransportPackType", typeof(bool), typeof(ReportsViewModel), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ProductionDateProperty =
@@ -65,16 +65,16 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
 
 
-        public static readonly DependencyProperty MarkingCodeProperty =
+        public static readonly DependencyProperty SelectedAviableMarkingCodeProperty =
             DependencyProperty.Register("SelectedAviableMarkingCode", typeof(Code), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ReportMarkingCodesProperty =
+        public static readonly DependencyProperty AviableReportMarkingCodesProperty =
             DependencyProperty.Register("AviableReportMarkingCodes", typeof(ObservableCollection<Code>), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty MarkingPackCodeProperty =
+        public static readonly DependencyProperty SelectedAviableMarkingPackCodeProperty =
            DependencyProperty.Register("SelectedAviableMarkingPackCode", typeof(Code), typeof(ReportsViewModel), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty ReportMarkingPackCodesProperty =
+        public static readonly DependencyProperty AviableReportMarkingPackCodesProperty =
             DependencyProperty.Register("AviableReportMarkingPackCodes", typeof(ObservableCollection<Code>), typeof(ReportsViewModel), new PropertyMetadata(null));
 
         public static readonly DependencyProperty SelectedReportCodeProperty =
@@ -340,8 +340,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
         public bool IsTransportPackType
         {
-            get { return (bool)GetValue(IsIsTransportPackTypeProperty); }
-            set { SetValue(IsIsTransportPackTypeProperty, value); }
+            get { return (bool)GetValue(IsTransportPackTypeProperty); }
+            set { SetValue(IsTransportPackTypeProperty, value); }
         }
         public DateTime? ProductionDate
         {
@@ -370,23 +370,23 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
         public Code SelectedAviableMarkingCode
         {
-            get { return (Code)GetValue(MarkingCodeProperty); }
-            set { SetValue(MarkingCodeProperty, value); }
+            get { return (Code)GetValue(SelectedAviableMarkingCodeProperty); }
+            set { SetValue(SelectedAviableMarkingCodeProperty, value); }
         }
         public ObservableCollection<Code> AviableReportMarkingCodes
         {
-            get { return (ObservableCollection<Code>)GetValue(ReportMarkingCodesProperty); }
-            set { SetValue(ReportMarkingCodesProperty, value); }
+            get { return (ObservableCollection<Code>)GetValue(AviableReportMarkingCodesProperty); }
+            set { SetValue(AviableReportMarkingCodesProperty, value); }
         }
         public Code SelectedAviableMarkingPackCode
         {
-            get { return (Code)GetValue(MarkingPackCodeProperty); }
-            set { SetValue(MarkingPackCodeProperty, value); }
+            get { return (Code)GetValue(SelectedAviableMarkingPackCodeProperty); }
+            set { SetValue(SelectedAviableMarkingPackCodeProperty, value); }
         }
         public ObservableCollection<Code> AviableReportMarkingPackCodes
         {
-            get { return (ObservableCollection<Code>)GetValue(ReportMarkingPackCodesProperty); }
-            set { SetValue(ReportMarkingPackCodesProperty, value); }
+            get { return (ObservableCollection<Code>)GetValue(AviableReportMarkingPackCodesProperty); }
+            set { SetValue(AviableReportMarkingPackCodesProperty, value); }
         }
         public Code SelectedReportMarkingCode
         {
@@ -2071,10 +2071,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     }
                     else
                     {
-                        int num;
-                        if (int.TryParse(AggregationPackItemsCount, out num))
+                        int capacity;
+                        if (int.TryParse(AggregationPackItemsCount, out capacity))
                         {
-                            AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = num;
+                            AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = capacity;
                         }
                     }
                 }
@@ -2082,10 +2082,10 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     // Transport units use the typed AggregationPackId as their serial number.
                     AggregationKmDocument.AggregationUnits[0].UnitSerialNumber = AggregationPackId;
-                    int num;
-                    if (int.TryParse(AggregationPackItemsCount, out num))
+                    int capacity;
+                    if (int.TryParse(AggregationPackItemsCount, out capacity))
                     {
-                        AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = num;
+                        AggregationKmDocument.AggregationUnits[0].AggrigationUnitCapacity = capacity;
                     }
                 }
                 AggregationKmDocument.AggregationUnits[0].AggregatedItemsCount = numberCodes;
