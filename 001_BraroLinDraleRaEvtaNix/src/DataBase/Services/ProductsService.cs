@@ -119,7 +119,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                         // zeros to 14 digits; for example "4601234567890" becomes
                         // "04601234567890". The null-conditional stops before FirstOrDefault, so a
                         // null IdentifiedBy throws here and the update returns false.
-                        productMilk.TradeGtin = (productResult?.IdentifiedBy?.Where(ib => ib.Multiplier == 1)).FirstOrDefault()?.Value.PadLeft(14, '0'); ;
+                        productMilk.TradeGtin = (productResult?.IdentifiedBy?.Where(ib => ib.Multiplier == 1)).FirstOrDefault()?.Value.PadLeft(14, '0');
 
                         productMilk.StoragePeriod = productPropertys.Where(pp => pp.Id == "71")?.FirstOrDefault()?.Value;
                         productMilk.StorageMinTemp = productPropertys.Where(pp => pp.Id == "790")?.FirstOrDefault()?.Value;
@@ -327,18 +327,18 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                     case CrptProductCategory.Water:
                         var listWater = nomenclature.Cast<List<CrptNomenclatureWater>>();
                         productCategoryId = 5;
-                        foreach (CrptNomenclatureWater product in nomenclature)
+                        foreach (CrptNomenclatureWater item in nomenclature)
                         {
-                            var productWater = new Product
+                            var product = new Product
                             {
-                                Gtin = product.Gtin,
-                                Name = product.Name,
+                                Gtin = item.Gtin,
+                                Name = item.Name,
                                 ProductCategoryId = productCategoryId,
-                                Level = product.Level,
-                                Multiplier = product.Multiplier,
-                                ProductInfo = JsonConvert.SerializeObject(product, settings)
+                                Level = item.Level,
+                                Multiplier = item.Multiplier,
+                                ProductInfo = JsonConvert.SerializeObject(item, settings)
                             };
-                            db.Products.Add(productWater);
+                            db.Products.Add(product);
                         }
                         break;
                     case CrptProductCategory.Perfum:
@@ -976,37 +976,37 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
                     case 4:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 4 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 4 & pp.Multiplier > 1).ToList());
                         break;
                     case 5:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 5 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 5 & pp.Multiplier > 1).ToList());
                         break;
                     case 6:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 6 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 6 & pp.Multiplier > 1).ToList());
                         break;
                     case 7:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 7 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 7 & pp.Multiplier > 1).ToList());
                         break;
                     case 8:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 8 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 8 & pp.Multiplier > 1).ToList());
                         break;
                     case 9:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 9 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 9 & pp.Multiplier > 1).ToList());
                         break;
                     case 10:
                         products = ProductDto
                             .FromModelList(db.Products
-                                .Where(pp => pp.ProductCategoryId == 10 & pp.Multiplier > 1).ToList().ToList());
+                                .Where(pp => pp.ProductCategoryId == 10 & pp.Multiplier > 1).ToList());
                         break;
 
                     default: break;
@@ -1026,12 +1026,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
         /// </summary>
         public static IEnumerable<ProductDto> GetProductsDtoByCategory(int productCategoryId)
         {
-            var products = new List<ProductDto>();
-
             try
             {
                 var db = new CsmDatabaseContext();
-                return ProductDto.FromModelList(db.Products.Where(pp => pp.ProductCategoryId == productCategoryId).ToList().ToList());
+                return ProductDto.FromModelList(db.Products.Where(pp => pp.ProductCategoryId == productCategoryId).ToList());
             }
             catch
             {
