@@ -166,17 +166,17 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 		/// </summary>
 		public static bool SetMarkingCodeListStatusAndReportIdNew(string[] markingCodes, int statusId, string reportId, int reportTypeId, out string serviceError)
 		{
-			string text = "";
+			string reportColumn = "";
 			switch (reportTypeId)
 			{
 				case 1:
-					text = "printReportId";
+					reportColumn = "printReportId";
 					break;
 				case 2:
-					text = "DropoutReportId";
+					reportColumn = "DropoutReportId";
 					break;
 				case 3:
-					text = "AggregationReportId";
+					reportColumn = "AggregationReportId";
 					break;
 			}
 			bool result = true;
@@ -188,20 +188,19 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				csmDatabaseContext.Database.ExecuteSqlCommand("delete from tempcodes");
 				string sqlCommand = "";
 				List<TempCode> list = new List<TempCode>();
-				string[] array = markingCodes;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < markingCodes.Length; i++)
 				{
 					list.Add(new TempCode
 					{
-						MarkingCode = array[i]
+						MarkingCode = markingCodes[i]
 					});
 				}
 				csmDatabaseContext.TempCodes.AddRange(list);
 				csmDatabaseContext.SaveChanges();
 				// The column name comes from reportTypeId. If reportTypeId is anything other than
-				// 1 to 3, the text stays empty and the SQL is malformed, so the call fails and
+				// 1 to 3, the column name stays empty and the SQL is malformed, so the call fails and
 				// lands in the catch block.
-				sqlCommand = "update codes set statusId=" + statusId.ToString() + ", " + text + "=@p1 where markingCodeId in (select markingCode from tempcodes)";
+				sqlCommand = "update codes set statusId=" + statusId.ToString() + ", " + reportColumn + "=@p1 where markingCodeId in (select markingCode from tempcodes)";
 				csmDatabaseContext.Database.ExecuteSqlCommand(sqlCommand, new SQLiteParameter("p1", reportId));
 				csmDatabaseContext.SaveChanges();
 				serviceError = "Success";
@@ -223,20 +222,20 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				IEnumerable<Code> enumerable = csmDatabaseContext.Codes.Where((Code cs) => cs.ParentMarkingCodeId == markingCodeId).ToList<Code>();
+				IEnumerable<Code> childCodes = csmDatabaseContext.Codes.Where((Code cs) => cs.ParentMarkingCodeId == markingCodeId).ToList<Code>();
 				string markingCode = csmDatabaseContext.Codes.Where((Code cs) => cs.MarkingCodeId == markingCodeId).FirstOrDefault<Code>().MarkingCode;
-				string parentError;
-				bool result = SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out parentError);
-				foreach (Code code in enumerable)
+				string error;
+				bool result = SetMarkingCodeStatusAndReportId(markingCode, statusId, reportId, reportTypeId, out error);
+				foreach (Code code in childCodes)
 				{
 					string childError;
 					if (!SetMarkingCodeStatusAndReportId(code.MarkingCode, statusId, reportId, reportTypeId, out childError))
 					{
 						result = false;
-						parentError = childError;
+						error = childError;
 					}
 				}
-				serviceError = result ? "Success" : parentError;
+				serviceError = result ? "Success" : error;
 				return result;
 			}
 			catch (Exception ex)
@@ -308,18 +307,18 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				int num = 0;
+				int unsavedCount = 0;
 				foreach (Code currentCode in markingCodes)
 				{
 					Code code = csmDatabaseContext.Codes.Where((Code cs) => cs.MarkingCode == currentCode.MarkingCode).FirstOrDefault<Code>();
 					code.StatusId = statusId;
 					code.PutReportId = putReportId;
-					num++;
+					unsavedCount++;
 					// With 2500 codes this saves at 1000 and 2000, and the final SaveChanges below
 					// writes the last 500.
-					if (num == 1000)
+					if (unsavedCount == 1000)
 					{
-						num = 0;
+						unsavedCount = 0;
 						csmDatabaseContext.SaveChanges();
 					}
 				}
@@ -474,13 +473,12 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					{
 						Code code = enumerator.Current;
 						code.StatusId = 0;
-						int num = code.MarkingCode.IndexOf("3103");
-						if (num > 0)
+						int weightIndex = code.MarkingCode.IndexOf("3103");
+						if (weightIndex > 0)
 						{
-							code.MarkingCode = code.MarkingCode.Substring(0, num);
+							code.MarkingCode = code.MarkingCode.Substring(0, weightIndex);
 						}
-						string text;
-						UpdateMarkingCode(code, out text);
+						UpdateMarkingCode(code, out _);
 						csmDatabaseContext.SaveChanges();
 					}
 				}
@@ -639,15 +637,15 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				int num = 1;
+				int numberInShift = 1;
 				foreach (Code inCode in markingCodes)
 				{
 					Code code = csmDatabaseContext.Codes.Where((Code x) => x.MarkingCodeId == inCode.MarkingCodeId).FirstOrDefault<Code>();
 					code.StatusId = 1;
 					code.PrintedTimestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm ");
 					code.ShiftNumber = shiftNumber;
-					code.CodeNumberInShift = num;
-					num++;
+					code.CodeNumberInShift = numberInShift;
+					numberInShift++;
 				}
 				csmDatabaseContext.SaveChanges();
 				serviceError = "Success";
@@ -751,11 +749,11 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				string failure = null;
 				foreach (Code markingCode in markingCodes)
 				{
-					string text;
-					if (!UpdateMarkingCode(markingCode, out text))
+					string error;
+					if (!UpdateMarkingCode(markingCode, out error))
 					{
 						result = false;
-						failure = text;
+						failure = error;
 					}
 				}
 				serviceError = result ? "Success" : failure;
@@ -1130,9 +1128,8 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				Order order = new Order();
-				DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-				long createdTimestamp = orderInfo.CreatedTimestamp;
-				DateTime localCreated = dateTime.AddMilliseconds(createdTimestamp).ToLocalTime();
+				DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+				DateTime localCreated = epoch.AddMilliseconds(orderInfo.CreatedTimestamp).ToLocalTime();
 				order.CreatedTimestamp = localCreated.ToString("yyyy-MM-dd HH:mm ");
 				order.OrderId = orderInfo.OrderId;
 				order.OrderStatus = orderInfo.OrderStatus;
@@ -1143,10 +1140,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				{
 					Orders = { order }
 				}.SaveChanges();
-				string text;
-				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out text))
+				string productOrderError;
+				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out productOrderError))
 				{
-					serviceError = text;
+					serviceError = productOrderError;
 					return false;
 				}
 				serviceError = "Success";
@@ -1172,10 +1169,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				{
 					Orders = { order }
 				}.SaveChanges();
-				string text;
-				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out text))
+				string productOrderError;
+				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out productOrderError))
 				{
-					serviceError = text;
+					serviceError = productOrderError;
 					return false;
 				}
 				serviceError = "Success";
@@ -1202,10 +1199,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				{
 					Orders = { order }
 				}.SaveChanges();
-				string text;
-				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out text))
+				string productOrderError;
+				if (!SaveProductOrder(orderInfo.Buffers, orderInfo.OrderId, out productOrderError))
 				{
-					serviceError = text;
+					serviceError = productOrderError;
 					return false;
 				}
 				serviceError = "Success";
@@ -1472,23 +1469,23 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 		{
 			try
 			{
-				int value = -1;
+				int typeId = -1;
 				switch (type)
 				{
 				case "CRPT":
-					value = 0;
+					typeId = 0;
 					break;
 				case "SSCC":
-					value = 1;
+					typeId = 1;
 					break;
 				case "TRANSPORT":
-					value = 2;
+					typeId = 2;
 					break;
 				}
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
 				List<object> parameters = new List<object>();
 				// An unknown type gives typeId -1, which matches no codes.
-				string sql = "SELECT * FROM Codes where typeId=" + value.ToString() + " ";
+				string sql = "SELECT * FROM Codes where typeId=" + typeId.ToString() + " ";
 				if (gtin != "")
 				{
 					sql = sql + " AND Gtin=@gtin";
@@ -1645,21 +1642,21 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			List<string> list = new List<string>();
 			try
 			{
-				string arg;
-				string arg2;
+				string reportColumn;
+				string statusId;
 				switch (reportType)
 				{
 				case 1:
-					arg = "printReportId";
-					arg2 = "3";
+					reportColumn = "printReportId";
+					statusId = "3";
 					break;
 				case 2:
-					arg = "dropoutReportId";
-					arg2 = "9";
+					reportColumn = "dropoutReportId";
+					statusId = "9";
 					break;
 				case 3:
-					arg = "aggregationReportId";
-					arg2 = "12";
+					reportColumn = "aggregationReportId";
+					statusId = "12";
 					break;
 				default:
 					serviceError = "Unknown report";
@@ -1668,7 +1665,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
 				// Each report type is tied to one fixed status: 1 with 3, 2 with 9, 3 with 12. Only
 				// codes of this gtin are read.
-				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} and c.gtin = @p1", arg, arg2);
+				string sql = string.Format("select distinct {0} from codes c  where c.statusId ={1} and c.gtin = @p1", reportColumn, statusId);
 				list = csmDatabaseContext.Database.SqlQuery<string>(sql, new SQLiteParameter("p1", gtin)).ToList<string>();
 				serviceError = "Success";
 				return list;
@@ -1728,7 +1725,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					CsmDatabaseContext context = new CsmDatabaseContext();
 					// Attaching id-only stubs and marking only StatusId as modified updates the
 					// status without loading the full rows.
-					IEnumerable<Code> s = (from c in (from c in context.Codes
+					IEnumerable<Code> codeStubs = (from c in (from c in context.Codes
 													  where c.PrintReportId == reportId | c.DropoutReportId == reportId | c.AggregationReportId == reportId | c.UpdId == reportId
 													  select c.MarkingCodeId).AsEnumerable<string>()
 										   select new Code
@@ -1736,7 +1733,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 											   MarkingCodeId = c,
 											   StatusId = statusId
 										   });
-					foreach (Code item in s)
+					foreach (Code item in codeStubs)
 					{
 						context.Codes.Attach(item);
 						context.Entry(item).Property((Code c) => c.StatusId).IsModified = true;
@@ -1763,7 +1760,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 					return false;
 				}
 				CsmDatabaseContext context = new CsmDatabaseContext();
-				IEnumerable<Code> s = (from c in (from c in context.Codes
+				IEnumerable<Code> codeStubs = (from c in (from c in context.Codes
 					where c.PutReportId == reportId
 					select c.MarkingCodeId).AsEnumerable<string>()
 					select new Code
@@ -1771,7 +1768,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 						MarkingCodeId = c,
 						StatusId = statusId
 					});
-				foreach (Code item in s)
+				foreach (Code item in codeStubs)
 				{
 					context.Codes.Attach(item);
 					context.Entry(item).Property((Code c) => c.StatusId).IsModified = true;
@@ -1860,14 +1857,14 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 				List<Code> list = (from c in context.Codes
 					where c.ParentMarkingCodeId == groupCode.MarkingCodeId
 					select c).ToList<Code>();
-				string[] array = new string[list.Count];
-				int num = 0;
+				string[] sntins = new string[list.Count];
+				int index = 0;
 				foreach (Code item in list)
 				{
-					array[num] = GS1.Parse2String(item.MarkingCode);
-					num++;
+					sntins[index] = GS1.Parse2String(item.MarkingCode);
+					index++;
 				}
-				return array;
+				return sntins;
 			}
 			catch (Exception)
 			{
