@@ -467,20 +467,16 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				CsmDatabaseContext csmDatabaseContext = new CsmDatabaseContext();
-				using (List<Code>.Enumerator enumerator = csmDatabaseContext.Codes.ToList<Code>().GetEnumerator())
+				foreach (Code code in csmDatabaseContext.Codes.ToList<Code>())
 				{
-					while (enumerator.MoveNext())
+					code.StatusId = 0;
+					int weightIndex = code.MarkingCode.IndexOf("3103");
+					if (weightIndex > 0)
 					{
-						Code code = enumerator.Current;
-						code.StatusId = 0;
-						int weightIndex = code.MarkingCode.IndexOf("3103");
-						if (weightIndex > 0)
-						{
-							code.MarkingCode = code.MarkingCode.Substring(0, weightIndex);
-						}
-						UpdateMarkingCode(code, out _);
-						csmDatabaseContext.SaveChanges();
+						code.MarkingCode = code.MarkingCode.Substring(0, weightIndex);
 					}
+					UpdateMarkingCode(code, out _);
+					csmDatabaseContext.SaveChanges();
 				}
 				serviceError = "Success";
 				return true;
@@ -1002,21 +998,17 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Services
 			try
 			{
 				CsmDatabaseContext context = new CsmDatabaseContext();
-				using (List<Order>.Enumerator enumerator = (from o in context.Orders
+				foreach (Order item in (from o in context.Orders
 					where o.OrderStatus == "READY"
-					select o).ToList<Order>().GetEnumerator())
+					select o).ToList<Order>())
 				{
-					while (enumerator.MoveNext())
+					if ((from po in context.ProductOrders
+						where po.ProductOrderStatus == "CLOSED" && po.OrderId == item.OrderId
+						select po).Count() == context.ProductOrders.Where((ProductOrder po) => po.OrderId == item.OrderId).Count())
 					{
-						Order item = enumerator.Current;
-						if ((from po in context.ProductOrders
-							where po.ProductOrderStatus == "CLOSED" && po.OrderId == item.OrderId
-							select po).Count() == context.ProductOrders.Where((ProductOrder po) => po.OrderId == item.OrderId).Count())
-						{
-							item.OrderStatus = "CLOSED";
-							context.Orders.Attach(item);
-							context.Entry(item).Property((Order o) => o.OrderStatus).IsModified = true;
-						}
+						item.OrderStatus = "CLOSED";
+						context.Orders.Attach(item);
+						context.Entry(item).Property((Order o) => o.OrderStatus).IsModified = true;
 					}
 				}
 				context.SaveChanges();
