@@ -105,11 +105,10 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Dto
         /// </summary>
         public static ObservableCollection<MarkingParameterDto> GetCreateMethodTypesByCategoryId(int categoryId)
         {
-            ObservableCollection<MarkingParameterDto> createMethodTypes = new ObservableCollection<MarkingParameterDto>()
+            return new ObservableCollection<MarkingParameterDto>()
             {
                 new MarkingParameterDto("Самостоятельно", "SELF_MADE")
             };           
-            return createMethodTypes;
         }
         /// <summary>
         /// PRODUCTION is always present and first. Category 6 adds REMAINS, and 4, 5 and anything

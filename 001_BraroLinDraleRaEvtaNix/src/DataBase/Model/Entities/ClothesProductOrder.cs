@@ -19,8 +19,7 @@ namespace BraroLin.DraleRa.EvtaNix.DataBase.Model.Entities
             {
                 // Looks the product up again on every read, so each access to ProductInfo or
                 // ProductName costs a query.
-                Product product = ProductsService.GetProductByGtin(Gtin, out _);
-                return product;
+                return ProductsService.GetProductByGtin(Gtin, out _);
             }
             set
             {
