@@ -14,7 +14,6 @@ namespace BraroLin.DraleRa.EvtaNix.Util.Converters
         {
             
             // The comparisons are exact and case-sensitive; a null value throws on ToString.
-            var stringValue = value.ToString(); 
            
             if (value.ToString().Equals("CREATED"))
             {
