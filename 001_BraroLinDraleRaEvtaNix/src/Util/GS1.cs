@@ -51,7 +51,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 // Concatenates the codes and values in element order with no brackets or
                 // separators, e.g. "01" + gtin + "21" + serial. If the barcode cannot be parsed,
                 // Parse throws ArgumentException rather than returning "".
-                if (el.AICode == "01" | el.AICode == "21") rezult = rezult + el.AICode.ToString() + el.Value.ToString();
+                if (el.AICode == AI.Gtin.AICode | el.AICode == AI.SerialNumber.AICode) rezult = rezult + el.AICode + el.Value;
             }
             return rezult;
         }
@@ -93,7 +93,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                 {
                     // Returns the first AI 01 found; any parse failure is swallowed and yields
                     // null.
-                    if (el.AICode == "01") return el.Value.ToString();
+                    if (el.AICode == AI.Gtin.AICode) return el.Value;
                 }
                 return null;
             }
@@ -119,7 +119,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                     // applied from the AI's last digit. A missing AI, a parse failure or a
                     // non-numeric value all give 0, so a real zero weight cannot be told apart
                     // from an error.
-                    if (el.AICode == "3103") return double.Parse(el.Value.ToString());
+                    if (el.AICode == "3103") return double.Parse(el.Value);
                 }
                 return 0d;
             }
@@ -659,11 +659,11 @@ namespace BraroLin.DraleRa.EvtaNix.Util
                         // The last character of the code minus '0' gives the digit, e.g. "3103"
                         // gives 3. This assumes the code ends with a digit, which the parsers
                         // check.
-                        this.DecimalPosition = aiCode[aiCode.Length - 1] - 0x30;
+                        this.DecimalPosition = aiCode[aiCode.Length - 1] - '0';
                     }
                     else if (ai.ExtraDigit == AI.ExtraDigitType.Serial)
                     {
-                        this.Serial = aiCode[aiCode.Length - 1] - 0x30;
+                        this.Serial = aiCode[aiCode.Length - 1] - '0';
                     }
                 }
             }
