@@ -245,7 +245,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util
         /// <returns>Абсолютный URL-адрес ресурса API системы.</returns>
         public static string GetApiUrl(string baseUrl, string relativeUrl)
         {
-            return new Uri(new Uri(baseUrl), relativeUrl)?.ToString();
+            return new Uri(new Uri(baseUrl), relativeUrl).ToString();
         }
 
         /// <summary>

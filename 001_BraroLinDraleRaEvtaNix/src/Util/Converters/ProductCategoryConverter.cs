@@ -18,7 +18,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util.Converters
             // The value's text must match a ProductCategory member name; otherwise a warning is
             // logged and null is shown.
             if (Enum.TryParse(value.ToString(), out ProductCategory category)) return category.Description();
-            _log.Warn($"Не удалось преобразовать значение {value} к типу {(nameof(ProductCategory))}");
+            _log.Warn($"Не удалось преобразовать значение {value} к типу {nameof(ProductCategory)}");
             return null;
         }
 
