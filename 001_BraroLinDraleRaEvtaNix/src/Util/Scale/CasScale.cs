@@ -25,7 +25,7 @@ namespace BraroLin.DraleRa.EvtaNix.Util.Scale
         /// </summary>
         public string _stringValue;
 
-        delegate void LineReceivedEvent(string POT);
+        delegate void LineReceivedEvent(string line);
 
         /// <summary>
         /// Весы типа CAS.
