@@ -38,8 +38,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         public EdoCrptDocumentDto SelectedEdoDocument
         {
-            get => (EdoCrptDocumentDto)GetValue(EdoDocumentProperty);
-            set => SetValue(EdoDocumentProperty, value);
+            get => (EdoCrptDocumentDto)GetValue(SelectedEdoDocumentProperty);
+            set => SetValue(SelectedEdoDocumentProperty, value);
         }
 
         #endregion
@@ -165,7 +165,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             DependencyProperty.Register("EdoDocuments",
                 typeof(ObservableCollection<EdoCrptDocumentDto>), typeof(EdoDocumentsViewModel));
 
-        public static readonly DependencyProperty EdoDocumentProperty =
+        public static readonly DependencyProperty SelectedEdoDocumentProperty =
             DependencyProperty.Register("SelectedEdoDocument",
                 typeof(EdoCrptDocumentDto), typeof(EdoDocumentsViewModel));
 

@@ -183,17 +183,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
        
         #region DependecyProperties
 
-        /// <summary>
-        /// Bindings resolve a dependency property by its registered name, "ExportModel" here. That
-        /// name has to match the CLR property, not the static field.
-        /// </summary>
-        public static readonly DependencyProperty CreateExportModelProperty =
+        public static readonly DependencyProperty ExportModelProperty =
             DependencyProperty.Register("ExportModel", typeof(CreateExportModel), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public CreateExportModel ExportModel
         {
-            get { return (CreateExportModel)GetValue(CreateExportModelProperty); }
-            set { SetValue(CreateExportModelProperty, value); }
+            get { return (CreateExportModel)GetValue(ExportModelProperty); }
+            set { SetValue(ExportModelProperty, value); }
         }
 
 
@@ -217,25 +213,22 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             set { SetValue(SelectedShiftNumberProperty, value); }
         }
 
-        /// <summary>
-        /// The registered name matches the SelectedExportCodeStatus property, not the field name.
-        /// </summary>
-        public static readonly DependencyProperty SelectedCodeStatusProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty SelectedExportCodeStatusProperty = DependencyProperty.Register(
             "SelectedExportCodeStatus", typeof(CodeStatusWrapper), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public CodeStatusWrapper SelectedExportCodeStatus
         {
-            get { return (CodeStatusWrapper) GetValue(SelectedCodeStatusProperty); }
-            set { SetValue(SelectedCodeStatusProperty, value); }
+            get { return (CodeStatusWrapper) GetValue(SelectedExportCodeStatusProperty); }
+            set { SetValue(SelectedExportCodeStatusProperty, value); }
         }
 
-        public static readonly DependencyProperty ExportProductProperty =
+        public static readonly DependencyProperty SelectedExportProductProperty =
             DependencyProperty.Register("SelectedExportProduct", typeof(ProductDto), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public ProductDto SelectedExportProduct
         {
-            get { return (ProductDto) GetValue(ExportProductProperty); }
-            set { SetValue(ExportProductProperty, value); }
+            get { return (ProductDto) GetValue(SelectedExportProductProperty); }
+            set { SetValue(SelectedExportProductProperty, value); }
         }
 
         public static readonly DependencyProperty ExportProductsProperty =
@@ -248,13 +241,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             set { SetValue(ExportProductsProperty, value); }
         }
 
-        public static readonly DependencyProperty ExportCategoryProperty =
+        public static readonly DependencyProperty SelectedExportCategoryProperty =
             DependencyProperty.Register("SelectedExportCategory", typeof(ProductCategory), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public ProductCategory SelectedExportCategory
         {
-            get { return (ProductCategory) GetValue(ExportCategoryProperty); }
-            set { SetValue(ExportCategoryProperty, value); }
+            get { return (ProductCategory) GetValue(SelectedExportCategoryProperty); }
+            set { SetValue(SelectedExportCategoryProperty, value); }
         }
 
         public static readonly DependencyProperty ExportCategoriesProperty = DependencyProperty.Register(

@@ -90,11 +90,11 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         public ProductDto SelectedImportProduct
         {
-            get { return (ProductDto)GetValue(ImportProductProperty); }
-            set { SetValue(ImportProductProperty, value); }
+            get { return (ProductDto)GetValue(SelectedImportProductProperty); }
+            set { SetValue(SelectedImportProductProperty, value); }
         }
 
-        public static readonly DependencyProperty ImportProductProperty =
+        public static readonly DependencyProperty SelectedImportProductProperty =
             DependencyProperty.Register("SelectedImportProduct", typeof(ProductDto), typeof(ImportViewModel), new PropertyMetadata(null));
 
 
@@ -146,22 +146,22 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         }
         public CodeStatusWrapper SelectedImportCodeStatus
         {
-            get { return (ImportViewModel.CodeStatusWrapper)GetValue(SelectedCodeStatusProperty); }
-            set { SetValue(SelectedCodeStatusProperty, value); }
+            get { return (ImportViewModel.CodeStatusWrapper)GetValue(SelectedImportCodeStatusProperty); }
+            set { SetValue(SelectedImportCodeStatusProperty, value); }
         }
 
-        public static readonly DependencyProperty SelectedCodeStatusProperty =
+        public static readonly DependencyProperty SelectedImportCodeStatusProperty =
             DependencyProperty.Register("SelectedImportCodeStatus", typeof(ImportViewModel.CodeStatusWrapper), typeof(ImportViewModel), new PropertyMetadata(null));
 
         private readonly ILog _log;
         private readonly CommonModel _model;
         public ProductCategory SelectedImportCategory
         {
-            get { return (ProductCategory)GetValue(ImportCategoryProperty); }
-            set { SetValue(ImportCategoryProperty, value); }
+            get { return (ProductCategory)GetValue(SelectedImportCategoryProperty); }
+            set { SetValue(SelectedImportCategoryProperty, value); }
         }
 
-        public static readonly DependencyProperty ImportCategoryProperty =
+        public static readonly DependencyProperty SelectedImportCategoryProperty =
             DependencyProperty.Register("SelectedImportCategory", typeof(ProductCategory), typeof(ImportViewModel), new PropertyMetadata(null));
 
         public ObservableCollection<ProductCategory> ImportCategories

@@ -31,7 +31,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         public event PropertyChangedEventHandler PropertyChanged;
         
         // Выбранная категория номенклатуры
-        public static readonly DependencyProperty NomenclatureCategoryProperty =
+        public static readonly DependencyProperty SelectedNomenclatureCategoryProperty =
             DependencyProperty.Register("SelectedNomenclatureCategory", typeof(ProductCategory), typeof(ProductCatalogViewModel));
         
         // Категории номенклатуры
@@ -47,7 +47,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             DependencyProperty.Register("SelectedProductAttrs", typeof(ObservableCollection<ProductProperty>), typeof(ProductCatalogViewModel));
 
         // Выбранный товар
-        public static readonly DependencyProperty NomenclatureProductProperty =
+        public static readonly DependencyProperty SelectedNomenclatureProductProperty =
             DependencyProperty.Register("SelectedNomenclatureProduct", typeof(ProductDto), typeof(ProductCatalogViewModel));
       
         // Команда обновления всей номенклатуры
@@ -96,8 +96,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         // Выбранная категория номенклатуры
         public ProductCategory SelectedNomenclatureCategory
         {
-            get => (ProductCategory)GetValue(NomenclatureCategoryProperty);
-            set => SetValue(NomenclatureCategoryProperty, value);
+            get => (ProductCategory)GetValue(SelectedNomenclatureCategoryProperty);
+            set => SetValue(SelectedNomenclatureCategoryProperty, value);
         }
 
         // Категории номенклатуры
@@ -124,8 +124,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         // Выбранный товар
         public ProductDto SelectedNomenclatureProduct
         {
-            get => (ProductDto) GetValue(NomenclatureProductProperty);
-            set => SetValue(NomenclatureProductProperty, value);
+            get => (ProductDto) GetValue(SelectedNomenclatureProductProperty);
+            set => SetValue(SelectedNomenclatureProductProperty, value);
         }
         
         // Получить продукты по группе
