@@ -363,20 +363,17 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                 if (SelectedExportType.ImportType == ImportType.AlneViaCodes)
                 {
-                    string productJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out productJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveFullCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 if (SelectedExportType.ImportType == ImportType.MarkingCodes)
                 {
-                    string codesJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out codesJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveCrptCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 if (SelectedExportType.ImportType == ImportType.UpdCodes)
                 {
-                    string productJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out productJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveEdoCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 exportError = "Коды маркировки успешно экспортированы";
@@ -463,8 +460,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             try
             {
-                string categoriesJson;
-                var categories = OrdersService.GetProductCategories(out categoriesJson);
+                var categories = OrdersService.GetProductCategories(out _);
 
                 foreach (var category in categories)
                 {
@@ -509,8 +505,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             ExportModel.ShiftNumbers.Clear();
             try
             {
-                string shiftNumbersJson;
-                var shiftNumbers = OrdersService.GetAviableShiftNumbersByFilter(ExportModel.CodesFilter, out shiftNumbersJson);
+                var shiftNumbers = OrdersService.GetAviableShiftNumbersByFilter(ExportModel.CodesFilter, out _);
 
                 foreach (var shiftNumber in shiftNumbers)
                 {
