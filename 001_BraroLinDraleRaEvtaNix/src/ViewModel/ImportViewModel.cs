@@ -281,8 +281,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         List<T> dataList = new List<T>();
                         while (reader.Read())
                         {
-                            T record = default(T);
-                            record = reader.GetRecord<T>();
+                            T record = reader.GetRecord<T>();
                             dataList.Add(record);
                         }
                         //Добавляем список в БД
@@ -394,8 +393,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                         while (reader.Read())
                         {
                             //Заводим задание                            
-                            CodeDto codeDto = null;
-                            codeDto = reader.GetRecord<CodeDto>();
+                            CodeDto codeDto = reader.GetRecord<CodeDto>();
                             dataList.Add(new Code
                             {
                                 Gtin = codeDto.Gtin,
