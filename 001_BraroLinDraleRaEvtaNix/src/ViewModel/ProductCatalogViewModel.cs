@@ -276,9 +276,9 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                     var kmtResultResponse = JsonConvert.DeserializeObject<ProductResult>(dbProduct.ProductKmtResult);
                     
                     // Добавляем атрибуты в таблицу
-                    foreach (var product in kmtResultResponse.GoodAttrs.ToList())
+                    foreach (var attr in kmtResultResponse.GoodAttrs.ToList())
                     {
-                        SelectedProductAttrs.Add(product);
+                        SelectedProductAttrs.Add(attr);
                     }
                 }
             }
