@@ -89,7 +89,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     var rootNode = XElement.Load(stream);
                     
-                    var outputFileName = rootNode.FirstAttribute.Value.ToString() + ".xml";
+                    var outputFileName = rootNode.FirstAttribute.Value + ".xml";
                     if (Path.GetFileName(outputFileName) != outputFileName)
                     {
                         throw new InvalidDataException("Недопустимое имя файла документа: " + outputFileName);
