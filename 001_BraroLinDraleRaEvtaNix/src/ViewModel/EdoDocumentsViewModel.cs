@@ -38,8 +38,8 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
         public EdoCrptDocumentDto SelectedEdoDocument
         {
-            get => (EdoCrptDocumentDto)GetValue(EdoDocumentProperty);
-            set => SetValue(EdoDocumentProperty, value);
+            get => (EdoCrptDocumentDto)GetValue(SelectedEdoDocumentProperty);
+            set => SetValue(SelectedEdoDocumentProperty, value);
         }
 
         #endregion
@@ -89,7 +89,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
                 {
                     var rootNode = XElement.Load(stream);
                     
-                    var outputFileName = rootNode.FirstAttribute.Value.ToString() + ".xml";
+                    var outputFileName = rootNode.FirstAttribute.Value + ".xml";
                     if (Path.GetFileName(outputFileName) != outputFileName)
                     {
                         throw new InvalidDataException("Недопустимое имя файла документа: " + outputFileName);
@@ -165,7 +165,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             DependencyProperty.Register("EdoDocuments",
                 typeof(ObservableCollection<EdoCrptDocumentDto>), typeof(EdoDocumentsViewModel));
 
-        public static readonly DependencyProperty EdoDocumentProperty =
+        public static readonly DependencyProperty SelectedEdoDocumentProperty =
             DependencyProperty.Register("SelectedEdoDocument",
                 typeof(EdoCrptDocumentDto), typeof(EdoDocumentsViewModel));
 

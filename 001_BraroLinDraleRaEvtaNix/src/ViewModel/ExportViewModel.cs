@@ -183,17 +183,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
        
         #region DependecyProperties
 
-        /// <summary>
-        /// Bindings resolve a dependency property by its registered name, "ExportModel" here. That
-        /// name has to match the CLR property, not the static field.
-        /// </summary>
-        public static readonly DependencyProperty CreateExportModelProperty =
+        public static readonly DependencyProperty ExportModelProperty =
             DependencyProperty.Register("ExportModel", typeof(CreateExportModel), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public CreateExportModel ExportModel
         {
-            get { return (CreateExportModel)GetValue(CreateExportModelProperty); }
-            set { SetValue(CreateExportModelProperty, value); }
+            get { return (CreateExportModel)GetValue(ExportModelProperty); }
+            set { SetValue(ExportModelProperty, value); }
         }
 
 
@@ -217,25 +213,22 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             set { SetValue(SelectedShiftNumberProperty, value); }
         }
 
-        /// <summary>
-        /// The registered name matches the SelectedExportCodeStatus property, not the field name.
-        /// </summary>
-        public static readonly DependencyProperty SelectedCodeStatusProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty SelectedExportCodeStatusProperty = DependencyProperty.Register(
             "SelectedExportCodeStatus", typeof(CodeStatusWrapper), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public CodeStatusWrapper SelectedExportCodeStatus
         {
-            get { return (CodeStatusWrapper) GetValue(SelectedCodeStatusProperty); }
-            set { SetValue(SelectedCodeStatusProperty, value); }
+            get { return (CodeStatusWrapper) GetValue(SelectedExportCodeStatusProperty); }
+            set { SetValue(SelectedExportCodeStatusProperty, value); }
         }
 
-        public static readonly DependencyProperty ExportProductProperty =
+        public static readonly DependencyProperty SelectedExportProductProperty =
             DependencyProperty.Register("SelectedExportProduct", typeof(ProductDto), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public ProductDto SelectedExportProduct
         {
-            get { return (ProductDto) GetValue(ExportProductProperty); }
-            set { SetValue(ExportProductProperty, value); }
+            get { return (ProductDto) GetValue(SelectedExportProductProperty); }
+            set { SetValue(SelectedExportProductProperty, value); }
         }
 
         public static readonly DependencyProperty ExportProductsProperty =
@@ -248,13 +241,13 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             set { SetValue(ExportProductsProperty, value); }
         }
 
-        public static readonly DependencyProperty ExportCategoryProperty =
+        public static readonly DependencyProperty SelectedExportCategoryProperty =
             DependencyProperty.Register("SelectedExportCategory", typeof(ProductCategory), typeof(ExportViewModel), new PropertyMetadata(null));
 
         public ProductCategory SelectedExportCategory
         {
-            get { return (ProductCategory) GetValue(ExportCategoryProperty); }
-            set { SetValue(ExportCategoryProperty, value); }
+            get { return (ProductCategory) GetValue(SelectedExportCategoryProperty); }
+            set { SetValue(SelectedExportCategoryProperty, value); }
         }
 
         public static readonly DependencyProperty ExportCategoriesProperty = DependencyProperty.Register(
@@ -370,20 +363,17 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
 
                 if (SelectedExportType.ImportType == ImportType.AlneViaCodes)
                 {
-                    string productJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out productJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveFullCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 if (SelectedExportType.ImportType == ImportType.MarkingCodes)
                 {
-                    string codesJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out codesJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveCrptCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 if (SelectedExportType.ImportType == ImportType.UpdCodes)
                 {
-                    string productJson;
-                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out productJson);
+                    var codes = OrdersService.GetMarkingCodesByFilter(ExportModel.CodesFilter, out _);
                     _model.SaveEdoCodesToFile(codes, CommonModel.LocalPaths.Instance.ExportMarkingCodesDirectory, Consts.ExportMarkingCodesDescription);
                 }
                 exportError = "Коды маркировки успешно экспортированы";
@@ -470,8 +460,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
         {
             try
             {
-                string categoriesJson;
-                var categories = OrdersService.GetProductCategories(out categoriesJson);
+                var categories = OrdersService.GetProductCategories(out _);
 
                 foreach (var category in categories)
                 {
@@ -516,8 +505,7 @@ namespace BraroLin.DraleRa.EvtaNix.ViewModel
             ExportModel.ShiftNumbers.Clear();
             try
             {
-                string shiftNumbersJson;
-                var shiftNumbers = OrdersService.GetAviableShiftNumbersByFilter(ExportModel.CodesFilter, out shiftNumbersJson);
+                var shiftNumbers = OrdersService.GetAviableShiftNumbersByFilter(ExportModel.CodesFilter, out _);
 
                 foreach (var shiftNumber in shiftNumbers)
                 {
