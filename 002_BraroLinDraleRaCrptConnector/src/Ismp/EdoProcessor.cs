@@ -112,9 +112,9 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
             }
 
             // Step 1: fetch a challenge holding a uuid and data to sign.
-            var get = Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, auth), (Dictionary<string, string>)null);
+            var keyResponse = Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, authKey), null);
             
-            AuthRequestResponse authRequestResponse = JsonConvert.DeserializeObject<AuthRequestResponse>(get.Body);
+            AuthRequestResponse authRequestResponse = JsonConvert.DeserializeObject<AuthRequestResponse>(keyResponse.Body);
 
             // Step 2: sign the challenge data with the configured certificate and PIN.
             var signature = Cryptography.Cryptography.SignString(_cryptoProvider, _certificate, _certificatePin, authRequestResponse?.Data, false);
@@ -127,11 +127,11 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 Data = signature
             };
 
-            var serObject = JsonConvert.SerializeObject(authRequest, _serializerSettings);
+            var authRequestString = JsonConvert.SerializeObject(authRequest, _serializerSettings);
 
-            var auth_request = Networking.SendPostRequest(Networking.GetApiUrl(_edoServer, authKey), serObject, (Dictionary<string, string>)null);
+            var authResponse = Networking.SendPostRequest(Networking.GetApiUrl(_edoServer, auth), authRequestString, null);
 
-            TokenResponse tokenResponse = JsonConvert.DeserializeObject<TokenResponse>(auth_request.Body);
+            TokenResponse tokenResponse = JsonConvert.DeserializeObject<TokenResponse>(authResponse.Body);
 
             _token = tokenResponse?.Token;
 
