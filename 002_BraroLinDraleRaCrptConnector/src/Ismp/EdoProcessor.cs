@@ -55,12 +55,10 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
         {
             get
             {
-                Dictionary<string, string> headers = new Dictionary<string, string>
+                return new Dictionary<string, string>
                 {
                     { "Authorization", "Bearer " + _token  }
                 };
-
-                return headers;
             }
         }
 
@@ -169,7 +167,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 var endPoint = incoming;
 
-                return JsonConvert.DeserializeObject<EdoIncomingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.UTF8, HttpHeaders).Body);
+                return JsonConvert.DeserializeObject<EdoIncomingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.UTF8, HttpHeaders).Body);
             }
             catch (Exception e)
             {
@@ -187,7 +185,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 var endPoint = outgoing;
 
-                return JsonConvert.DeserializeObject<EdoOutgoingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.UTF8, HttpHeaders).Body);
+                return JsonConvert.DeserializeObject<EdoOutgoingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.UTF8, HttpHeaders).Body);
             }
             catch (Exception e)
             {
@@ -208,7 +206,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 
                 // Document content is decoded as Windows-1251, unlike the JSON lists, which use
                 // UTF-8.
-                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
+                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
             }
             catch (Exception e)
             {
@@ -226,7 +224,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 
                 string endPoint = $"/api/v1/outgoing-documents/{docId}/content";
                 
-                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
+                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
             }
             catch (Exception e)
             {
@@ -259,9 +257,9 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 // The id is escaped for use in a URL path. A missing id, or an empty upload reply,
                 // becomes an empty segment.
-                var _docId = Uri.EscapeDataString(response?.Id ?? string.Empty);
+                var docId = Uri.EscapeDataString(response?.Id ?? string.Empty);
 
-                var url = _edoServer + "/api/v1/outgoing-documents/" + _docId + "/signature";
+                var url = _edoServer + "/api/v1/outgoing-documents/" + docId + "/signature";
 
                 // Success is reported only when the signature is not refused: an error reply of the
                 // second request comes back with its text and an empty body, so the document counts
@@ -289,7 +287,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
             {
                 _log.Error($"Ошибка при полчении документов", e);
 
-                GlobalError globalError = new GlobalError { ErrorCode = -1, Error = responseResult.ToString() };
+                GlobalError globalError = new GlobalError { ErrorCode = -1, Error = responseResult };
 
                 return new NetworkingResponse
                 {
@@ -319,7 +317,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 _signature = Cryptography.Cryptography.SignFile(_cryptoProvider, _certificate, _certificatePin, filePath, true);
 
-                var responseResult1 = Networking.ExecuteCurl("curl --location --request POST 'https://edo-gismt.crpt.ru/api/v1/outgoing-documents/ac9078ca-849e-44aa-853d-4ff73f459fa2/signature' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
+                var signatureResult = Networking.ExecuteCurl("curl --location --request POST 'https://edo-gismt.crpt.ru/api/v1/outgoing-documents/ac9078ca-849e-44aa-853d-4ff73f459fa2/signature' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
 
                 return null;
             }
