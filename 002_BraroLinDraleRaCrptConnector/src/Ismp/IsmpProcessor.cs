@@ -124,8 +124,8 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
         {
             // _tokenDate starts at DateTime.MinValue, so on the first call the difference is huge
             // and a sign-in always happens.
-            var hours = DateTime.Now - _tokenDate;
-            var delta = hours.TotalHours;
+            var tokenAge = DateTime.Now - _tokenDate;
+            var delta = tokenAge.TotalHours;
 
             // Использование имеющегося токена, если с момента последней авторизации прошло не более 1 часа
             if (!String.IsNullOrEmpty(_token) && delta <= 1 && !alwaysLogin)
@@ -393,52 +393,52 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 }
                 var requestString = JsonConvert.SerializeObject(requestObject, _serializerSettings);
 
-                var response1 = Networking.SendPostRequest(Networking.GetApiUrl(_authServer, requestUrl), requestString, HttpHeaders);
+                var productInfoResponse = Networking.SendPostRequest(Networking.GetApiUrl(_authServer, requestUrl), requestString, HttpHeaders);
 
                 dynamic nomenclatures = null;
 
                 switch (productCategory)
                 {
                     case CrptProductCategory.Shoes:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureShoes>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureShoes>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Clothes:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureClothes>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureClothes>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Tires:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureTires>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureTires>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Milk:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureMilk>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureMilk>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Water:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureWater>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureWater>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Perfum:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclaturePerfum>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclaturePerfum>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Beer:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBeer>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBeer>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Wheelchairs:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureWheelchairs>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureWheelchairs>>(productInfoResponse.Body);
                         break;
 
                     case CrptProductCategory.Bio:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBio>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBio>>(productInfoResponse.Body);
                         break;
                     case CrptProductCategory.Antiseptic:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureAntiseptic>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureAntiseptic>>(productInfoResponse.Body);
                         break;
                     default:
-                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBase>>(response1.Body);
+                        nomenclatures = JsonConvert.DeserializeObject<ProductsResponse<CrptNomenclatureBase>>(productInfoResponse.Body);
                         break;
                 }
 
