@@ -114,13 +114,13 @@ namespace BraroLin.DraleRa.CrptConnector.Util
     {
         // Keeps only AI 01 and 21 in their barcode order, each code followed by its value without
         // parentheses, e.g. "0104600000000000" + "21ABC" gives "010460000000000021ABC".
-        string barcode_out = "";
+        string result = "";
         foreach (var element in Parse(barcode))
         {
-            if ("01".Equals(element.AICode) || "21".Equals(element.AICode))
-                barcode_out += element.AICode.ToString()+element.Value.ToString();
+            if (AI.Gtin.AICode.Equals(element.AICode) || AI.SerialNumber.AICode.Equals(element.AICode))
+                result += element.AICode+element.Value;
         }
-        return barcode_out;
+        return result;
     }
 
     /// <summary>Преобразует строковое представление GS1 штрихкода в объект штрихкода.</summary>
@@ -237,11 +237,11 @@ namespace BraroLin.DraleRa.CrptConnector.Util
             separator = barcode.Length;
           }
 
-          int length_ = separator - i;
-          value = barcode.Substring(i, length_);
+          int valueLength = separator - i;
+          value = barcode.Substring(i, valueLength);
           // The +1 skips the separator; at the end of the string it only moves i past Length,
           // which ends the loop.
-          i += length_ + 1;                                                                  // Он будет пропущен однозначно.
+          i += valueLength + 1;                                                              // Он будет пропущен однозначно.
         }
         else
         {
