@@ -65,9 +65,8 @@ namespace BraroLin.DraleRa.CrptConnector
 
                 var headersToLog = headers.Replace(RegistrationKey, "AlneViaRegistrationKey");
                 headersToLog = headersToLog.Replace(SandboxRegistrationKey, "AlneViaRegistrationKey");
-                var payloadToLog = requestData;
 
-                _log.Debug($">>>Отправка {method}-запроса (адрес: {url}, заголовки: {headersToLog}, данные: {payloadToLog})");
+                _log.Debug($">>>Отправка {method}-запроса (адрес: {url}, заголовки: {headersToLog}, данные: {requestData})");
                 if (!string.IsNullOrEmpty(requestData))
                 {
                     using (var sw = new StreamWriter(httpWebRequest.GetRequestStream()))
@@ -82,8 +81,7 @@ namespace BraroLin.DraleRa.CrptConnector
                     {
                         networkingResponse.GlobalError = new GlobalError("Идентификатор соединения для указанного УОТ не найден", 1003);
                     }
-                    var responseBodyToLog = networkingResponse.Body;
-                    _log.Debug($"<<<Ответ на {method}-запрос: {responseBodyToLog}");
+                    _log.Debug($"<<<Ответ на {method}-запрос: {networkingResponse.Body}");
                     return networkingResponse;
                 }
             }
@@ -106,7 +104,7 @@ namespace BraroLin.DraleRa.CrptConnector
                     var errors = JsonConvert.DeserializeObject<ErrorResponse>(errorResponseBody);
                     if (errors?.GlobalErrors != null)
                     {
-                        networkingResponse.GlobalError = JsonConvert.DeserializeObject<ErrorResponse>(errorResponseBody).GlobalErrors[0];
+                        networkingResponse.GlobalError = errors.GlobalErrors[0];
                         networkingResponse.Body = errorResponseBody;
                     }
                     if (errors?.FieldErrors != null)
@@ -158,9 +156,8 @@ namespace BraroLin.DraleRa.CrptConnector
 
                 var headersToLog = headers.Replace(RegistrationKey, "AlneViaRegistrationKey");
                 headersToLog = headersToLog.Replace(SandboxRegistrationKey, "AlneViaRegistrationKey");
-                var payloadToLog = requestData;
 
-                _log.Debug($">>>Отправка {method}-запроса (адрес: {url}, заголовки: {headersToLog}, данные: {payloadToLog})");
+                _log.Debug($">>>Отправка {method}-запроса (адрес: {url}, заголовки: {headersToLog}, данные: {requestData})");
                 if (!string.IsNullOrEmpty(requestData))
                 {
                     using (var sw = new StreamWriter(httpWebRequest.GetRequestStream()))
@@ -198,7 +195,7 @@ namespace BraroLin.DraleRa.CrptConnector
                     var errors = JsonConvert.DeserializeObject<ErrorResponse>(errorResponseBody);
                     if (errors?.GlobalErrors != null)
                     {
-                        networkingResponse.GlobalError = JsonConvert.DeserializeObject<ErrorResponse>(errorResponseBody).GlobalErrors[0];
+                        networkingResponse.GlobalError = errors.GlobalErrors[0];
                         networkingResponse.Body = errorResponseBody;
                     }
                     if (errors?.FieldErrors != null)
@@ -236,7 +233,7 @@ namespace BraroLin.DraleRa.CrptConnector
             SendRequest("POST", url, contentType, encoding, httpHeaders, requestData);
 
         internal static string GetApiUrl(string baseUrl, string relativeUrl) =>
-            (new Uri(new Uri(baseUrl), relativeUrl))?.ToString();
+            new Uri(new Uri(baseUrl), relativeUrl).ToString();
 
         public static string ExecuteCurl(string curlCommand, int timeoutInSeconds = 60)
         {
