@@ -43,11 +43,10 @@ namespace BraroLin.DraleRa.CrptConnector.Cryptography
                     string imagePath = Convert.ToString(key.GetValue("Image Path"));
                     if (!string.IsNullOrEmpty(imagePath))
                     {
-                        string providerName = subKeyName;
                         // Providers sharing one image path are listed once, under the first name
                         // found.
                         if (!providers.Any(x => x.ImagePath == imagePath))
-                            providers.Add(new CryptoProvider {Name = providerName, ImagePath = imagePath});
+                            providers.Add(new CryptoProvider {Name = subKeyName, ImagePath = imagePath});
                     }
                 }
             }
