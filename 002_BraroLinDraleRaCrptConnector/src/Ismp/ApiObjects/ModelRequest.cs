@@ -425,8 +425,8 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp.ApiObjects
     }
 
     /// <summary>
-    /// Request envelope; Type and Signature carry no JsonProperty, so they serialize under their
-    /// CLR names.
+    /// Request envelope; Type and Signature carry no JsonProperty, so the camel-case settings it
+    /// is sent with name them "type" and "signature".
     /// </summary>
     class DocumentRequest
     {
