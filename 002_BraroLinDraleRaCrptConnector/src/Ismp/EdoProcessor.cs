@@ -55,12 +55,10 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
         {
             get
             {
-                Dictionary<string, string> headers = new Dictionary<string, string>
+                return new Dictionary<string, string>
                 {
                     { "Authorization", "Bearer " + _token  }
                 };
-
-                return headers;
             }
         }
 
@@ -112,9 +110,9 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
             }
 
             // Step 1: fetch a challenge holding a uuid and data to sign.
-            var get = Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, auth), (Dictionary<string, string>)null);
+            var keyResponse = Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, authKey), null);
             
-            AuthRequestResponse authRequestResponse = JsonConvert.DeserializeObject<AuthRequestResponse>(get.Body);
+            AuthRequestResponse authRequestResponse = JsonConvert.DeserializeObject<AuthRequestResponse>(keyResponse.Body);
 
             // Step 2: sign the challenge data with the configured certificate and PIN.
             var signature = Cryptography.Cryptography.SignString(_cryptoProvider, _certificate, _certificatePin, authRequestResponse?.Data, false);
@@ -127,11 +125,11 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 Data = signature
             };
 
-            var serObject = JsonConvert.SerializeObject(authRequest, _serializerSettings);
+            var authRequestString = JsonConvert.SerializeObject(authRequest, _serializerSettings);
 
-            var auth_request = Networking.SendPostRequest(Networking.GetApiUrl(_edoServer, authKey), serObject, (Dictionary<string, string>)null);
+            var authResponse = Networking.SendPostRequest(Networking.GetApiUrl(_edoServer, auth), authRequestString, null);
 
-            TokenResponse tokenResponse = JsonConvert.DeserializeObject<TokenResponse>(auth_request.Body);
+            TokenResponse tokenResponse = JsonConvert.DeserializeObject<TokenResponse>(authResponse.Body);
 
             _token = tokenResponse?.Token;
 
@@ -169,7 +167,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 var endPoint = incoming;
 
-                return JsonConvert.DeserializeObject<EdoIncomingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.UTF8, HttpHeaders).Body);
+                return JsonConvert.DeserializeObject<EdoIncomingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.UTF8, HttpHeaders).Body);
             }
             catch (Exception e)
             {
@@ -187,7 +185,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 var endPoint = outgoing;
 
-                return JsonConvert.DeserializeObject<EdoOutgoingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.UTF8, HttpHeaders).Body);
+                return JsonConvert.DeserializeObject<EdoOutgoingDocumentsResponse>(Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.UTF8, HttpHeaders).Body);
             }
             catch (Exception e)
             {
@@ -208,7 +206,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 
                 // Document content is decoded as Windows-1251, unlike the JSON lists, which use
                 // UTF-8.
-                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
+                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
             }
             catch (Exception e)
             {
@@ -226,7 +224,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
                 
                 string endPoint = $"/api/v1/outgoing-documents/{docId}/content";
                 
-                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), (string)null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
+                return Networking.SendGetRequest(Networking.GetApiUrl(_edoServer, endPoint), null, Encoding.GetEncoding("Windows-1251"), HttpHeaders);
             }
             catch (Exception e)
             {
@@ -259,9 +257,9 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 // The id is escaped for use in a URL path. A missing id, or an empty upload reply,
                 // becomes an empty segment.
-                var _docId = Uri.EscapeDataString(response?.Id ?? string.Empty);
+                var docId = Uri.EscapeDataString(response?.Id ?? string.Empty);
 
-                var url = _edoServer + "/api/v1/outgoing-documents/" + _docId + "/signature";
+                var url = _edoServer + "/api/v1/outgoing-documents/" + docId + "/signature";
 
                 // Success is reported only when the signature is not refused: an error reply of the
                 // second request comes back with its text and an empty body, so the document counts
@@ -289,7 +287,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
             {
                 _log.Error($"Ошибка при полчении документов", e);
 
-                GlobalError globalError = new GlobalError { ErrorCode = -1, Error = responseResult.ToString() };
+                GlobalError globalError = new GlobalError { ErrorCode = -1, Error = responseResult };
 
                 return new NetworkingResponse
                 {
@@ -319,7 +317,7 @@ namespace BraroLin.DraleRa.CrptConnector.Ismp
 
                 _signature = Cryptography.Cryptography.SignFile(_cryptoProvider, _certificate, _certificatePin, filePath, true);
 
-                var responseResult1 = Networking.ExecuteCurl("curl --location --request POST 'https://edo-gismt.crpt.ru/api/v1/outgoing-documents/ac9078ca-849e-44aa-853d-4ff73f459fa2/signature' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
+                var signatureResult = Networking.ExecuteCurl("curl --location --request POST 'https://edo-gismt.crpt.ru/api/v1/outgoing-documents/ac9078ca-849e-44aa-853d-4ff73f459fa2/signature' --header 'authorization: Bearer " + CurlArgument(_token) + "' --header 'content-type: text/plain' --header 'content-encoding: base64' --data-raw '" + CurlArgument(_signature) + "' --ssl-no-revoke", 60);
 
                 return null;
             }
