@@ -482,9 +482,9 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         {
             try
             {
-                var localFilePathTemp = LocalPaths.Instance.PrintedMarkingCodesDirectory;
+                var directoryPath = LocalPaths.Instance.PrintedMarkingCodesDirectory;
 
-                if (!Directory.Exists(localFilePathTemp))
+                if (!Directory.Exists(directoryPath))
                 {
                     return;
                 }
