@@ -224,8 +224,8 @@ namespace BraroLin.DraleRa.EvtaNix.Model
                 string directoryPath = LocalPaths.Instance.PrintedMarkingCodesDirectory;
                 string fileNameTemp = Path.Combine(directoryPath, fileName + ".tmp");
 
-                string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
-                string localFilePath = Path.Combine(directoryPath, documentNumber + " " + fileName);
+                string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+                string localFilePath = Path.Combine(directoryPath, timestamp + " " + fileName);
 
                 // No overwrite flag, so two saves of the same name within one second throw. The
                 // error is shown to the user. The .tmp file is left in place and removed by
@@ -252,8 +252,8 @@ namespace BraroLin.DraleRa.EvtaNix.Model
 
             try
             {
-                string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
-                targetFilePath = Path.Combine(fileDirectory, description + " " + documentNumber + ".csv");
+                string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+                targetFilePath = Path.Combine(fileDirectory, description + " " + timestamp + ".csv");
 
                 using (StreamWriter streamWriter = new StreamWriter(targetFilePath))
                 {
@@ -281,8 +281,8 @@ namespace BraroLin.DraleRa.EvtaNix.Model
 
             try
             {
-                string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
-                targetFilePath = Path.Combine(fileDirectory, description + " " + documentNumber + ".csv");
+                string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+                targetFilePath = Path.Combine(fileDirectory, description + " " + timestamp + ".csv");
 
                 using (StreamWriter streamWriter = new StreamWriter(targetFilePath))
                 {
@@ -307,11 +307,11 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         /// </summary>
         internal void SaveFullCodesToFile(List<Code> codes, string fileDirectory, string description)
         {
-            string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
 
             var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog.Title = "Сохранить КМ";
-            saveFileDialog.FileName = description + " " + documentNumber + ".csv";
+            saveFileDialog.FileName = description + " " + timestamp + ".csv";
 
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
@@ -350,11 +350,11 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         /// </summary>
         internal void SaveCrptCodesToFile(List<Code> codes, string fileDirectory, string description)
         {
-            string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
 
             var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog.Title = "Сохранить КМ";
-            saveFileDialog.FileName = description + " " + documentNumber + ".csv";
+            saveFileDialog.FileName = description + " " + timestamp + ".csv";
 
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
@@ -394,11 +394,11 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         {
             string targetFilePath = string.Empty;
 
-            string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
 
             var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog.Title = "Сохранить КМ";
-            saveFileDialog.FileName = description + " " + documentNumber + ".csv";
+            saveFileDialog.FileName = description + " " + timestamp + ".csv";
 
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
@@ -438,11 +438,11 @@ namespace BraroLin.DraleRa.EvtaNix.Model
         {
             string targetFilePath = string.Empty;
 
-            string documentNumber = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
+            string timestamp = DateTime.Now.ToString("yyyy-MM-dd__HH-mm-ss");
 
             var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog.Title = "Сохранить КМ";
-            saveFileDialog.FileName = description + " " + documentNumber + ".csv";
+            saveFileDialog.FileName = description + " " + timestamp + ".csv";
 
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
