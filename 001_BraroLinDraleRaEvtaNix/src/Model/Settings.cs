@@ -191,8 +191,7 @@ namespace BraroLin.DraleRa.EvtaNix.Model
                 using (var writer = new StreamWriter(LocalPaths.Instance.SettingsFile, false, Encoding.UTF8))
                 {
                     // Serializes the shared _instance, whichever object this method is called on.
-                    string str = Utils.Serialize(_instance);
-                    writer.Write(str);
+                    writer.Write(Utils.Serialize(_instance));
                     writer.Flush();
                     writer.Close();
                 }
